@@ -1,0 +1,23 @@
+namespace Solvelia.SSLVPN.Cloud.Enumerations;
+
+/// <summary>
+/// Values count up from 0 in this order. Inserting a member renumbers every member that follows it.
+/// </summary>
+public enum ResponseErrorType
+{
+    TIMEOUT,
+    SYSTEM_EXCEPTION,
+    CONNECTION_START_INVALID_ID,
+    CONNECTION_START_OBJECT_NOT_FOUND,
+    CONNECTION_STOP_INVALID_ID,
+    CONNECTION_REMOVE_INVALID_ID,
+    CONNECTION_REMOVE_OBJECT_IS_ACTIVE,
+    CONNECTION_RESET_PIN_ERROR,
+    CONNECTION_CANNOT_BE_REMOVED,
+    DIAGNOSE_INVALID_ID,
+    DIAGNOSE_OBJECT_NOT_FOUND,
+    ACTION_NOT_SUPPORTED,
+    NO_ACTIVE_SESSION,
+    CLIENT_NOT_CONNECTED,
+    CONNECT_LIMIT_REACHED
+}

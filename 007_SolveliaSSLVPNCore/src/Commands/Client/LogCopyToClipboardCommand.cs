@@ -1,0 +1,23 @@
+namespace Solvelia.SSLVPN.Core.Commands.Client;
+
+using System.Collections.Generic;
+using Solvelia.SSLVPN.Commands;
+using Solvelia.SSLVPN.Logging.DTOs;
+
+/// <summary>
+/// Einfügen in die Zwischenablage.
+/// </summary>
+internal class LogCopyToClipboardCommand(IDatabaseHandler _databaseHandler) : PipeCommandBase
+{
+    /// <summary>
+    /// Hands the received log entries to the database handler for the clipboard copy.
+    /// </summary>
+    protected override async Task ExecuteAsync(PipeCommand pipeCommand)
+    {
+        var logs = Solvelia.SSLVPN.DataTransfere.Utilities.ReceiveHandler.HandleArray<IEnumerable<LogDTO>>(pipeCommand.DataObject.Data);
+
+        ArgumentNullException.ThrowIfNull(logs, nameof(logs));
+
+        await _databaseHandler.GetCopyDataAsync(logs);
+    }
+}

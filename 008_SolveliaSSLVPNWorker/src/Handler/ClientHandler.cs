@@ -1,0 +1,193 @@
+using System;
+using System.Runtime.Versioning;
+using System.Threading.Tasks;
+using Solvelia.SSLVPN.Commands;
+using Solvelia.SSLVPN.Enumerations;
+using Solvelia.SSLVPN.Enumerations.Cloud;
+using Solvelia.SSLVPN.EventArguments;
+using Solvelia.SSLVPN.Logging.DTOs;
+using Solvelia.SSLVPN.Logging.Loggers;
+using Solvelia.SSLVPN.Worker.Local;
+using Solvelia.SSLVPN.Worker.Stores;
+
+namespace Solvelia.SSLVPN.Worker.Handler;
+
+/// <summary>
+/// Forwards service, logger, cloud and uninstaller events to the desktop app over the pipe. Each
+/// handler sends one command whose payload type tells the app how to read the value that follows.
+/// </summary>
+[SupportedOSPlatform("Windows")]
+internal class ClientHandler : HandlerBase
+{
+    private readonly IServiceLogger _serviceLogger;
+    private readonly AsyncPipeHandler _asyncPipeHandler;
+    private readonly ServiceStore _serviceStore;
+    private readonly CloudStore _cloudStore;
+    private readonly OldClientUninstaller _oldClientUninstaller;
+
+    public ClientHandler(IServiceLogger serviceLogger, CloudStore cloudStore, ServiceStore serviceStore,
+        ConnectionStore connectionStore, AsyncPipeHandler asyncPipeHandler, OldClientUninstaller oldClientUninstaller)
+        : base(serviceStore, connectionStore)
+    {
+        _serviceLogger = serviceLogger;
+        _asyncPipeHandler = asyncPipeHandler;
+        _serviceStore = serviceStore;
+        _cloudStore = cloudStore;
+        _oldClientUninstaller = oldClientUninstaller;
+        // Subscribing in the constructor means events fire as soon as the handler exists.
+        // UnRegisterEvents must drop exactly the same set, or the publishers keep this instance
+        // alive and keep calling it.
+        RegisterEvents();
+    }
+
+    private void RegisterEvents()
+    {
+        _asyncPipeHandler.ClientConnected += OnClientConnected;
+        _serviceStore.LogDataChangedEvent += OnLogDataChangedEvent;
+        _serviceStore.InternetConnectivityEvent += OnInternetConnectivity;
+        _serviceStore.LogDataWasDeletedEvent += OnLogDataWasDeletedEvent;
+        _oldClientUninstaller.UninstallFailedEvent += OnUninstallFailed;
+        _oldClientUninstaller.UninstallCompletedEvent += OnUninstallCompleted;
+        _oldClientUninstaller.UninstallProgressEvent += OnUninstallProgress;
+        _cloudStore.EnrollmentProfileChanged += OnEnrollmentProfileChanged;
+        _cloudStore.EnrollmentApplyFailed += OnEnrollmentApplayFailed;
+        _cloudStore.CloudStatusChanged += OnCloudStatusChanged;
+        _serviceLogger.LogDataAdded += OnLogDataAdded;
+    }
+
+    private void UnRegisterEvents()
+    {
+        _asyncPipeHandler.ClientConnected -= OnClientConnected;
+        _serviceStore.LogDataChangedEvent -= OnLogDataChangedEvent;
+        _serviceStore.InternetConnectivityEvent -= OnInternetConnectivity;
+        _serviceStore.LogDataWasDeletedEvent -= OnLogDataWasDeletedEvent;
+        _oldClientUninstaller.UninstallFailedEvent -= OnUninstallFailed;
+        _oldClientUninstaller.UninstallCompletedEvent -= OnUninstallCompleted;
+        _oldClientUninstaller.UninstallProgressEvent -= OnUninstallProgress;
+        _cloudStore.EnrollmentProfileChanged -= OnEnrollmentProfileChanged;
+        _cloudStore.EnrollmentApplyFailed -= OnEnrollmentApplayFailed;
+        _cloudStore.CloudStatusChanged -= OnCloudStatusChanged;
+        _serviceLogger.LogDataAdded -= OnLogDataAdded;
+    }
+
+    /// <summary>
+    /// Handlers are async void because the event signatures return void. An exception thrown by a
+    /// send is not seen by the raiser.
+    /// </summary>
+    private async void OnLogDataAdded(LogDTO dto)
+    {
+        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.LogDataAdded, PayloadTypes.SingleLogEntryDTO, dto);
+        // The count goes up only after the send has finished, so the app gets the entry before the
+        // stored total includes it.
+        _serviceStore.UpdateServiceLogCount(1);
+    }
+
+    private async void OnEnrollmentProfileChanged()
+    {
+        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.EnrollmentStatusChanged, PayloadTypes.EnrollmentArgs, new EnrollmentArgs
+        {
+            Status = EnrollmentStatus.Success,
+            ErrorCode = ErrorCode.None
+        });
+    }
+
+    /// <summary>
+    /// Sends the whole LogDataDTOs list instead of only the removed entries, so the app swaps its
+    /// list for the current one.
+    /// </summary>
+    private async void OnLogDataWasDeletedEvent(object? sender, EventArgs e)
+    {
+        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.LogDataDeleted,
+            PayloadTypes.SplittedMultiLogListDTO, LogDataDTOs);
+    }
+
+    private async void OnEnrollmentApplayFailed()
+    {
+        await _asyncPipeHandler.SendPipeCommandAsync(
+            CommandTypes.EnrollmentStatusChanged,
+            PayloadTypes.EnrollmentArgs, new EnrollmentArgs
+            {
+                Status = EnrollmentStatus.Failed,
+                ErrorCode = ErrorCode.EnrollmentNotPossible
+            });
+    }
+
+    /// <summary>
+    /// Reads the cloud context when the event fires. A later change before the send starts is
+    /// folded into this message.
+    /// </summary>
+    private async void OnCloudStatusChanged()
+    {
+        await _asyncPipeHandler.SendPipeCommandAsync(
+            CommandTypes.CloudStatusChanged,
+            PayloadTypes.CloudArgs,
+            _cloudStore.Context.ToCloudArgs());
+    }
+
+    private async void OnUninstallProgress(OldClientUninstallMessageType uninstallMessageType, string msg)
+    {
+        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.OldClientUninstallProgress,
+            PayloadTypes.OldClientUninstallArgs, new OldClientUninstallArgs
+            {
+                UninstallMessageType = uninstallMessageType,
+                AdditionalInfo = msg
+            });
+    }
+
+    /// <summary>
+    /// The payload is an empty string because the command type alone carries the result. It is
+    /// still sent because the pipe protocol expects a payload type and value.
+    /// </summary>
+    private async void OnUninstallCompleted()
+    {
+        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.OldClientUninstallSucceeded,
+            PayloadTypes.StringType, string.Empty);
+    }
+
+    private async void OnUninstallFailed()
+    {
+        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.OldClientUninstallFailed,
+            PayloadTypes.StringType, string.Empty);
+    }
+
+    /// <summary>
+    /// Settings go first, then cloud status, so a newly connected app has its settings before it
+    /// draws the cloud state. The second send waits for the first to finish.
+    /// </summary>
+    private async void OnClientConnected()
+    {
+        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.ReceiveSettings,
+            PayloadTypes.ClientSettingsStateArgs, Settings.ToDTO());
+
+        await _asyncPipeHandler.SendPipeCommandAsync(
+            CommandTypes.CloudStatusChanged,
+            PayloadTypes.CloudArgs,
+            _cloudStore.Context.ToCloudArgs());
+    }
+
+    /// <summary>
+    /// Reuses the LogDataAdded command with the last log entry, so the app treats a change like a
+    /// newly added single entry.
+    /// </summary>
+    private async void OnLogDataChangedEvent(object? sender, EventArgs args)
+    {
+        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.LogDataAdded,
+            PayloadTypes.SingleLogEntryDTO, LastLogDataDTO);
+    }
+
+    private async void OnInternetConnectivity(object? sender, EventArgs args)
+    {
+        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.InternetConnectivity,
+            PayloadTypes.BooleanType, _serviceStore.InternetConnectivity);
+    }
+
+    /// <summary>
+    /// Nothing is released asynchronously here. The method only unsubscribes, and it returns a task
+    /// that has already completed.
+    /// </summary>
+    public Task DisposeAsync()
+    {
+        UnRegisterEvents();
+        return Task.CompletedTask;
+    }
+}

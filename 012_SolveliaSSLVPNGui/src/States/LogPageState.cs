@@ -1,0 +1,87 @@
+using Solvelia.SSLVPN.Enumerations;
+using Solvelia.SSLVPN.Gui.Extensions;
+using Solvelia.SSLVPN.Logging.Enumerations;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace Solvelia.SSLVPN.Gui.States;
+internal class LogPageState : StateBase
+{
+    private LogPageLevelEnum _selectedLogLevel;
+
+    private LogTag _selectedLogTag;
+
+    private LogMaxRowEnum _selectedRows = LogMaxRowEnum.Fourtyeth;
+
+    #region RaisePropertyChanged
+    public LogPageLevelEnum SelectedLogLevel => _selectedLogLevel;
+
+    public LogTag SelectedLogTag => _selectedLogTag;
+
+    public LogMaxRowEnum SelectedMaxRows => _selectedRows;
+    #endregion
+
+    #region Properties
+    public string ExportPath { get; set; } = string.Empty;
+
+    #endregion
+
+    #region Methods
+
+    /// <summary>
+    /// The lookup keys are localized display strings, so the text must match the current resource
+    /// strings exactly. Unknown text changes nothing and raises no event.
+    /// </summary>
+    public ValueTask SetLogTagAsync(string selectedLogTag)
+    {
+        if (new Dictionary<string, LogTag>
+        {
+                { ApplicationResourceExtension.GetLogTagString(LogTag.Metrics), LogTag.Metrics },
+                { ApplicationResourceExtension.GetLogTagString(LogTag.Frontend), LogTag.Frontend },
+                { ApplicationResourceExtension.GetLogTagString(LogTag.Backend), LogTag.Backend },
+                { ApplicationResourceExtension.GetLogTagString(LogTag.Undefined), LogTag.Undefined }
+
+        }.TryGetValue(selectedLogTag, out LogTag logTag))
+        {
+            _selectedLogTag = logTag;
+            SelectedLogTagChanged?.Invoke();
+        }
+
+        return ValueTask.CompletedTask;
+    }
+
+    /// <summary>
+    /// Any unlisted text falls back to Fourtyeth, the same enum used for "50" and the field
+    /// default, and the change event is always raised.
+    /// </summary>
+    public ValueTask SetMaxLogRows(string selecetedMaxLogRows)
+    {
+        LogMaxRowEnum logMaxRows = selecetedMaxLogRows switch
+        {
+            "15" => LogMaxRowEnum.Fiveth,
+            "50" => LogMaxRowEnum.Fourtyeth,
+            "100" => LogMaxRowEnum.Hundered,
+            "500" => LogMaxRowEnum.FiveHundered,
+            "1000" => LogMaxRowEnum.Thousand,
+            _ => LogMaxRowEnum.Fourtyeth,
+        };
+
+        _selectedRows = logMaxRows;
+        SelectedMaxRowsChanged?.Invoke();
+
+        return ValueTask.CompletedTask;
+    }
+
+    #endregion
+
+    #region Events
+    public event Action SelectedMaxRowsChanged;
+
+    #endregion
+
+    #region Events
+    public event Action SelectedLogTagChanged;
+    #endregion
+
+}

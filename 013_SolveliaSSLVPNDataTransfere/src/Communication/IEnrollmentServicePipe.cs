@@ -1,0 +1,22 @@
+using Solvelia.SSLVPN.DataTransfere.Communication.Commands;
+using System;
+using System.IO.Pipes;
+using System.Threading.Tasks;
+
+namespace Solvelia.SSLVPN.DataTransfere.Communication;
+
+/// <summary>
+/// Server contract for the enrollment channel, with async receive callbacks and async sending.
+/// </summary>
+public interface IEnrollmentServicePipe : IDataTransfere
+{
+    NamedPipeServerStream PipeStream { get; }
+    event Action ClientConnected;
+    event Action ClientDisconnected;
+
+    ValueTask InitializeAsync(Func<DataTranfereCommand, ValueTask> dataReceivedCallback, Func<bool>? clientValidationCallback);
+    /// <summary>  
+    /// Writes asynchronously data to the pipe.  
+    /// </summary>
+    ValueTask SendAsync(DataTranfereCommand dataTranfereCommand);
+}
