@@ -11,7 +11,6 @@ using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Solvelia.SSLVPN.DTOs;
 using Solvelia.SSLVPN.Logging.Loggers;
-using Solvelia.SSLVPN.DataTransfere.Utils;
 
 namespace Solvelia.SSLVPN.Worker;
 

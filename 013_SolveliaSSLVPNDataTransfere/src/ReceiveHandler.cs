@@ -2,7 +2,7 @@ using Solvelia.SSLVPN.DataTransfere.Factories;
 using Solvelia.SSLVPN.DataTransfere.Serializers;
 using Solvelia.SSLVPN.DataTransfere.Utilities;
 
-namespace Solvelia.SSLVPN.DataTransfere
+namespace Solvelia.SSLVPN.DataTransfere.Utilities
 {
     /// <summary>
     /// Every overload returns default(T) on any failure instead of throwing, so a null result can

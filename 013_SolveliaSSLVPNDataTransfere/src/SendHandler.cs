@@ -1,7 +1,7 @@
 using Solvelia.SSLVPN.DataTransfere.Factories;
 using Solvelia.SSLVPN.DataTransfere.Serializers;
 
-namespace Solvelia.SSLVPN.DataTransfere
+namespace Solvelia.SSLVPN.DataTransfere.Utilities
 {
     /// <summary>
     /// The two overloads behave differently on error: one returns an empty array, the generic one

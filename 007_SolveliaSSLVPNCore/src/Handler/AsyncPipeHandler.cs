@@ -218,7 +218,7 @@ namespace Solvelia.SSLVPN.Core.Handler
             {
                 // JSON payloads are pipe commands; every other data type is treated as a binary
                 // data command.
-                if (dataTranfereCommand.DataTypes == DataTypes.JSON)
+                if (dataTranfereCommand.DataTypes == DataTypes.JsonData)
                 {
                     pipeCommand = ReceiveHandler.Handle<PipeCommand>(dataTranfereCommand.Data);
                     ProcessPipeCommand(pipeCommand);
@@ -306,7 +306,7 @@ namespace Solvelia.SSLVPN.Core.Handler
             byte[] data = DataCommandFactory.CreateSendCommand(commandType, payloadType, payloadData);
             DataTranfereCommand dataTranfereCommand = new DataTranfereCommand
             {
-                DataTypes = DataTypes.Binary,
+                DataTypes = DataTypes.RawData,
                 Data = data
             };
             await _asyncClientPipe.SendAsync(dataTranfereCommand);
@@ -325,7 +325,7 @@ namespace Solvelia.SSLVPN.Core.Handler
             PipeCommand pipeCommand = new PipeCommand(commandType, payloadType, payloadData);
             DataTranfereCommand dataTranfereCommand = new DataTranfereCommand
             {
-                DataTypes = DataTypes.JSON,
+                DataTypes = DataTypes.JsonData,
                 Data = Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(pipeCommand))
             };
 

@@ -113,7 +113,7 @@ internal class ProtectionPipeHandler : IProtectionPipeHandler
     {
         var dataTranfereCommand = new DataTranfereCommand
         {
-            DataTypes = DataTypes.StringData,
+            DataTypes = DataTypes.JsonData,
             Data = SendHandler.Handle(pipeCommand)
         };
 
@@ -207,7 +207,7 @@ internal class ProtectionPipeHandler : IProtectionPipeHandler
 
         var dataTranfereCommand = new DataTranfereCommand
         {
-            DataTypes = DataTypes.Memory,
+            DataTypes = DataTypes.RawData,
             Data = DataCommandFactory.CreateSendCommand(commandType, payloadType, payloadData)
         };
 

@@ -100,7 +100,7 @@ internal class EnrollmentPipeHandler
             new PipeCommand(CommandTypes.Enrollment, PayloadTypes.Enrollment, enrollmentArgs);
         var data = SendHandler.Handle(pipeCommand);
 
-        var dataCommand = new DataTranfereCommand { DataTypes = DataTypes.Send, Data = data };
+        var dataCommand = new DataTranfereCommand { DataTypes = DataTypes.JsonData, Data = data };
         await _enrollmentServerPipe.SendAsync(dataCommand);
         // The serialized buffer is wiped only after SendAsync has completed.
         DataWiper.ClearByteArray(ref data);

@@ -26,7 +26,7 @@ namespace Solvelia.SSLVPN.Worker.Commands.Loading
 
             var dataTransfere = new DataTranfereCommand()
             {
-                DataTypes = DataTypes.Send
+                DataTypes = DataTypes.JsonData
             };
 
             byte[]? data = null;

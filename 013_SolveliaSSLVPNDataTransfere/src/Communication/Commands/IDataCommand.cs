@@ -1,7 +1,6 @@
 using Solvelia.SSLVPN.DataTransfere.Enumerations;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
-using Solvelia.SSLVPN.DataTransfere.Models;
 
 namespace Solvelia.SSLVPN.DataTransfere.Communication.Commands;
 

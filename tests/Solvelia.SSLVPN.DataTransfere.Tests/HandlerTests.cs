@@ -1,0 +1,41 @@
+using System.Net;
+using System.Security;
+using System.Text;
+using Solvelia.SSLVPN.DataTransfere.Utilities;
+
+namespace Solvelia.SSLVPN.DataTransfere.Tests;
+
+public class HandlerTests
+{
+    public class Credentials
+    {
+        public string? User { get; set; }
+        public SecureString? Password { get; set; }
+    }
+
+    [Fact]
+    public void APayloadWithASecureStringRoundTripsAndTheReceivedBytesAreWiped()
+    {
+        var sent = new Credentials { User = "alice", Password = new NetworkCredential("", "s3cret!").SecurePassword };
+
+        byte[] data = SendHandler.Handle(sent);
+        var received = ReceiveHandler.Handle<Credentials>(data);
+
+        Assert.NotNull(received);
+        Assert.Equal("alice", received.User);
+        Assert.Equal("s3cret!", new NetworkCredential("", received.Password).Password);
+        Assert.All(data, b => Assert.Equal(0, b));
+    }
+
+    [Fact]
+    public void NullIsSentAsNoBytes()
+    {
+        Assert.Empty(SendHandler.Handle(null!));
+    }
+
+    [Fact]
+    public void BytesThatAreNotJsonGiveDefault()
+    {
+        Assert.Null(ReceiveHandler.Handle<Credentials>(Encoding.UTF8.GetBytes("not json {")));
+    }
+}
