@@ -1,0 +1,12 @@
+namespace Solvelia.SSLVPN.Win32.Enums;
+
+public enum SECURITY_IMPERSONATION_LEVEL
+{
+    SecurityAnonymous = 0,
+
+    SecurityIdentification = 1,
+
+    SecurityImpersonation = 2,
+
+    SecurityDelegation = 3
+}

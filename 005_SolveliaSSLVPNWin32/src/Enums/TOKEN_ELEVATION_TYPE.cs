@@ -1,0 +1,10 @@
+namespace Solvelia.SSLVPN.Win32.Enums;
+
+public enum TOKEN_ELEVATION_TYPE
+{
+    TokenElevationTypeDefault = 1,
+
+    TokenElevationTypeFull = 2,
+
+    TokenElevationTypeLimited = 3
+}
