@@ -4,6 +4,7 @@ using Microsoft.Extensions.Logging;
 using Solvelia.SSLVPN.Logging.DbContexts;
 using Solvelia.SSLVPN.Logging.DTOs;
 using Solvelia.SSLVPN.Logging.Enumerations;
+using Solvelia.SSLVPN.Logging.EventIDs;
 
 namespace Solvelia.SSLVPN.Logging.Services;
 
@@ -106,7 +107,7 @@ public class DbDataService(
         }
         catch (Exception e)
         {
-            _logger.LogError(LogEvents.FailedSelectingInformation, "Failed selecting logs by tag. Exception: {ex}", e.Message);
+            _logger.LogError(ServiceLogEvents.Error, "Failed selecting logs by tag. Exception: {ex}", e.Message);
 
             return Array.Empty<LogDTO>();
         }
@@ -125,7 +126,7 @@ public class DbDataService(
         }
         catch (Exception e)
         {
-            _logger.LogError(LogEvents.FailedSelectingInformation, "Failed getting log by date. Exception: {ex}", e.Message);
+            _logger.LogError(ServiceLogEvents.Error, "Failed getting log by date. Exception: {ex}", e.Message);
 
             return Array.Empty<LogDTO>();
         }
@@ -148,7 +149,7 @@ public class DbDataService(
         }
         catch (Exception e)
         {
-            _logger.LogError(LogEvents.FailedSelectingConnectionInformation, "Failed selecting daily logs for specific connection. Exception: {ex}", e.Message);
+            _logger.LogError(ServiceLogEvents.Warning, "Failed selecting daily logs for specific connection. Exception: {ex}", e.Message);
 
             return Array.Empty<LogDTO>();
         }
@@ -227,7 +228,7 @@ public class DbDataService(
         }
         catch (Exception)
         {
-            _logger.LogError(LogEvents.FailedSelectingConnectionInformation, "Failed selecting last {limit} rows, reason: Db reader was null or had zero rows", limit);
+            _logger.LogError(ServiceLogEvents.Warning, "Failed selecting last {limit} rows, reason: Db reader was null or had zero rows", limit);
 
             return await Task.FromResult(Enumerable.Empty<LogDTO>());
         }

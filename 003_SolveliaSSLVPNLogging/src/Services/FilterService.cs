@@ -80,7 +80,7 @@ internal class FilterService: IFilterService, IDisposable
     {
         // filter.Value = UnixTimestamp
         DateTimeOffset date =  DateTimeOffset.FromUnixTimeSeconds(filter.Value);
-        var filterDate = date.UtcDateTime;
+        var filterDate = date.LocalDateTime;
         return filter.Operator switch
         {
             "eq" => log => log.Date == filterDate,
