@@ -18,16 +18,21 @@ internal class ConfigurationStore
     public string InstalledVersion
         => GetLocalVersion();
 
-    public ConfigurationStore()
+    /// <summary>
+    /// The program's container leaves both at their defaults; another update server, such as a
+    /// loopback stand-in over HTTP, is given here.
+    /// </summary>
+    public ConfigurationStore(string updateUrl = "https://update-001.vpn-client.example/",
+        bool httpAllowed = HTTP_REQUESTS_ALLOWED)
     {
         _updateConfigurations = new UpdateConfigurations(
             "Solvelia VPN Client",
             "Solvelia VPN Client.exe",
             "Solvelia VPN Client",
             "sha1sums.txt",
-            "https://update-001.vpn-client.example/",
+            updateUrl,
             "https://wiki.vpn-client.example/",
-            HTTP_REQUESTS_ALLOWED,
+            httpAllowed,
             DOWNLOAD_TIMEOUT_IN_SENCONDS);
     }
 

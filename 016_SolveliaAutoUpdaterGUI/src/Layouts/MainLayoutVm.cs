@@ -22,9 +22,9 @@ namespace Solvelia.AutoUpdater.GUI.Layouts
     {
       UpdaterStatus.UpdateAvaliable => "Update-Avaliable",
       UpdaterStatus.UpToDate => "Up-To-Date",
-      UpdaterStatus.UpdateError => "Update-Error",
-      UpdaterStatus.UpdateSuccess => "Update-Success",
-      UpdaterStatus.ChekingForUpdate => "Update-Check",
+      UpdaterStatus.Error => "Update-Error",
+      UpdaterStatus.Success => "Update-Success",
+      UpdaterStatus.Checking => "Update-Check",
       _ => "Update-Status"
     };
 

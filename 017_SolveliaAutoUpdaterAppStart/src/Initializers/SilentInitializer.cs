@@ -82,15 +82,15 @@ namespace Solvelia.AutoUpdater.AppStart.Initializers
 
             // Errors go to the error stream; NO_UPDATES and INVALID_DATA count as normal outcomes
             // and go to the information stream.
-            if (status == UpdaterStatus.ERROR)
+            if (status == UpdaterStatus.Error)
             {
                 LoggingExtension.WriteError(TryCreateOutput());
             }
-            else if (status == UpdaterStatus.NO_UPDATES || status == UpdaterStatus.INVALID_DATA)
+            else if (status == UpdaterStatus.UpToDate || status == UpdaterStatus.UpdateAvaliable)
             {
                 LoggingExtension.WriteInformation(TryCreateOutput());
             }
-            else if (status == UpdaterStatus.SUCCESS)
+            else if (status == UpdaterStatus.Success)
             {
                 var output = TryCreateOutput();
                 LoggingExtension.WriteInformation(output);

@@ -102,7 +102,7 @@ namespace Solvelia.AutoUpdater.Core.Services.Download
         /// Failures are reported through events and never thrown to the caller. Only a successful
         /// download is recorded in the store.
         /// </summary>
-        private async Task DownloadAsync(IProgress<double>? progress, string fileName, bool isUpdateData)
+        private async Task<bool> DownloadAsync(IProgress<double>? progress, string fileName, bool isUpdateData)
         {
             // Declared outside the try block so the catch can use the server status header read
             // before the status check.
@@ -111,7 +111,7 @@ namespace Solvelia.AutoUpdater.Core.Services.Download
             if (InstalledAppContext == null || string.IsNullOrEmpty(InstalledAppContext.CurrentInstallerChecksum))
             {
                 OnDownloadFailed("Installed app context couldn't be read.");
-                return;
+                return false;
             }
 
             try
@@ -160,6 +160,7 @@ namespace Solvelia.AutoUpdater.Core.Services.Download
                         fileName.GetFileType()
                     )
                 );
+                return true;
             }
             catch (HttpRequestException ex)
             {
@@ -177,6 +178,8 @@ namespace Solvelia.AutoUpdater.Core.Services.Download
             {
                 OnDownloadFailed($"Download of '{fileName}' failed. Reason: {ex.Message}");
             }
+
+            return false;
         }
 
         private Progress<double>? CreateProgressObject()
@@ -226,8 +229,10 @@ namespace Solvelia.AutoUpdater.Core.Services.Download
         public async Task DownloadUpdateDataFileAsync()
         {
             var progress = CreateProgressObject();
-            await DownloadAsync(progress, Configurations.UpdateDataFileName, true);
-            // Raised even after a failed download, following the failure event.
+            // A failed download has already raised the failure event; reporting it as completed
+            // would start it again through the missing-file event, without end.
+            if (!await DownloadAsync(progress, Configurations.UpdateDataFileName, true))
+                return;
             OnDownloadCompleted($"Successfully downloaded {Configurations.UpdateDataFileName}.", true);
         }
     }

@@ -13,8 +13,8 @@ namespace Solvelia.AutoUpdater.GUI.Pages.Error
 
     public string ErrorHeader => _updateService.CurrentUpdaterStatus switch
     {
-      UpdaterStatus.UpdateError => "Update-Error",
-      UpdaterStatus.UpdateSuccess => "Update-Success",
+      UpdaterStatus.Error => "Update-Error",
+      UpdaterStatus.Success => "Update-Success",
       UpdaterStatus.UpToDate => "Update-Status",
       _ => "Update-Status"
     };
@@ -24,8 +24,8 @@ namespace Solvelia.AutoUpdater.GUI.Pages.Error
     /// </summary>
     public object ImageContent => _updateService.CurrentUpdaterStatus switch
     {
-      UpdaterStatus.UpdateSuccess => new SuccessCanvas(),
-      UpdaterStatus.UpdateError => new ErrorCanvas(),
+      UpdaterStatus.Success => new SuccessCanvas(),
+      UpdaterStatus.Error => new ErrorCanvas(),
       _ => new SuccessCanvas()
     };
 
