@@ -7,5 +7,6 @@ public enum EventSubTypes
 {
     Startup,
     ClientOpen,
-    SecurityChanged
+    SecurityChanged,
+    UpdateAvaliable
 }

@@ -8,5 +8,6 @@ public enum TokenStatus
     Exists,
     Expired,
     RenewRequired,
-    Missing
+    Missing,
+    Invalid
 }

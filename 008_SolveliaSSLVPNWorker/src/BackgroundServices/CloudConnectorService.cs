@@ -110,7 +110,7 @@ internal class CloudConnectorService : IHostedService
     {
         _debouncer.Debounce(async () =>
         {
-            await SendNotifEvent(EventSubTypes.SslVpnClientConnected);
+            await SendNotifEvent(EventSubTypes.ClientOpen);
         });
     }
 
@@ -125,7 +125,7 @@ internal class CloudConnectorService : IHostedService
 
     private async void OnWscProviderHealthChanged(object? sender, EventArgs e)
     {
-        await SendNotifEvent(EventSubTypes.WscProviderHealthChanged);
+        await SendNotifEvent(EventSubTypes.SecurityChanged);
     }
 
     private async Task SendNotifEvent(EventSubTypes eventSubTypes)
@@ -352,7 +352,7 @@ internal class CloudConnectorService : IHostedService
     {
         if (data.Contains("unenroll"))
         {
-            var cloudCommand = _cloudCommandMapper.CreateCommand(JobType.Enrollment, JobModuleType.Enrollment, JobCommandType.UnenrollSystem);
+            var cloudCommand = _cloudCommandMapper.CreateCommand(JobType.action, JobModuleType.client, JobCommandType.unenroll);
             if (cloudCommand == null)
             {
                 await _logger.LogWarning("Failed execute job, data: '" + data + "'");
@@ -458,7 +458,7 @@ internal class CloudConnectorService : IHostedService
         else
         {
             await _logger.LogWarning("Failed connect to cloud, access token status: '" + _cloudStore.Context.AccessToken?.TokenStatus + "'");
-            await _cloudStore.SetAccessTokenStatus(TokenStatus.Rejected);
+            await _cloudStore.SetAccessTokenStatus(TokenStatus.RenewRequired);
         }
     }
 

@@ -40,18 +40,18 @@ internal static class CloudCommandMapperFactory
         // each time the mapper is resolved. Keep every key unique.
         return new()
         {
-            { (JobType.Command, JobModuleType.System, JobCommandType.SystemInfo), () => CreateSystemInfoCommand(serviceProvider) },
-            { (JobType.Command, JobModuleType.Connection, JobCommandType.DiagnoseMinimal), () => CreateConnectionGetCommand(serviceProvider) },
-            { (JobType.Command, JobModuleType.Connection, JobCommandType.DiagnoseDetail), () => CreateDiagnoseCommand(serviceProvider) },
-            { (JobType.Command, JobModuleType.Connection, JobCommandType.Stop), () => CreateConnectionStopCommand(serviceProvider) },
-            { (JobType.Command, JobModuleType.Connection, JobCommandType.Start), () => CreateConnectionConnectCommand(serviceProvider) },
-            { (JobType.Command, JobModuleType.Connection, JobCommandType.Remove), () => CreateConnectionRemoveCommand(serviceProvider) },
-            { (JobType.Command, JobModuleType.Client, JobCommandType.ClientAction), () => CreateClientActionCommand(serviceProvider) },
-            { (JobType.Command, JobModuleType.Client, JobCommandType.Logs), () => CreateLogsCommand(serviceProvider) },
-            { (JobType.Rollback, JobModuleType.Client, JobCommandType.Unenroll), () => CreateClientUnenrollCommand(serviceProvider) },
-            { (JobType.Config, JobModuleType.Profile, JobCommandType.Apply), () => CreateApplyProfileCommand(serviceProvider) },
-            { (JobType.Config, JobModuleType.VpnConnection, JobCommandType.Apply), () => CreateApplyVpnCommand(serviceProvider) },
-            { (JobType.Command, JobModuleType.Connection, JobCommandType.ResetPin), () => CreateConnectionResetPinCommand(serviceProvider)}
+            { (JobType.action, JobModuleType.system, JobCommandType.info), () => CreateSystemInfoCommand(serviceProvider) },
+            { (JobType.action, JobModuleType.connections, JobCommandType.get), () => CreateConnectionGetCommand(serviceProvider) },
+            { (JobType.action, JobModuleType.connections, JobCommandType.diagnose), () => CreateDiagnoseCommand(serviceProvider) },
+            { (JobType.action, JobModuleType.connections, JobCommandType.stop), () => CreateConnectionStopCommand(serviceProvider) },
+            { (JobType.action, JobModuleType.connections, JobCommandType.start), () => CreateConnectionConnectCommand(serviceProvider) },
+            { (JobType.action, JobModuleType.connections, JobCommandType.remove), () => CreateConnectionRemoveCommand(serviceProvider) },
+            { (JobType.action, JobModuleType.client, JobCommandType.action), () => CreateClientActionCommand(serviceProvider) },
+            { (JobType.action, JobModuleType.client, JobCommandType.logs), () => CreateLogsCommand(serviceProvider) },
+            { (JobType.action, JobModuleType.client, JobCommandType.unenroll), () => CreateClientUnenrollCommand(serviceProvider) },
+            { (JobType.model, JobModuleType.applyprofile, JobCommandType.set), () => CreateApplyProfileCommand(serviceProvider) },
+            { (JobType.model, JobModuleType.applyvpn, JobCommandType.set), () => CreateApplyVpnCommand(serviceProvider) },
+            { (JobType.action, JobModuleType.connections, JobCommandType.resetpin), () => CreateConnectionResetPinCommand(serviceProvider)}
         };
     }
 

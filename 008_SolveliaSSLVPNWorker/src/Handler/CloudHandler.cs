@@ -198,7 +198,7 @@ internal class CloudHandler : HandlerBase
 
         // Any other status, including one close to expiry, is still treated as usable for a
         // refresh attempt.
-        if (tokenState is TokenStatus.INVALID or TokenStatus.EXPIRED)
+        if (tokenState is TokenStatus.Invalid or TokenStatus.Expired)
         {
             return false;
         }
