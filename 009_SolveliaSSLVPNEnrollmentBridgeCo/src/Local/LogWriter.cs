@@ -149,9 +149,9 @@ namespace Solvelia.SSLVPN.EnrollmentBridge.ConsoleLog.Local
         {
             try
             {
-                // Spaces are removed so padded levels such as " [ ERROR ]" still match. Any other
-                // form, including one that keeps its brackets, falls to the default white.
-                switch (loglevel.Replace(" ", ""))
+                // Spaces and brackets are removed so padded levels such as " [ ERROR ]" still
+                // match. Any other name falls to the default white.
+                switch (loglevel.Replace(" ", "").Trim('[', ']'))
                 {
                     case "SUCCESS":
                         return ConsoleColor.Green;

@@ -36,7 +36,7 @@ namespace Solvelia.SSLVPN.EnrollmentBridge.ConsoleLog.Models
             // this holds for any line with a bracket.
             if (msg.Substring(firstSplitterIndex).LastIndexOf("[") != -1)
             {
-                string _lastMessage = SeperateMessages(msg).Substring(_messageIndex);
+                string _lastMessage = SeperateMessages(msg);
                 return GetMessage(_lastMessage);
             }
 
