@@ -48,7 +48,7 @@ namespace Solvelia.SSLVPN.CustomBootstrapper.Utils
                 { ERROR_CODE .ERROR_INSTALL_UI_FAILURE.ToString("x"), () => {return LanguageProvider.GetString("ERROR_INSTALL_UI_FAILURE");} },
                 { ERROR_CODE .ERROR_INSTALL_LOG_FAILURE.ToString("x"), () => {return LanguageProvider.GetString("ERROR_INSTALL_LOG_FAILURE");} },
                 { ERROR_CODE .ERROR_INSTALL_LANGUAGE_UNSUPPORTED.ToString("x"), () => {return LanguageProvider.GetString("ERROR_INSTALL_LANGUAGE_UNSUPPORTED");} },
-                { ERROR_CODE .ERROR_INSTALL_TRANSFORM_FAILURE.ToString("x"), () => {return LanguageProvider.GetString("ERROR_INVALID_HANDLE_STATE");} },
+                { ERROR_CODE .ERROR_INSTALL_TRANSFORM_FAILURE.ToString("x"), () => {return LanguageProvider.GetString("ERROR_INSTALL_TRANSFORM_FAILURE");} },
                 { ERROR_CODE .ERROR_INSTALL_PACKAGE_REJECTED.ToString("x"), () => {return LanguageProvider.GetString("ERROR_INSTALL_PACKAGE_REJECTED");} },
                 { ERROR_CODE .ERROR_FUNCTION_NOT_CALLED.ToString("x"), () => {return LanguageProvider.GetString("ERROR_FUNCTION_NOT_CALLED");} },
                 { ERROR_CODE .ERROR_FUNCTION_FAILED.ToString("x"), () => {return LanguageProvider.GetString("ERROR_FUNCTION_FAILED");} },
