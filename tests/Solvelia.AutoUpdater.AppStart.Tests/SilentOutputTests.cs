@@ -1,12 +1,15 @@
 using System.Reflection;
+using System.Security.Cryptography;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
-using Newtonsoft.Json.Linq;
+using Newtonsoft.Json;
 using Solvelia.AutoUpdater.AppStart.Initializers;
 using Solvelia.AutoUpdater.Core.Extensions;
 using Solvelia.AutoUpdater.Core.Models;
 using Solvelia.AutoUpdater.Core.Services;
 using Solvelia.AutoUpdater.Core.Stores;
+using Solvelia.SSLVPN.DTOs.Update;
+using Solvelia.SSLVPN.Enumerations.Update;
 using Stubs.Update;
 
 namespace Solvelia.AutoUpdater.AppStart.Tests;
@@ -15,7 +18,8 @@ namespace Solvelia.AutoUpdater.AppStart.Tests;
 /// The silent mode's output after a finished run against stubs/UpdateServer. Printing it needs the
 /// WPF dispatcher, so the JSON is taken from SilentInitializer's own TryCreateOutput. The installed
 /// version is read from a real assembly at the client's exe path (Program Files is the current
-/// directory on Linux); the installer checksum, a registry value, is put into the store.
+/// directory on Linux); the installer checksum, a registry value, is put into the store. The
+/// service reads the output as 004's UpdateOutputDTO.
 /// </summary>
 public sealed class SilentOutputTests : IDisposable
 {
@@ -29,13 +33,18 @@ public sealed class SilentOutputTests : IDisposable
     }
 
     [Fact]
-    public async Task AFinishedRunPrintsItsStatusAsJson()
+    public async Task AFinishedCheckPrintsTheJsonTheServiceReads()
     {
         Directory.SetCurrentDirectory(_tempDir);
         var installDir = Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "Solvelia VPN Client")).FullName;
         Directory.CreateDirectory(Path.Combine(installDir, "Updater"));
         File.Copy(typeof(UpdateServer).Assembly.Location, Path.Combine(installDir, "Solvelia VPN Client.exe"));
-        File.WriteAllText(Path.Combine(Directory.CreateDirectory(Path.Combine(_tempDir, "server", "c1")).FullName, "VERSION"), "1.0.0");
+        var serverDir = Directory.CreateDirectory(Path.Combine(_tempDir, "server", "c1")).FullName;
+        string[] files = ["VERSION", "DOWNLOAD_DONE", "solvelia-vpn-client.exe"];
+        foreach (var file in files)
+            File.WriteAllText(Path.Combine(serverDir, file), file == "VERSION" ? "2.0.0" : file);
+        File.WriteAllLines(Path.Combine(serverDir, "sha1sums.txt"), files.Select(file =>
+            $"{Convert.ToHexStringLower(SHA1.HashData(File.ReadAllBytes(Path.Combine(serverDir, file))))}  {file}"));
         using var server = new UpdateServer(Path.Combine(_tempDir, "server"));
 
         using var host = new HostBuilder()
@@ -45,17 +54,18 @@ public sealed class SilentOutputTests : IDisposable
             .Build();
         host.Services.GetRequiredService<UpdaterStore>().SetInstalledAppContext(new InstalledAppContext("guid", "c1",
             host.Services.GetRequiredService<ConfigurationStore>().InstalledVersion, string.Empty));
-        await host.Services.GetRequiredService<IUpdateService>().CheckForUpdatesAsync();
+        var updateService = host.Services.GetRequiredService<IUpdateService>();
+        var available = new TaskCompletionSource();
+        updateService.UpdateAvaliableEvent += () => available.TrySetResult();
+        await updateService.CheckForUpdatesAsync();
+        await available.Task.WaitAsync(TimeSpan.FromSeconds(30));
 
         var initializer = new SilentInitializer(host, new CliOptions { SilentMode = true });
         var output = (string)typeof(SilentInitializer).GetMethod("TryCreateOutput", BindingFlags.NonPublic | BindingFlags.Instance)!
             .Invoke(initializer, null)!;
 
-        var json = JObject.Parse(output);
-        Assert.Equal((int)UpdaterStatus.UpToDate, (int)json["UpdaterStatus"]!);
-        Assert.Equal(string.Empty, (string?)json["UpdateVersion"]);
-        Assert.Equal("Everythink is up-to-date.", (string?)json["LastMessage"]);
-        Assert.Equal(0, (int)json["UpdateData"]!["FilesCount"]!);
-        Assert.False(string.IsNullOrEmpty((string?)json["UtcDateTime"]));
+        var result = JsonConvert.DeserializeObject<UpdateOutputDTO>(output)!;
+        Assert.Equal(UpgradeStatus.Avaliable, result.Status);
+        Assert.Equal("2.0.0", result.Version);
     }
 }

@@ -61,8 +61,8 @@ internal class NetworkMonitor : INetworkMonitor, IDisposable
             // Raised on every poll, not only when the state changes, so subscribers see a value
             // every cycle.
             NetworkConnectivityChanged?.Invoke(hasActiveInterface
-                ? NetworkConnectivity.Available
-                : NetworkConnectivity.Unavailable);
+                ? NetworkConnectivity.Connected
+                : NetworkConnectivity.Disconnected);
         }
         catch (Exception e)
         {

@@ -15,7 +15,7 @@ public interface IRegistryBase
     public Task UpdateConnectionContext(ConnectionDTO connectionDTO);
     public IEnumerable<ConnectionDTO> GetConnections();
     public void DeletePin(string connectionId);
-    public void RegisterStartup(bool isChecked, string currentProcessPath);
+    public void RegisterStartup(bool isChecked, string? currentProcessPath = null);
     /// <summary>
     /// Returns the version stored for the given connection id.
     /// </summary>

@@ -1,7 +1,5 @@
 using System.Runtime.Versioning;
 using Microsoft.Win32;
-using Solvelia.SSLVPN.Constants;
-using Solvelia.SSLVPN.Constants.Registry;
 using Solvelia.SSLVPN.DTOs;
 using Solvelia.SSLVPN.DTOs.Update;
 using Solvelia.SSLVPN.Extensions;

@@ -351,7 +351,7 @@ internal abstract class BaseConnector : IDisposable
         // WireGuard or OpenVPN library by import type.
         if (_isPortable)
         {
-            RootFile = Path.Combine(Environment.CurrentDirectory, Connection.ImportType == Local.VpnImportType.WireGuard ? WG_DLL_NAME : SSL_DLL_NAME);
+            RootFile = Path.Combine(Environment.CurrentDirectory, Connection.ImportType == Enumerations.ImportTypeEnum.Wireguard ? WG_DLL_NAME : SSL_DLL_NAME);
         }
         else
         {

@@ -2,7 +2,6 @@ using Microsoft.Extensions.Logging;
 
 using Solvelia.SSLVPN.EventArguments;
 using Solvelia.SSLVPN.Models;
-using Solvelia.SSLVPN.Workaround.Protocol;
 
 using System;
 using System.IO;

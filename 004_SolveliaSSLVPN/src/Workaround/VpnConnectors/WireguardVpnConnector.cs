@@ -4,7 +4,6 @@ using Solvelia.SSLVPN.EventArguments;
 using Solvelia.SSLVPN.Models;
 using Solvelia.SSLVPN.Structs;
 using Solvelia.SSLVPN.Utilities;
-using Solvelia.SSLVPN.Workaround.Protocol;
 
 using System;
 using System.IO;
