@@ -58,11 +58,11 @@ namespace Solvelia.SSLVPN.EnrollmentBridge.Client.ViewModels
                 {
                     _commandTextStatus = value;
                 }
-                else if (value == CommandStatusEnum.Success.ToString())
+                else if (value == CommandStatusEnum.SUCCESS.ToString())
                 {
                     _commandTextStatus = "VPN Client successfully enrolled";
                 }
-                else if (value == CommandStatusEnum.Error.ToString())
+                else if (value == CommandStatusEnum.FAILED.ToString())
                 {
                     _commandTextStatus = "Enrollment failed";
                 }
@@ -154,7 +154,7 @@ namespace Solvelia.SSLVPN.EnrollmentBridge.Client.ViewModels
 
         private void InitStatus()
         {
-            CommandStatus = CommandStatusEnum.Init;
+            CommandStatus = CommandStatusEnum.WAIT;
         }
 
 
@@ -179,14 +179,14 @@ namespace Solvelia.SSLVPN.EnrollmentBridge.Client.ViewModels
         /// </summary>
         private void UpdateStatusSvg(CommandStatusEnum enrollmentStatusEnum)
         {
-            if (enrollmentStatusEnum == CommandStatusEnum.Success)
+            if (enrollmentStatusEnum == CommandStatusEnum.SUCCESS)
             {
                 string resourceKey = "Status";
                 resourceKey += enrollmentStatusEnum.ToString();
 
                 StatusSvg = (Geometry)Application.Current.Resources[resourceKey];
             }
-            else if (enrollmentStatusEnum == CommandStatusEnum.Error)
+            else if (enrollmentStatusEnum == CommandStatusEnum.FAILED)
             {
                 string resourceKey = "Status";
                 resourceKey += enrollmentStatusEnum.ToString();
@@ -199,7 +199,7 @@ namespace Solvelia.SSLVPN.EnrollmentBridge.Client.ViewModels
         {
             // Success and Error are the final states and replace the loading indicator with the
             // status icon; every other state shows loading.
-            if (value == CommandStatusEnum.Success || value == CommandStatusEnum.Error)
+            if (value == CommandStatusEnum.SUCCESS || value == CommandStatusEnum.FAILED)
             {
                 LoadingVisibility = Visibility.Collapsed;
                 StatusVisibility = Visibility.Visible;
@@ -221,7 +221,7 @@ namespace Solvelia.SSLVPN.EnrollmentBridge.Client.ViewModels
 
         private void OnErrorEvent()
         {
-            CommandStatus = CommandStatusEnum.Error;
+            CommandStatus = CommandStatusEnum.FAILED;
             // The OK button is enabled only after a command result or an error arrives; it starts
             // disabled and grey.
             UpdateOkButton();

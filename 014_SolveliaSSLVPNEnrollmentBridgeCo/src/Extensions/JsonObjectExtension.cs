@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 using Solvelia.SSLVPN.EnrollmentBridge.Core.Structs.Enums;
 using Solvelia.SSLVPN.EnrollmentBridge.Core.Structs.EventArguments;
 using Solvelia.SSLVPN.EnrollmentBridge.Core.Structs.Models;
-using Solvelia.SSLVPN.EnrollmentBridge.Core.Utilities;
+using Solvelia.SSLVPN.Utilities;
 
 namespace Solvelia.SSLVPN.EnrollmentBridge.Core.Extensions;
 
@@ -42,9 +42,9 @@ public static class JsonObjectExtension
         return response;
     }
 
-    public static Command DeserializeCommand(this string data)
+    public static PipeCommand DeserializeCommand(this string data)
     {
-        return JsonConvert.DeserializeObject<Command>(data)
+        return JsonConvert.DeserializeObject<PipeCommand>(data)
                ?? throw new ArgumentNullException("Could not deserialize async pipe data, data: " + data);
     }
 

@@ -1,6 +1,5 @@
 using System.Runtime.Versioning;
 using Newtonsoft.Json;
-using Solvelia.SSLVPN.EnrollmentBridge.Core.Structs.EnrollmentTokenParsed;
 
 namespace Solvelia.SSLVPN.EnrollmentBridge.Core.Handler
 {

@@ -17,7 +17,7 @@ namespace Solvelia.SSLVPN.EnrollmentBridge.Core.Handler
         /// <summary>
         /// True hides the console window, false shows it.
         /// </summary>
-        public static void HideConsole(bool hide)
+        public static void HideConsole(bool hide = true)
         {
             Kernel32Methods.HideConsole(hide);
         }

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 using Newtonsoft.Json;
+using Solvelia.SSLVPN.DataTransfere.Enumerations;
 using Solvelia.SSLVPN.EnrollmentBridge.Core.Extensions;
 using Solvelia.SSLVPN.EnrollmentBridge.Core.Pipe;
 using Solvelia.SSLVPN.EnrollmentBridge.Core.Structs.Enums;

@@ -1,6 +1,6 @@
 using Solvelia.SSLVPN.EnrollmentBridge.Core.Structs.EventArguments;
 using Solvelia.SSLVPN.EnrollmentBridge.Core.Structs.Models;
-using Solvelia.SSLVPN.EnrollmentBridge.Core.Utilities;
+using Solvelia.SSLVPN.Utilities;
 
 namespace Solvelia.SSLVPN.EnrollmentBridge.Core.Pipe
 {

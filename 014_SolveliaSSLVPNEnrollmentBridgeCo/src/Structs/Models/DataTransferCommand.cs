@@ -21,7 +21,7 @@ public interface IPipeCommand
     /// <summary>
     /// Callers are expected to check CanExecute before calling Execute.
     /// </summary>
-    void Execute(Command command);
+    void Execute(PipeCommand command);
     bool CanExecute();
 }
 #endregion
