@@ -87,12 +87,22 @@ internal class Worker : BackgroundService
     {
         _userLocator.ActiveUserConnectedEvent += OnActiveUserConnected;
         _userLocator.ActiveUserChangedEvent += OnActiveUserChanged;
+        _serviceStore.LogDelete += OnLogDelete;
     }
 
     private void UnregisterEvents()
     {
         _userLocator.ActiveUserConnectedEvent -= OnActiveUserConnected;
         _userLocator.ActiveUserChangedEvent -= OnActiveUserChanged;
+        _serviceStore.LogDelete -= OnLogDelete;
+    }
+
+    /// <summary>
+    /// The store asks for the oldest rows to go once the log reaches its row limit.
+    /// </summary>
+    private async void OnLogDelete(int rows)
+    {
+        await _dbDataService.DeleteOldestAsync(rows);
     }
 
     private void OnActiveUserConnected(string userName)
@@ -113,8 +123,8 @@ internal class Worker : BackgroundService
 
     private void RegisterStartup()
     {
-        // Only SettingsType.All passes a path; otherwise null is passed along with false.
-        var startup = _serviceRegistryProvider.ReadProfile().Settings.Startup == SettingsType.All;
+        // Only SettingsType.Aktivated passes a path; otherwise null is passed along with false.
+        var startup = _serviceRegistryProvider.ReadProfile().Settings.Startup == SettingsType.Aktivated;
         string? installPath = null;
         if (startup)
         {

@@ -4,7 +4,6 @@ using Solvelia.SSLVPN.Cloud.DTOs.Jobs;
 using Solvelia.SSLVPN.Cloud.Enumerations;
 using Solvelia.SSLVPN.Cloud.EventArguments;
 using Solvelia.SSLVPN.Cloud.Extensions;
-using Solvelia.SSLVPN.Cloud.Models;
 using Solvelia.SSLVPN.Cloud.Services;
 using Solvelia.SSLVPN.Cloud.ValueObjects;
 using Solvelia.SSLVPN.Cloud.WebSockets;
@@ -117,7 +116,7 @@ internal class CloudConnectorService : IHostedService
     private async void OnInternetConnectivityEvent(object? sender, EventArgs e)
     {
         // Triggers a connect only when connectivity is reported as None and no socket is open.
-        if (_serviceStore.InternetConnectivity == NetworkConnectivity.None && WsIsConnected == false)
+        if (_serviceStore.InternetConnectivity == NetworkConnectivity.Connected && WsIsConnected == false)
         {
             await ConnectToCloudAsync();
         }
@@ -379,7 +378,7 @@ internal class CloudConnectorService : IHostedService
             await _logger.LogInfo($"Jitter started for {jitterMinutes} minutes");
         }
 
-        await _cloudStore.UpdateCloudConnectionAsync(DateTime.Now, CloudStatus.Connected, args.Endpoint);
+        await _cloudStore.UpdateCloudConnectionAsync(DateTime.Now, CloudStatus.CONNECTED, args.Endpoint);
         await _logger.LogInfo($"Cloud connection established, endpoint: '{args.Endpoint}'");
         await _cloudStore.SetWebSocketState(_wsClient?.WsState ?? WebSocketState.None);
         // The update status event is sent on every successful connect, not only when the update
@@ -389,7 +388,7 @@ internal class CloudConnectorService : IHostedService
 
     private async void OnWsDisconnectedEvent(object? sender, WsDisconnectedArgs args)
     {
-        await _cloudStore.UpdateCloudConnectionAsync(DateTime.Now, CloudStatus.Disconnected, args.Endpoint);
+        await _cloudStore.UpdateCloudConnectionAsync(DateTime.Now, CloudStatus.DISCONNECTED, args.Endpoint);
         await _logger.LogInfo("Closed cloud connection, close status: '" + args.WsReceiveResult?.CloseStatus + "'");
         // A normal disconnect only cleans up; a reconnect is scheduled on the error path and after
         // byebye.
@@ -398,7 +397,7 @@ internal class CloudConnectorService : IHostedService
 
     private async void OnWsErrorEvent(object? sender, WsErrorArgs args)
     {
-        await _cloudStore.UpdateCloudConnectionAsync(DateTime.Now, CloudStatus.Error, args.Endpoint);
+        await _cloudStore.UpdateCloudConnectionAsync(DateTime.Now, CloudStatus.EXCEPTION, args.Endpoint);
         await _logger.LogError("Failed connecting to cloud, exception: '" + args.Exception.Message + "'");
         // Cleanup runs before the reconnect so the old client's handlers are detached and cannot
         // fire into the new connection.

@@ -2,7 +2,8 @@ using Microsoft.Extensions.DependencyInjection;
 using Solvelia.SSLVPN.Cloud.WebSockets;
 using Solvelia.SSLVPN.DataTransfere.Communication;
 using Solvelia.SSLVPN.DataTransfere.Factories;
-using Solvelia.SSLVPN.Infrastructure.Services;
+using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Logging;
 using Solvelia.SSLVPN.Logging.DbContexts;
 using Solvelia.SSLVPN.Logging.Loggers;
 using Solvelia.SSLVPN.Logging.Services;
@@ -62,6 +63,7 @@ namespace Solvelia.SSLVPN.Worker.Factories
             });
 
             services.AddTransient<UnenrollmentManager>(UnenrollmentManagerFactory.Create);
+            services.AddTransient<Solvelia.SSLVPN.Managers.IRemoveConnectionsManager, RemoveConnectionsManager>();
             services.AddSingleton<IServiceLogger>(ServiceLoggerFactory.Create);
 
             services.AddSingleton<UpdateHandler>();
@@ -128,7 +130,7 @@ namespace Solvelia.SSLVPN.Worker.Factories
             services.AddScoped<ConnectorService>();
             services.AddScoped<CloudConnectorService>(CreateCloudConnectorService);
             services.AddHostedService<MonitoringService>();
-            services.AddHostedService<Service.Worker>();
+            services.AddHostedService<Worker>();
         }
 
         /// <summary>

@@ -24,9 +24,11 @@ internal class ClientHandler : HandlerBase
     private readonly ServiceStore _serviceStore;
     private readonly CloudStore _cloudStore;
     private readonly OldClientUninstaller _oldClientUninstaller;
+    private readonly IDiagnosisHandler _diagnosisHandler;
 
     public ClientHandler(IServiceLogger serviceLogger, CloudStore cloudStore, ServiceStore serviceStore,
-        ConnectionStore connectionStore, AsyncPipeHandler asyncPipeHandler, OldClientUninstaller oldClientUninstaller)
+        ConnectionStore connectionStore, AsyncPipeHandler asyncPipeHandler, OldClientUninstaller oldClientUninstaller,
+        IDiagnosisHandler diagnosisHandler)
         : base(serviceStore, connectionStore)
     {
         _serviceLogger = serviceLogger;
@@ -34,6 +36,7 @@ internal class ClientHandler : HandlerBase
         _serviceStore = serviceStore;
         _cloudStore = cloudStore;
         _oldClientUninstaller = oldClientUninstaller;
+        _diagnosisHandler = diagnosisHandler;
         // Subscribing in the constructor means events fire as soon as the handler exists.
         // UnRegisterEvents must drop exactly the same set, or the publishers keep this instance
         // alive and keep calling it.
@@ -45,6 +48,8 @@ internal class ClientHandler : HandlerBase
         _asyncPipeHandler.ClientConnected += OnClientConnected;
         _serviceStore.LogDataChangedEvent += OnLogDataChangedEvent;
         _serviceStore.InternetConnectivityEvent += OnInternetConnectivity;
+        _serviceStore.SystemSettingsChangedEvent += OnSystemSettingsChanged;
+        _diagnosisHandler.DiagnosisResultEvent += OnDiagnosisResult;
         _serviceStore.LogDataWasDeletedEvent += OnLogDataWasDeletedEvent;
         _oldClientUninstaller.UninstallFailedEvent += OnUninstallFailed;
         _oldClientUninstaller.UninstallCompletedEvent += OnUninstallCompleted;
@@ -60,6 +65,8 @@ internal class ClientHandler : HandlerBase
         _asyncPipeHandler.ClientConnected -= OnClientConnected;
         _serviceStore.LogDataChangedEvent -= OnLogDataChangedEvent;
         _serviceStore.InternetConnectivityEvent -= OnInternetConnectivity;
+        _serviceStore.SystemSettingsChangedEvent -= OnSystemSettingsChanged;
+        _diagnosisHandler.DiagnosisResultEvent -= OnDiagnosisResult;
         _serviceStore.LogDataWasDeletedEvent -= OnLogDataWasDeletedEvent;
         _oldClientUninstaller.UninstallFailedEvent -= OnUninstallFailed;
         _oldClientUninstaller.UninstallCompletedEvent -= OnUninstallCompleted;
@@ -76,7 +83,7 @@ internal class ClientHandler : HandlerBase
     /// </summary>
     private async void OnLogDataAdded(LogDTO dto)
     {
-        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.LogDataAdded, PayloadTypes.SingleLogEntryDTO, dto);
+        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CMD_LOG_UPDATE, PayloadTypes.LOG_DATA, dto);
         // The count goes up only after the send has finished, so the app gets the entry before the
         // stored total includes it.
         _serviceStore.UpdateServiceLogCount(1);
@@ -84,10 +91,10 @@ internal class ClientHandler : HandlerBase
 
     private async void OnEnrollmentProfileChanged()
     {
-        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.EnrollmentStatusChanged, PayloadTypes.EnrollmentArgs, new EnrollmentArgs
+        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CMD_ENROLLMENT_APPLY, PayloadTypes.ENROLLMENT_ARGS, new EnrollmentArgs
         {
-            Status = EnrollmentStatus.Success,
-            ErrorCode = ErrorCode.None
+            Status = EnrollmentStatus.ENROLLED,
+            ErrorCode = ErrorCode.SUCCESS
         });
     }
 
@@ -97,18 +104,18 @@ internal class ClientHandler : HandlerBase
     /// </summary>
     private async void OnLogDataWasDeletedEvent(object? sender, EventArgs e)
     {
-        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.LogDataDeleted,
-            PayloadTypes.SplittedMultiLogListDTO, LogDataDTOs);
+        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CMD_LOG_SET,
+            PayloadTypes.LOG_DATA_LIST, LogDataDTOs);
     }
 
     private async void OnEnrollmentApplayFailed()
     {
         await _asyncPipeHandler.SendPipeCommandAsync(
-            CommandTypes.EnrollmentStatusChanged,
-            PayloadTypes.EnrollmentArgs, new EnrollmentArgs
+            CommandTypes.CMD_ENROLLMENT_APPLY,
+            PayloadTypes.ENROLLMENT_ARGS, new EnrollmentArgs
             {
-                Status = EnrollmentStatus.Failed,
-                ErrorCode = ErrorCode.EnrollmentNotPossible
+                Status = EnrollmentStatus.UNENROLLED,
+                ErrorCode = ErrorCode.ENROLLMENT_FAILED
             });
     }
 
@@ -119,15 +126,15 @@ internal class ClientHandler : HandlerBase
     private async void OnCloudStatusChanged()
     {
         await _asyncPipeHandler.SendPipeCommandAsync(
-            CommandTypes.CloudStatusChanged,
-            PayloadTypes.CloudArgs,
+            CommandTypes.CMD_CLOUD_STATUS_CHANGED,
+            PayloadTypes.CLOUD_STATUS_ARGS,
             _cloudStore.Context.ToCloudArgs());
     }
 
     private async void OnUninstallProgress(OldClientUninstallMessageType uninstallMessageType, string msg)
     {
-        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.OldClientUninstallProgress,
-            PayloadTypes.OldClientUninstallArgs, new OldClientUninstallArgs
+        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CMD_UNINSTALL_PROGRESS,
+            PayloadTypes.OLD_CLIENT_UNINSTALL_ARGS, new OldClientUninstallArgs
             {
                 UninstallMessageType = uninstallMessageType,
                 AdditionalInfo = msg
@@ -140,14 +147,14 @@ internal class ClientHandler : HandlerBase
     /// </summary>
     private async void OnUninstallCompleted()
     {
-        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.OldClientUninstallSucceeded,
-            PayloadTypes.StringType, string.Empty);
+        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CMD_UNINSTALL_COMPLETE,
+            PayloadTypes.STRING, string.Empty);
     }
 
     private async void OnUninstallFailed()
     {
-        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.OldClientUninstallFailed,
-            PayloadTypes.StringType, string.Empty);
+        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CMD_UNINSTALL_FAILED,
+            PayloadTypes.STRING, string.Empty);
     }
 
     /// <summary>
@@ -156,12 +163,12 @@ internal class ClientHandler : HandlerBase
     /// </summary>
     private async void OnClientConnected()
     {
-        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.ReceiveSettings,
-            PayloadTypes.ClientSettingsStateArgs, Settings.ToDTO());
+        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CMD_SET_SYSTEM_SETTINGS,
+            PayloadTypes.SETTINGS_SYSTEM, Settings.ToDTO());
 
         await _asyncPipeHandler.SendPipeCommandAsync(
-            CommandTypes.CloudStatusChanged,
-            PayloadTypes.CloudArgs,
+            CommandTypes.CMD_CLOUD_STATUS_CHANGED,
+            PayloadTypes.CLOUD_STATUS_ARGS,
             _cloudStore.Context.ToCloudArgs());
     }
 
@@ -171,14 +178,29 @@ internal class ClientHandler : HandlerBase
     /// </summary>
     private async void OnLogDataChangedEvent(object? sender, EventArgs args)
     {
-        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.LogDataAdded,
-            PayloadTypes.SingleLogEntryDTO, LastLogDataDTO);
+        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CMD_LOG_UPDATE,
+            PayloadTypes.LOG_DATA, LastLogDataDTO);
+    }
+
+    /// <summary>
+    /// Each diagnosis step's result goes to the app as it arrives.
+    /// </summary>
+    private async void OnDiagnosisResult(object? sender, Models.DiagnosisResult diagnosisResult)
+    {
+        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CMD_DIAGNOSIS_RESULT,
+            PayloadTypes.DIAGNOSIS_RESULT, diagnosisResult);
+    }
+
+    private async void OnSystemSettingsChanged(object? sender, EventArgs args)
+    {
+        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CMD_SET_SYSTEM_SETTINGS,
+            PayloadTypes.SETTINGS_SYSTEM, Settings.ToDTO());
     }
 
     private async void OnInternetConnectivity(object? sender, EventArgs args)
     {
-        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.InternetConnectivity,
-            PayloadTypes.BooleanType, _serviceStore.InternetConnectivity);
+        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CMD_INTERNET_CONNECTIVITY,
+            PayloadTypes.INTERNET_CONNECTIVITY, _serviceStore.InternetConnectivity);
     }
 
     /// <summary>

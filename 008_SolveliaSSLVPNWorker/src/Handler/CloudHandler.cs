@@ -15,13 +15,11 @@ using Solvelia.SSLVPN.Cloud.ValueObjects;
 using Solvelia.SSLVPN.Cloud.Extensions;
 using Solvelia.SSLVPN.Cloud.Services;
 using Solvelia.SSLVPN.DTOs;
-using Solvelia.SSLVPN.Enumerators;
 using Solvelia.SSLVPN.Extensions;
 using Solvelia.SSLVPN.Logging.Loggers;
 using Solvelia.SSLVPN.RegistryProviders;
 using Solvelia.SSLVPN.Worker.Aggregates;
 using Solvelia.SSLVPN.Worker.Stores;
-using Solvelia.SSLVPN.Worker.Extensions;
 using Solvelia.SSLVPN.Verification;
 
 namespace Solvelia.SSLVPN.Worker.Handler;

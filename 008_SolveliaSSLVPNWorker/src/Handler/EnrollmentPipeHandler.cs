@@ -70,7 +70,7 @@ internal class EnrollmentPipeHandler
     {
         if (_enrollmentServerPipe.IsConnected)
         {
-            await SendResponse(EnrollmentStatus.AppliedSuccessfully, ErrorCode.None);
+            await SendResponse(EnrollmentStatus.ENROLLED, ErrorCode.SUCCESS);
             return;
         }
         _eventLogger.LogWarning((int)EventLogIds.ProfileMessageReceived, "Failed send enrollment response");
@@ -80,7 +80,7 @@ internal class EnrollmentPipeHandler
     {
         if (_enrollmentServerPipe.IsConnected)
         {
-            await SendResponse(EnrollmentStatus.Failed, ErrorCode.ReceivedEmptyEnrollment);
+            await SendResponse(EnrollmentStatus.UNENROLLED, ErrorCode.ENROLLEMNT_TOKEN_EMPTY);
             return;
         }
         _eventLogger.LogWarning((int)EventLogIds.ProfileMessageReceived, "Failed send enrollment response");
@@ -97,7 +97,7 @@ internal class EnrollmentPipeHandler
             ErrorCode = errorCodeEnum
         };
         var pipeCommand =
-            new PipeCommand(CommandTypes.Enrollment, PayloadTypes.Enrollment, enrollmentArgs);
+            new PipeCommand(CommandTypes.CMD_ENROLLMENT_APPLY, PayloadTypes.ENROLLMENT_ARGS, enrollmentArgs);
         var data = SendHandler.Handle(pipeCommand);
 
         var dataCommand = new DataTranfereCommand { DataTypes = DataTypes.JsonData, Data = data };
@@ -161,10 +161,9 @@ internal class EnrollmentPipeHandler
         string? enrollment;
         // The command is disposed as soon as its payload is copied into a string, before the
         // awaited apply runs.
-        using (var pipeCommand = ReceiveHandler.Handle<PipeCommand>(dataTranfereCommand.Data))
-        {
-            enrollment = pipeCommand?.DataObject.Data.ToString();
-        }
+        var pipeCommand = ReceiveHandler.Handle<PipeCommand>(dataTranfereCommand.Data);
+        enrollment = pipeCommand?.DataObject.Data.ToString();
+        pipeCommand?.Dispose();
         _eventLogger.LogInformation((int)EventLogIds.PipeMessageReceived, "Date received from EnrollmentPipe: {length} chars", enrollment?.Length ?? 0);
 
         // Empty payloads are logged and dropped here, so no response is sent to the client for

@@ -86,7 +86,7 @@ internal class OldClientUninstaller
                                             // dropped to keep what follows; a shorter string
                                             // throws and is reported as FailedLookup.
                                             guid = guidstring.Substring(14, guidstring.Length - 14);
-                                            OnProgress(LogSeverity.Info, OldClientUninstallMessageType.Found, string.Empty);
+                                            OnProgress(LogSeverity.Info, OldClientUninstallMessageType.OldClientGuidFound, string.Empty);
                                             // Only the first entry with a matching display name
                                             // and an uninstall string is used.
                                             break;
@@ -103,7 +103,7 @@ internal class OldClientUninstaller
         }
         catch (Exception ex)
         {
-            OnProgress(LogSeverity.Error, OldClientUninstallMessageType.FailedLookup, ex.Message);
+            OnProgress(LogSeverity.Error, OldClientUninstallMessageType.OldClientGuidNotFound, ex.Message);
             return Task.FromResult(string.Empty);
         }
     }
@@ -134,7 +134,7 @@ internal class OldClientUninstaller
                     }
                 };
 
-                OnProgress(LogSeverity.Info, OldClientUninstallMessageType.InstallationStarted, string.Empty);
+                OnProgress(LogSeverity.Info, OldClientUninstallMessageType.OldClientUninstallStarted, string.Empty);
 
                 process.Start();
 
@@ -144,12 +144,12 @@ internal class OldClientUninstaller
                     // included, are reported as failure with the code.
                     if (!result.IsFaulted && process.ExitCode == 0)
                     {
-                        OnProgress(LogSeverity.Info, OldClientUninstallMessageType.Completed, string.Empty);
+                        OnProgress(LogSeverity.Info, OldClientUninstallMessageType.OldClientUninstallSuccess, string.Empty);
                         OnProcessSuccess();
                     }
                     else
                     {
-                        OnProgress(LogSeverity.Warning, OldClientUninstallMessageType.Failed, process.ExitCode.ToString());
+                        OnProgress(LogSeverity.Warning, OldClientUninstallMessageType.OldClientUninstallFailedExitCode, process.ExitCode.ToString());
                         OnProcessError();
                     }
                 });
@@ -157,14 +157,14 @@ internal class OldClientUninstaller
 
             else
             {
-                OnProgress(LogSeverity.Warning, OldClientUninstallMessageType.NotFound, string.Empty);
+                OnProgress(LogSeverity.Warning, OldClientUninstallMessageType.OldClientUninstallIdNotFound, string.Empty);
                 OnProcessError();
             }
         }
         catch (Exception ex)
         {
             // Failures caught here raise only a progress event, never UninstallFailedEvent.
-            OnProgress(LogSeverity.Error, OldClientUninstallMessageType.Exception, ex.Message);
+            OnProgress(LogSeverity.Error, OldClientUninstallMessageType.OldClientUninstallExcpetion, ex.Message);
         }
     }
 }

@@ -1,5 +1,4 @@
 using Solvelia.SSLVPN.Cloud.DTOs.Jobs.ApplyConnection;
-using Solvelia.SSLVPN.CryptoProviders;
 using Solvelia.SSLVPN.DTOs;
 using Solvelia.SSLVPN.Extensions;
 using Solvelia.SSLVPN.Generators;
@@ -91,7 +90,7 @@ internal class ApplyVpnManager : ManagerBase
             // always have their stored PIN removed.
             if (connectionSafeDTO.PreLogon.Equals(true.ToString()))
             {
-                _ = _serviceRegistryProvider.DeletePin(connectionSafeDTO.Id);
+                _serviceRegistryProvider.DeletePin(connectionSafeDTO.Id);
                 return;
             }
 
@@ -103,7 +102,7 @@ internal class ApplyVpnManager : ManagerBase
             {
                 if (connection.Pin?.Length > 0)
                 {
-                    _ = _serviceRegistryProvider.DeletePin(wireGuardDTO.Id);
+                    _serviceRegistryProvider.DeletePin(wireGuardDTO.Id);
                     return;
                 }
             }

@@ -74,7 +74,7 @@ internal class ClientActionsManager : ManagerBase
 
         if (_serviceStore.ClientProcess != null)
         {
-            await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CloseClient, PayloadTypes.Integer, 1);
+            await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CMD_GRACEFULL_SHUTDOWN, PayloadTypes.INT_32, 1);
         }
 
         await _updateHandler.StartUpdateAsync(true);
@@ -88,7 +88,7 @@ internal class ClientActionsManager : ManagerBase
     }
     private async Task<ClientActionResponseDTO> StopClientAsync()
     {
-        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CloseClient, PayloadTypes.Integer, 1);
+        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CMD_GRACEFULL_SHUTDOWN, PayloadTypes.INT_32, 1);
 
         // Waits up to 5 seconds for exit; the state then reflects the pipe connection, which may
         // still be open after a timeout.

@@ -95,7 +95,7 @@ internal class CloudEventManager : ManagerBase
 
         // Subscribing and starting the timer come before the request so a fast reply cannot be
         // missed.
-        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.Cloud, PayloadTypes.UserConnectionsRequest, string.Empty);
+        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CMD_CONNECTION_GET, PayloadTypes.STRING, string.Empty);
     }
 
     /// <summary>

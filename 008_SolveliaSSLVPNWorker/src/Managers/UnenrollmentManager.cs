@@ -143,13 +143,13 @@ internal class UnenrollmentManager : ManagerBase
         // DateTime.MinValue with CloudNotEnrolled describes a connection that never started.
         var cloudConnection = new Models.Cloud.CloudConnectionInformations()
         {
-            Status = Enumerations.Cloud.CloudStatus.CloudNotEnrolled,
+            Status = Enumerations.Cloud.CloudStatus.DISCONNECTED,
             Start = DateTime.MinValue
         };
 
         var args = new CloudConnectionArgs(new Models.Cloud.USPInformations(), cloudConnection, new Models.Cloud.LastCloudCommand());
 
-        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.ClientToServiceGuiUnenroll, PayloadTypes.CloudConnection, args);
+        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CMD_CLOUD_UNENROLLMENT, PayloadTypes.CLOUD_STATUS_ARGS, args);
 
         await _serviceLogger.LogInfo("Successfully unenrolled client");
     }

@@ -76,7 +76,7 @@ internal static class ApplyVpnMapper
         Connection connection = new Connection
         {
             Id = wireGuardDTO.Id,
-            ImportType = ImportTypeEnum.CloudControlled,
+            ImportType = ImportTypeEnum.Wireguard,
             IsCloudControlled = true,
             IsSystemConnection = true,
             Name = wireGuardDTO.Name,
@@ -90,7 +90,7 @@ internal static class ApplyVpnMapper
 
         connection.Config = new WireguardConfig
         {
-            ImportType = ImportTypeEnum.CloudControlled,
+            ImportType = ImportTypeEnum.Wireguard,
             Address = wireGuardDTO.Interface.Addresses.First(),
             MTU = wireGuardDTO.Interface.Mtu,
             DNS = [.. wireGuardDTO.Interface.DnsServer],

@@ -124,7 +124,7 @@ internal static class SystemContextMapper
                 CurrentVersion = src.CurrentVersion,
                 UptimeSeconds = src.ClientUpTime,
                 UpdateVersion = updateDataDTO?.Version ?? string.Empty,
-                UpdateAvaliable = updateDataDTO != null && updateDataDTO.Status is Enumerations.Update.UpgradeStatus.Available,
+                UpdateAvaliable = updateDataDTO != null && updateDataDTO.Status is Enumerations.Update.UpgradeStatus.Avaliable,
             },
             CurrentUser = src.CurrentUser
         };

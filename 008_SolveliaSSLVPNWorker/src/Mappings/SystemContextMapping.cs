@@ -71,7 +71,7 @@ internal class SystemContextMapping : Profile
 					dest.Client.UpdateVersion = result.Version;
 					// Only the Available status counts as an update; every other status reports
 					// false.
-					dest.Client.UpdateAvaliable = result.Status == Enumerations.Update.UpgradeStatus.Available;
+					dest.Client.UpdateAvaliable = result.Status == Enumerations.Update.UpgradeStatus.Avaliable;
 				}
 				else
 				{

@@ -105,7 +105,7 @@ internal class ConnectionStore
     internal void AddToConnectorList(IConnector connector)
     {
         _connectorList.Add(connector);
-        ConnectorListChanged?.Invoke(ConnectionUpdate.Additionized, connector);
+        ConnectorListChanged?.Invoke(ConnectionUpdate.Added, connector);
     }
 
     /// <summary>
@@ -136,7 +136,7 @@ internal class ConnectionStore
     internal void AddToConnectionList(Connection connection)
     {
         _connectionList.Add(connection);
-        ConnectionListChanged?.Invoke(ConnectionUpdate.Additionized, connection);
+        ConnectionListChanged?.Invoke(ConnectionUpdate.Added, connection);
     }
 
     /// <summary>
@@ -164,7 +164,7 @@ internal class ConnectionStore
         {
             _connectionList.RemoveAt(index);
             _connectionList.Insert(index, connection);
-            ConnectionListChanged?.Invoke(ConnectionUpdate.Edit, connection);
+            ConnectionListChanged?.Invoke(ConnectionUpdate.Updated, connection);
         }
     }
 

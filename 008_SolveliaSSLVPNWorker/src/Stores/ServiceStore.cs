@@ -320,7 +320,7 @@ internal class ServiceStore
     internal void SetUpdateData(UpdateOutputDTO? updateDataDTO)
     {
         _updateData = updateDataDTO;
-        if (updateDataDTO is not null && updateDataDTO.Status == UpgradeStatus.UpdateAvailable)
+        if (updateDataDTO is not null && updateDataDTO.Status == UpgradeStatus.Avaliable)
         {
             UpdateAvaliableEvent?.Invoke(this, EventArgs.Empty);
         }

@@ -47,7 +47,7 @@ namespace Solvelia.SSLVPN.Worker.CloudCommands.Client
         /// </summary>
         private async void OnCloudCommandExecuted()
         {
-            if (_cloudStore.ClientResponse.Command != CommandTypes.CmdProfileApplySelf)
+            if (_cloudStore.ClientResponse.Command != CommandTypes.CMD_APPLY_PROFILE)
             {                
                 return;
             }
@@ -83,7 +83,7 @@ namespace Solvelia.SSLVPN.Worker.CloudCommands.Client
         {
             // Startup is registered only for the AlwaysOn setting. Any other value, or a null
             // profile, removes the startup registration.
-            if (profile is not null && profile.Settings.Startup == SettingsType.AlwaysOn)
+            if (profile is not null && profile.Settings.Startup == SettingsType.Aktivated)
             {
                 var applicationPath = Path.Combine(
                     GetFolderPath(SpecialFolder.ProgramFiles),
@@ -125,7 +125,7 @@ namespace Solvelia.SSLVPN.Worker.CloudCommands.Client
             // either way, right after the pipe send, without waiting for the client's reply.
             if (_serviceStore.ClientIsConnected)
             {
-                await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CmdProfileApplySelf, PayloadTypes.PstProfile, profile);
+                await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CMD_APPLY_PROFILE, PayloadTypes.PROFILE, profile);
             }
 
             await SendSuccessResponseAsync(jobReceivedDTO, notifyDTO);

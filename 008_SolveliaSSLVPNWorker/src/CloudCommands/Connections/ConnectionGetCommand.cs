@@ -4,7 +4,6 @@ using Solvelia.SSLVPN.Cloud.DTOs.Jobs.Connections;
 using Solvelia.SSLVPN.Commands;
 using Solvelia.SSLVPN.Logging.Loggers;
 using Solvelia.SSLVPN.Models;
-using Solvelia.SSLVPN.Service.BackgroundProcesses;
 using Solvelia.SSLVPN.Win32.WTS;
 using Solvelia.SSLVPN.Worker.Handler;
 using Solvelia.SSLVPN.Worker.Mappers;
@@ -150,8 +149,8 @@ internal class ConnectionGetCommand : BaseCloudCommand, ICloudCommand
         _connectionStore.UserConnectionInformationsLoaded += OnUserConnectionInformationsLoaded;
         StartTimeouter(OnTimeout);
 
-        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.ConnectionInformationSend,
-            PayloadTypes.String,
+        await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CMD_CONNECTION_GET,
+            PayloadTypes.STRING,
             string.Empty);
     }
 }

@@ -2,11 +2,8 @@ using Newtonsoft.Json;
 using Solvelia.SSLVPN.Cloud.DTOs.Jobs;
 using Solvelia.SSLVPN.Cloud.DTOs.Jobs.Connections;
 using Solvelia.SSLVPN.Commands;
-using Solvelia.SSLVPN.Commands.Payload;
 using Solvelia.SSLVPN.Extensions;
 using Solvelia.SSLVPN.Logging.Loggers;
-using Solvelia.SSLVPN.Maintenance;
-using Solvelia.SSLVPN.Win32.Native;
 using Solvelia.SSLVPN.Worker.Handler;
 using Solvelia.SSLVPN.Worker.Stores;
 using System.Runtime.Versioning;
@@ -73,8 +70,8 @@ internal class ConnectionRemoveCommand : BaseCloudCommand, ICloudCommand
         {
             // Ids not found among system connections are assumed to be user-owned and are sent to
             // the desktop app. This happens even when no client is connected.
-            await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.ConnectionRemove,
-                PayloadTypes.String,
+            await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CMD_USER_CONNECTION_REMOVE,
+                PayloadTypes.STRING,
                 connectionRemove.ConnectionId);
         }
 

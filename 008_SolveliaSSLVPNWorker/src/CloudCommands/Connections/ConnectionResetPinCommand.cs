@@ -4,10 +4,7 @@ using Solvelia.SSLVPN.Cloud.DTOs.Jobs.Connections;
 using Solvelia.SSLVPN.Commands;
 using Solvelia.SSLVPN.Extensions;
 using Solvelia.SSLVPN.Logging.Loggers;
-using Solvelia.SSLVPN.Maintenance;
 using Solvelia.SSLVPN.RegistryProviders;
-using Solvelia.SSLVPN.Service.BackgroundProcesses;
-using Solvelia.SSLVPN.Win32.Native;
 using Solvelia.SSLVPN.Worker.Handler;
 using Solvelia.SSLVPN.Worker.Stores;
 using System.Runtime.Versioning;
@@ -75,8 +72,8 @@ internal class ConnectionResetPinCommand : BaseCloudCommand, ICloudCommand
         }
         else if (_serviceStore.ClientIsConnected)
         {
-            await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.ConnectionResetPin,
-                PayloadTypes.String,
+            await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CMD_USER_CONNECTION_RESET_PIN,
+                PayloadTypes.STRING,
                 connectionResetPin.ConnectionId);
         }
         else

@@ -110,7 +110,7 @@ namespace Solvelia.SSLVPN.Worker.CloudCommands.Connections
             // The report is run later through a timer rather than inline. The timer callback is
             // async and is not awaited, so its exceptions do not reach this handler.
             var delayTimer = new DelayedTimer(async () => { await ExecuteConnectionGetCommand(); });
-            delayTimer.Start();
+            delayTimer.Start(1);
         }
 
         private void OnConnectionConnectedEvent(IConnector connector, Solvelia.SSLVPN.Models.Connection connection)
@@ -119,7 +119,7 @@ namespace Solvelia.SSLVPN.Worker.CloudCommands.Connections
             StopTimeouter();
             
             var delayTimer = new DelayedTimer(async () => { await ExecuteConnectionGetCommand(); });
-            delayTimer.Start();
+            delayTimer.Start(1);
         }
 
         /// <summary>
@@ -149,7 +149,7 @@ namespace Solvelia.SSLVPN.Worker.CloudCommands.Connections
             {
                 _connectionStore.UserConnectionConnecting += OnUserConnectionConnecting;
                 StartTimeouter(OnTimeout);
-                await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CmdConnectionConnect, PayloadTypes.PstString, connectionId);
+                await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CMD_USER_CONNECTION_CONNECT, PayloadTypes.STRING, connectionId);
             }
         }
         

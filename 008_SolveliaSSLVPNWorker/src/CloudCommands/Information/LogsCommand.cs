@@ -107,8 +107,8 @@ internal class LogsCommand : BaseCloudCommand, ICloudCommand
         StartTimeouter(OnLogLoadedTimeout);
 
         await _asyncPipeHandler.SendPipeCommandAsync(
-            CommandTypes.CLIENT_LOG,
-            PayloadTypes.NONE,
+            CommandTypes.CMD_CLIENT_LOG_GET,
+            PayloadTypes.INT_32,
             default(int)
         );
     }
@@ -132,15 +132,15 @@ internal class LogsCommand : BaseCloudCommand, ICloudCommand
         _filterService = FilterServiceFactory.Create(filterList);
         _filterService.Initialize();
 
-        if (_filterService.FilterSource == LogTag.SERVICE)
+        if (_filterService.FilterSource == LogTag.Service)
         {
             await LoadServiceLog(_filterService);
         }
-        else if (_filterService.FilterSource == LogTag.CLIENT)
+        else if (_filterService.FilterSource == LogTag.Client)
         {
             await LoadClientLog();
         }
-        else if (_filterService.FilterSource == LogTag.CONNECTION)
+        else if (_filterService.FilterSource == LogTag.Connection)
         {
             var result = SearchInSystemConnections(_filterService.Match);
 

@@ -29,7 +29,7 @@ namespace Solvelia.SSLVPN.Worker.Commands.Elevated
 
         public async Task Execute(PipeCommand pipeCommand)
         {
-            var connectionName = pipeCommand.DataObject!.ToString() ?? throw new InvalidOperationException(nameof(DeleteLogByConnectionCommand));
+            var connectionName = pipeCommand.DataObject.Data?.ToString() ?? throw new InvalidOperationException(nameof(DeleteLogByConnectionCommand));
             await _serviceLogger.DeleteLogByConnection(connectionName);
 
             var logs = await _serviceLogger.ReadAllLogDataAsync(10000);

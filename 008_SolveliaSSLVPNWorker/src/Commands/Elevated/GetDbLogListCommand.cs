@@ -25,8 +25,8 @@ internal class GetDbLogListCommand : BasePipeCommand, IPipeCommand
         IEnumerable<LogDTO> logList = await _logger.ReadAllLogDataAsync(10000);
 
         await _asyncPipeHandler.SendPipeCommandAsync(
-            CommandTypes.ELEVATED_LOG,
-            PayloadTypes.LOG_LIST,
+            CommandTypes.CMD_SET_DB_LOG_LIST,
+            PayloadTypes.LOG_DATA_LIST,
             logList
         );
     }

@@ -46,8 +46,8 @@ internal class MultiDeleteConnectionCommand : BasePipeCommand, IPipeCommand
             var notRemoved = removeList.IdsToRemove.Count - resultList.IdsToRemove.Count;
 
             await _asyncPipeHandler.SendPipeCommandAsync(
-                CommandTypes.REMOVE_CONNECTION_RESULT,
-                PayloadTypes.NONE,
+                CommandTypes.CMD_MULTI_DELETE_CONNETION,
+                PayloadTypes.INT_32,
                 notRemoved
             );
         }

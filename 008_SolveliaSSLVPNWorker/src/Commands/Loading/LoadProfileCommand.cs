@@ -22,7 +22,7 @@ namespace Solvelia.SSLVPN.Worker.Commands.Loading
         public void Execute(DataTransfere.Communication.IProtectionServerPipe protectionServerPipe)
         {
             Profile profile = _serviceRegistryProvider.ReadProfile();
-            var commandProfiles = new PipeCommand(CommandTypes.LOAD_PROFILE, PayloadTypes.PROFILE_OBJECT, profile);
+            var commandProfiles = new PipeCommand(CommandTypes.CMD_LOAD_PROFILE, PayloadTypes.PROFILE, profile);
 
             var dataTransfere = new DataTranfereCommand()
             {

@@ -27,13 +27,13 @@ namespace Solvelia.SSLVPN.Worker.Commands.NonElevated
             {
                 var emptyList = Array.Empty<Logging.DTOs.LogDTO>();
 
-                await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.LOG_LIST_BY_AMOUNT, PayloadTypes.LOGOBJECT, emptyList);
+                await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CMD_SET_DB_LOG_LIST_BY_AMOUNT, PayloadTypes.LOG_DATA_LIST, emptyList);
             }
             else
             {
                 var logDTOList = await _logger.ReadAllLogDataAsync(amount);
 
-                await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.LOG_LIST_BY_AMOUNT, PayloadTypes.LOGOBJECT, logDTOList);
+                await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CMD_SET_DB_LOG_LIST_BY_AMOUNT, PayloadTypes.LOG_DATA_LIST, logDTOList);
             }
         }
     }

@@ -34,7 +34,7 @@ namespace Solvelia.SSLVPN.Worker.Commands.NonElevated
                 diagnosis.RemoteServer.ResolvedIP = null;
             }
 
-            await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.GET_DIAGNOSIS, PayloadTypes.DIAGNOSIS_RESULT, diagnosis);
+            await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CMD_DIAGNOSIS_RESULT, PayloadTypes.DIAGNOSIS_RESULT, diagnosis);
         }
     }
 }

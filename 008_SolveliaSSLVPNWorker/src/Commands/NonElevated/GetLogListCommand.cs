@@ -20,7 +20,7 @@ namespace Solvelia.SSLVPN.Worker.Commands.NonElevated
         public async Task Execute(PipeCommand pipeCommand)
         {
             var logList = await _serviceLogger.GetAllLog();
-            await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.GET_LOG_LIST, PayloadTypes.LOGOBJECT, logList);
+            await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CMD_LOG_SET, PayloadTypes.LOG_DATA_LIST, logList);
         }
     }
 }

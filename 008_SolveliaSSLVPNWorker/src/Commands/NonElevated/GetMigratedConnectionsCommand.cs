@@ -32,7 +32,7 @@ namespace Solvelia.SSLVPN.Worker.Commands.NonElevated
                 MigratedConnectionList = _serviceRegistryProvider.GetMigratedConnections()
             };
 
-            await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.IS_CONNECTION_MIGRATED, PayloadTypes.MIGRATED_CONNECTION_LIST, connectionMigratedList);
+            await _asyncPipeHandler.SendPipeCommandAsync(CommandTypes.CMD_GET_MIGRATED_CONNECTIONS, PayloadTypes.CONNECTION_MIGRATED_DTO, connectionMigratedList);
         }
     }
 }
