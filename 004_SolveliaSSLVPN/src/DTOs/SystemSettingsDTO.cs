@@ -10,6 +10,7 @@ namespace Solvelia.SSLVPN.DTOs
         public string AutoUpdate { get; set; } = bool.TrueString;
         public string PreventDnsLeaks { get; set; } = bool.FalseString;
         public string SplitDns { get; set; } = bool.FalseString;
+        public string ShowUpdateDialog { get; set; } = bool.TrueString;
 
         public SystemSettings ToSystemSettings()
         {
@@ -17,7 +18,8 @@ namespace Solvelia.SSLVPN.DTOs
             {
                 AutoUpdate = AutoUpdate.Equals(bool.TrueString),
                 PreventDnsLeaks = PreventDnsLeaks.Equals(bool.TrueString),
-                SplitDns = SplitDns.Equals(bool.TrueString)
+                SplitDns = SplitDns.Equals(bool.TrueString),
+                ShowUpdateDialog = ShowUpdateDialog.Equals(bool.TrueString)
             };
         }
     }

@@ -5,5 +5,5 @@ public enum OldClientUninstallMessageType
     /// <summary>
     /// Values follow declaration order; adding one mid-line renumbers the rest.
     /// </summary>
-    OldClientGuidFound, OldClientGuidNotFound, OldClientUninstallStarted, OldClientUninstallSuccess, OldClientUninstallFailedExitCode, OldClientUninstallIdNotFound, OldClientUninstallExcpetion
+    OldClientGuidFound, OldClientGuidNotFound, OldClientUninstallStarted, OldClientUninstallSuccess, OldClientUninstallFailedExitCode, OldClientUninstallIdNotFound, OldClientUninstallExcpetion, InformationCanceled
 }

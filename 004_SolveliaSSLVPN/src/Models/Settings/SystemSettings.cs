@@ -15,13 +15,19 @@ public class SystemSettings : SettingsBase
     /// </summary>
     public bool SplitDns { get; set; }
 
+    /// <summary>
+    /// Whether the GUI shows the dialog that offers an available update.
+    /// </summary>
+    public bool ShowUpdateDialog { get; set; } = true;
+
     public SystemSettingsDTO ToDTO()
     {
         return new SystemSettingsDTO
         {
             AutoUpdate = AutoUpdate.ToString(),
             PreventDnsLeaks = PreventDnsLeaks.ToString(),
-            SplitDns = SplitDns.ToString()
+            SplitDns = SplitDns.ToString(),
+            ShowUpdateDialog = ShowUpdateDialog.ToString()
         };
     }
 }
