@@ -59,7 +59,7 @@ public class ConnectionCreationObject
 
         // Only the config that matches ImportType gets the hosts. The other config, if set, is
         // left as it is.
-        if (SslVpnConfig != null && ImportType == ImportTypeEnum.SslVpn)
+        if (SslVpnConfig != null && ImportType == ImportTypeEnum.Ovpn)
         {
             SslVpnConfig.RemoteServers = RemoteServers.ToList();
         }
@@ -75,7 +75,7 @@ public class ConnectionCreationObject
 
     private void CheckRemoteHostsMissing()
     {
-        var hasSslVpnHostsMissing = RemoteServers.Count <= 0 && ImportType == ImportTypeEnum.SslVpn;
+        var hasSslVpnHostsMissing = RemoteServers.Count <= 0 && ImportType == ImportTypeEnum.Ovpn;
         var hasWireguardHostsMissing = EndpointServers.Count <= 0 && ImportType == ImportTypeEnum.Wireguard;
 
         if (hasSslVpnHostsMissing || hasWireguardHostsMissing)
@@ -115,7 +115,7 @@ public class ConnectionCreationObject
 
         // File references are replaced by the "[inline]" marker. The key material itself is
         // carried by the SecureString copies below.
-        if (SslVpnConfig != null && ImportType == ImportTypeEnum.SslVpn)
+        if (SslVpnConfig != null && ImportType == ImportTypeEnum.Ovpn)
         {
             SslVpnConfig.Ca = "[inline]";
             SslVpnConfig.Key = "[inline]";
@@ -142,7 +142,7 @@ public class ConnectionCreationObject
             ImportType = ImportType,
             IsSystemConnection = IsSystemConnection,
             Name = ConnectionName,
-            Config = ImportType == ImportTypeEnum.SslVpn ? SslVpnConfig! : WgConfig,
+            Config = ImportType == ImportTypeEnum.Ovpn ? SslVpnConfig! : WgConfig,
             RootCa = RootCa.Copy(),
             PrivateKey = PrivateKey.Copy(),
             PublicKey = PublicKey.Copy(),
@@ -153,7 +153,7 @@ public class ConnectionCreationObject
 
     private void CheckMissingConfigs()
     {
-        if (SslVpnConfig == null && ImportType == ImportTypeEnum.SslVpn)
+        if (SslVpnConfig == null && ImportType == ImportTypeEnum.Ovpn)
         {
             throw new ArgumentNullException("Missing ssl vpn config");
         }
@@ -171,7 +171,7 @@ public class ConnectionCreationObject
     /// </summary>
     public void Dispose()
     {
-        ImportType = ImportTypeEnum.SslVpn;
+        ImportType = ImportTypeEnum.Ovpn;
         ConnectionName = string.Empty;
         RemoteServers.Clear();
         EndpointServers.Clear();

@@ -52,14 +52,14 @@ internal class CommandLineParser : ICommandLineParser
 
     private static int Migration(CliOptions cliOptions)
     {
-        cliOptions.Startup = StartupType.SilentMigration;
+        cliOptions.Startup = StartupType.Migration;
         cliOptions.Type = CliOptionType.Migrate;
         return 0;
     }
 
     private static int MigrationSystem(CliOptions cliOptions)
     {
-        cliOptions.Startup = StartupType.SilentMigration;
+        cliOptions.Startup = StartupType.Migration;
         cliOptions.Type = CliOptionType.MigrateSystem;
         return 0;
     }
@@ -191,7 +191,7 @@ internal class CommandLineParser : ICommandLineParser
         {
             // All parse errors are reported through Startup = Error and ErrorMessage rather than
             // thrown to the caller.
-            cliOption.Startup = StartupType.Error;
+            cliOption.Startup = StartupType.FailedCommandLineArgs;
             cliOption.ErrorMessage = ex.Message;
         }
 

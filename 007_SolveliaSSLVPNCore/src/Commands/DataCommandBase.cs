@@ -8,7 +8,7 @@ namespace Solvelia.SSLVPN.Core.Commands
     /// <summary>
     /// Unpacks a typed payload from a transfer command and hands it to ExecuteAsync.
     /// </summary>
-    internal abstract class DataCommandBase<T> where T : IBinarySerializable, IDisposable, new()
+    internal abstract class DataCommandBase<T> : IDataCommand where T : IBinarySerializable, IDisposable, new()
     {
         protected abstract Task ExecuteAsync(T dataObject);
 

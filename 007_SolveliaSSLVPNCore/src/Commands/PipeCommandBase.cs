@@ -7,7 +7,7 @@ namespace Solvelia.SSLVPN.Core.Commands;
 /// The pipe command is disposed after ExecuteAsync, even when it throws, so subclasses must not
 /// keep it.
 /// </summary>
-public abstract class PipeCommandBase
+public abstract class PipeCommandBase : IPipeCommand
 {
     protected abstract Task ExecuteAsync(PipeCommand pipeCommand);
 

@@ -31,6 +31,6 @@ public static class ConnectionCheckExtension
     {
         // Down counts as active along with Connected, so a dropped connection is still treated as
         // in use.
-        return connection.Status is Enumerations.Connection.ConnectionStatus.Connected or Enumerations.Connection.ConnectionStatus.Down;
+        return connection.Status is Enumerations.Connection.ConnectionStatus.Connected or Enumerations.Connection.ConnectionStatus.Connecting;
     }
 }

@@ -14,7 +14,7 @@ namespace Solvelia.SSLVPN.Core.Extensions
         /// </summary>
         public static bool ShouldShowCredentialDialog(this ConnectionObject obj)
         {
-            var hasInlineConfig = obj.Connection.ImportType == ImportTypeEnum.OpenVPN;
+            var hasInlineConfig = obj.Connection.ImportType == ImportTypeEnum.Ovpn;
             return obj.Connection.HasAuthUserPass && !obj.Connection.HasAuthUserPassFile && !obj.Connection.HasUserName &&
                 hasInlineConfig;
         }
@@ -25,13 +25,13 @@ namespace Solvelia.SSLVPN.Core.Extensions
         /// </summary>
         public static bool ShouldShowPinCreateModal(this ConnectionObject obj)
         {
-            return obj.Connection.ImportType == ImportTypeEnum.WireGuard &&
+            return obj.Connection.ImportType == ImportTypeEnum.Wireguard &&
                     obj.Connection.ForcePin &&
                     !obj.HasPin;
         }
         public static bool HasWireguardPIN(this ConnectionObject obj)
         {
-            return obj.Connection.ImportType == ImportTypeEnum.WireGuard
+            return obj.Connection.ImportType == ImportTypeEnum.Wireguard
                     && obj.HasPin;
         }
         /// <summary>
@@ -44,7 +44,7 @@ namespace Solvelia.SSLVPN.Core.Extensions
                 !allowMultiConnect))
             {
                 var limit = !allowMultiConnect ? 1 : 5;
-                throw new InvalidConnectionOperationException(ErrorCode.ClientReachedLimitException, limit.ToString());
+                throw new InvalidConnectionOperationException(ErrorCode.CONNHANDLER_LIMIT_REACHED, limit.ToString());
             }
         }
 

@@ -29,8 +29,8 @@ namespace Solvelia.SSLVPN.Core.Factories
         {
             // Both tables are built here, but each entry only holds a factory, so no command and
             // no service is created until a lookup for that command type invokes it.
-            return new CommandMapper(dataCommands: CreateDataCommands(sericeProvider),
-                                     pipeCommands: CreatePipeCommands(sericeProvider));
+            return new CommandMapper(dataCommandMappings: CreateDataCommands(sericeProvider),
+                                     pipeCommandMappings: CreatePipeCommands(sericeProvider));
         }
 
         #region Private methods
@@ -45,11 +45,11 @@ namespace Solvelia.SSLVPN.Core.Factories
             return new Dictionary<CommandTypes, Func<IDataCommand>>
             {
                 // Store
-                { CommandTypes.ConnectionAdded, () => CreateSystemConnectionAddedCommand(serviceProvider) },
+                { CommandTypes.CMD_SYSCONNECTION_LIST, () => CreateSystemConnectionAddedCommand(serviceProvider) },
 
                 // Client
-                { CommandTypes.SystemConnectionAdded, () => CreateSystemConnectionAddedCommand(serviceProvider) },
-                { CommandTypes.SystemConnectionUpdated, () => CreateSystemConnectionUpdatedCommand(serviceProvider) },
+                { CommandTypes.CMD_SYSCONNECTION_ADD, () => CreateSystemConnectionAddedCommand(serviceProvider) },
+                { CommandTypes.CMD_SYSCONNECTION_UPDATED, () => CreateSystemConnectionUpdatedCommand(serviceProvider) },
             };
         }
 
@@ -69,48 +69,48 @@ namespace Solvelia.SSLVPN.Core.Factories
             return new Dictionary<CommandTypes, Func<IPipeCommand>>
             {
                 // Client
-                { CommandTypes.ClientLogWrite, () => CreateClientLogWriteCommand(serviceProvider) },
-                { CommandTypes.ConnectionStatusChanged, () => CreateConnectionStatusChangedCommand(serviceProvider) },
-                { CommandTypes.SystemConnectionsLoaded, () => CreateSystemConnectionsLoadedCommand(serviceProvider) },
-                { CommandTypes.SystemConnectionRemoved, () => CreateSystemConnectionRemovedCommand(serviceProvider) },
+                { CommandTypes.CMD_CLIENT_LOG_WRITE, () => CreateClientLogWriteCommand(serviceProvider) },
+                { CommandTypes.CMD_CONNECTIONSTATUS, () => CreateConnectionStatusChangedCommand(serviceProvider) },
+                { CommandTypes.CMD_CONNECTIONS_LOADED, () => CreateSystemConnectionsLoadedCommand(serviceProvider) },
+                { CommandTypes.CMD_SYSCONNECTION_REMOVE, () => CreateSystemConnectionRemovedCommand(serviceProvider) },
 
                 // Cloud
-                { CommandTypes.SendConnections, () => CreateSendConnectionsCommand(serviceProvider) },
-                { CommandTypes.ConnectConnection, () => CreateConnectConnectionCommand(serviceProvider) },
-                { CommandTypes.ShutdownClient, () => CreateShutdownClientCommand() },
-                { CommandTypes.RemoveConnection, () => CreateRemoveConnectionCommand(serviceProvider) },
+                { CommandTypes.CMD_CONNECTION_GET, () => CreateSendConnectionsCommand(serviceProvider) },
+                { CommandTypes.CMD_USER_CONNECTION_CONNECT, () => CreateConnectConnectionCommand(serviceProvider) },
+                { CommandTypes.CMD_GRACEFULL_SHUTDOWN, () => CreateShutdownClientCommand() },
+                { CommandTypes.CMD_USER_CONNECTION_REMOVE, () => CreateRemoveConnectionCommand(serviceProvider) },
 
                 // Client
-                { CommandTypes.LogSet, () => CreateLogSetCommand(serviceProvider) },
-                { CommandTypes.LogUpdate, () => CreateLogUpdateCommand(serviceProvider) },
-                { CommandTypes.LogExport, () => CreateLogExportCommand(serviceProvider) },
-                { CommandTypes.LogCopyToClipboard, () => CreateLogCopyToClipboardCommand(serviceProvider) },
+                { CommandTypes.CMD_LOG_SET, () => CreateLogSetCommand(serviceProvider) },
+                { CommandTypes.CMD_LOG_UPDATE, () => CreateLogUpdateCommand(serviceProvider) },
+                { CommandTypes.CMD_SET_DB_LOG_LIST, () => CreateLogExportCommand(serviceProvider) },
+                { CommandTypes.CMD_SET_DB_LOG_LIST_BY_AMOUNT, () => CreateLogCopyToClipboardCommand(serviceProvider) },
 
-                { CommandTypes.ProfileChanged, () => CreateProfileChangedCommand(serviceProvider) },
-                { CommandTypes.Unenrollment, () => CreateUnenrollmentCommand(serviceProvider) },
-                { CommandTypes.CloudStatus, () => CreateCloudStatusCommand(serviceProvider) },
-                { CommandTypes.EnrollmentChanged, () => CreateEnrollmentChangedCommand(serviceProvider) },
+                { CommandTypes.CMD_APPLY_PROFILE, () => CreateProfileChangedCommand(serviceProvider) },
+                { CommandTypes.CMD_CLOUD_UNENROLLMENT, () => CreateUnenrollmentCommand(serviceProvider) },
+                { CommandTypes.CMD_CLOUD_STATUS_CHANGED, () => CreateCloudStatusCommand(serviceProvider) },
+                { CommandTypes.CMD_ENROLLMENT_APPLY, () => CreateEnrollmentChangedCommand(serviceProvider) },
 
-                { CommandTypes.ConnectivityChanged, () => CreateConnectivityChangedCommand(serviceProvider) },
-                { CommandTypes.UpdaterStatusChanged, () => CreateUpdateStatusChangedCommand(serviceProvider) },
-                { CommandTypes.SystemSettingChanged, () => CreateSystemSettingChangedCommand(serviceProvider) },
+                { CommandTypes.CMD_INTERNET_CONNECTIVITY, () => CreateConnectivityChangedCommand(serviceProvider) },
+                { CommandTypes.CMD_UPDATER_STATUS_CHANGED, () => CreateUpdateStatusChangedCommand(serviceProvider) },
+                { CommandTypes.CMD_SET_SYSTEM_SETTINGS, () => CreateSystemSettingChangedCommand(serviceProvider) },
 
-                { CommandTypes.DiagnoseResult, () => CreateDiagnoseResultCommand(serviceProvider) },
+                { CommandTypes.CMD_DIAGNOSIS_RESULT, () => CreateDiagnoseResultCommand(serviceProvider) },
 
-                { CommandTypes.StartUninstaller, () => CreateUninstallerCommand(serviceProvider, UninstallationType.Uninstall) },
-                { CommandTypes.StartReinstaller, () => CreateUninstallerCommand(serviceProvider, UninstallationType.Reinstall) },
-                { CommandTypes.StartRepair, () => CreateUninstallerCommand(serviceProvider, UninstallationType.Repair) },
+                { CommandTypes.CMD_UNINSTALL_PROGRESS, () => CreateUninstallerCommand(serviceProvider, UninstallationType.Uninstalling) },
+                { CommandTypes.CMD_UNINSTALL_COMPLETE, () => CreateUninstallerCommand(serviceProvider, UninstallationType.Completed) },
+                { CommandTypes.CMD_UNINSTALL_FAILED, () => CreateUninstallerCommand(serviceProvider, UninstallationType.Failed) },
 
                 // Cloud
-                { CommandTypes.GetLog, () => CreateGetLogCommand(serviceProvider) },
+                { CommandTypes.CMD_CLIENT_LOG_GET, () => CreateGetLogCommand(serviceProvider) },
 
-                { CommandTypes.ASCHandshake, () => CreateASCHandshakeCommand(serviceProvider) },
-                { CommandTypes.ResetConnectionPin, () => CreateResetConnectionPinCommand(serviceProvider) },
+                { CommandTypes.CMD_HANDSHAKE_INPROGRESS, () => CreateASCHandshakeCommand(serviceProvider) },
+                { CommandTypes.CMD_USER_CONNECTION_RESET_PIN, () => CreateResetConnectionPinCommand(serviceProvider) },
 
-                { CommandTypes.GetOTP, () => CreateGetOTPCommand(serviceProvider) },
-                { CommandTypes.MultiDeleteReceive, () => CrateMultiDeleteReceivedCommand(serviceProvider) },
-                { CommandTypes.OpenDefaultBrowser, () => CreateOpenDefaultBrowserCommand(serviceProvider) },
-                { CommandTypes.GetMigratedConnections, () => CreateGetMigratedConnectionsCommand(serviceProvider) },
+                { CommandTypes.CMD_USER_CONNECTION_GET_OTP, () => CreateGetOTPCommand(serviceProvider) },
+                { CommandTypes.CMD_MULTI_DELETE_CONNETION, () => CrateMultiDeleteReceivedCommand(serviceProvider) },
+                { CommandTypes.CMD_EXTERNAL_WEB_AUTH, () => CreateOpenDefaultBrowserCommand(serviceProvider) },
+                { CommandTypes.CMD_GET_MIGRATED_CONNECTIONS, () => CreateGetMigratedConnectionsCommand(serviceProvider) },
             };
         }
 
@@ -126,7 +126,7 @@ namespace Solvelia.SSLVPN.Core.Factories
         private static SystemConnectionAddedCommand CreateSystemConnectionAddedCommand(IServiceProvider serviceProvider) => new
         (
 
-            connectionStore: serviceProvider.GetRequiredService<IConnectionStore>()
+            _connectionStore: serviceProvider.GetRequiredService<IConnectionStore>()
         );
 
         #endregion
@@ -135,7 +135,7 @@ namespace Solvelia.SSLVPN.Core.Factories
 
         private static SystemConnectionUpdatedCommand CreateSystemConnectionUpdatedCommand(IServiceProvider serviceProvider) => new
         (
-            connectionStore: serviceProvider.GetRequiredService<IConnectionStore>()
+            _connectionStore: serviceProvider.GetRequiredService<IConnectionStore>()
         );
 
         #endregion
@@ -144,7 +144,7 @@ namespace Solvelia.SSLVPN.Core.Factories
 
         private static GetMigratedConnectionsCommand CreateGetMigratedConnectionsCommand(IServiceProvider serviceProvider) => new
         (
-            connectionStore: serviceProvider.GetRequiredService<IConnectionStore>()
+            _connectionStore: serviceProvider.GetRequiredService<IConnectionStore>()
         );
 
         private static MultiDeleteReceiveCommand CrateMultiDeleteReceivedCommand(IServiceProvider serviceProvider) => new
@@ -158,17 +158,17 @@ namespace Solvelia.SSLVPN.Core.Factories
 
         private static ClientLogWriteCommand CreateClientLogWriteCommand(IServiceProvider serviceProvider) => new
         (
-            clientLogger: serviceProvider.GetRequiredService<IClientLogger>()
+            _clientLogger: serviceProvider.GetRequiredService<IClientLogger>()
         );
 
         private static SystemConnectionRemovedCommand CreateSystemConnectionRemovedCommand(IServiceProvider serviceProvider) => new
         (
-            connectionStore: serviceProvider.GetRequiredService<IConnectionStore>()
+            _connectionStore: serviceProvider.GetRequiredService<IConnectionStore>()
         );
 
         private static SystemConnectionsLoadedCommand CreateSystemConnectionsLoadedCommand(IServiceProvider serviceProvider) => new
         (
-            connectionStore: serviceProvider.GetRequiredService<IConnectionStore>()
+            _connectionStore: serviceProvider.GetRequiredService<IConnectionStore>()
         );
 
         /// <summary>
@@ -177,10 +177,10 @@ namespace Solvelia.SSLVPN.Core.Factories
         /// </summary>
         private static ConnectionStatusChangedCommand CreateConnectionStatusChangedCommand(IServiceProvider serviceProvider) => new
         (
-            clientLogger: serviceProvider.GetRequiredService<IClientLogger>(),
-            connectionStore: serviceProvider.GetRequiredService<IConnectionStore>(),
-            appSettingsHandler: serviceProvider.GetRequiredService<IAppSettingsHandler>(),
-            connectionHandler: serviceProvider.GetRequiredService<IConnectionHandler>()
+            _clientLogger: serviceProvider.GetRequiredService<IClientLogger>(),
+            _connectionStore: serviceProvider.GetRequiredService<IConnectionStore>(),
+            _appSettingsHandler: serviceProvider.GetRequiredService<IAppSettingsHandler>(),
+            _connectionHandler: serviceProvider.GetRequiredService<IConnectionHandler>()
         );
 
         #endregion
@@ -193,14 +193,14 @@ namespace Solvelia.SSLVPN.Core.Factories
         /// </summary>
         private static SendConnectionsCommand CreateSendConnectionsCommand(IServiceProvider serviceProvider) => new
         (
-            connectionStore: serviceProvider.GetRequiredService<IConnectionStore>(),
-            pipeHandler: serviceProvider.GetRequiredService<IAsyncPipeHandler>()
+            _connectionStore: serviceProvider.GetRequiredService<IConnectionStore>(),
+            _asyncPipeClient: serviceProvider.GetRequiredService<IAsyncPipeHandler>()
         );
 
         private static ConnectConnectionCommand CreateConnectConnectionCommand(IServiceProvider serviceProvider) => new
         (
-            connectionStore: serviceProvider.GetRequiredService<IConnectionStore>(),
-            connectionHandler: serviceProvider.GetRequiredService<IConnectionHandler>()
+            _connectionStore: serviceProvider.GetRequiredService<IConnectionStore>(),
+            _connectionHandler: serviceProvider.GetRequiredService<IConnectionHandler>()
         );
 
         /// <summary>
@@ -216,8 +216,8 @@ namespace Solvelia.SSLVPN.Core.Factories
         /// </summary>
         private static RemoveConnectionCommand CreateRemoveConnectionCommand(IServiceProvider serviceProvider) => new
         (
-            connectionStore: serviceProvider.GetRequiredService<IConnectionStore>(),
-            clientRegistryProvider: serviceProvider.GetRequiredService<IClientRegistryProvider>()
+            _connectionStore: serviceProvider.GetRequiredService<IConnectionStore>(),
+            _clientRegistryProvider: serviceProvider.GetRequiredService<IClientRegistryProvider>()
         );
 
         #endregion
@@ -226,12 +226,12 @@ namespace Solvelia.SSLVPN.Core.Factories
 
         private static LogSetCommand CreateLogSetCommand(IServiceProvider serviceProvider) => new
         (
-            logsStore: serviceProvider.GetRequiredService<ILogsStore>()
+            _logsStore: serviceProvider.GetRequiredService<ILogsStore>()
         );
 
         private static LogUpdateCommand CreateLogUpdateCommand(IServiceProvider serviceProvider) => new
         (
-            logsStore: serviceProvider.GetRequiredService<ILogsStore>()
+            _logsStore: serviceProvider.GetRequiredService<ILogsStore>()
         );
 
         /// <summary>
@@ -240,12 +240,12 @@ namespace Solvelia.SSLVPN.Core.Factories
         /// </summary>
         private static LogExportCommand CreateLogExportCommand(IServiceProvider serviceProvider) => new
         (
-            databaseHandler: serviceProvider.GetRequiredService<IDatabaseHandler>()
+            _databaseHandler: serviceProvider.GetRequiredService<IDatabaseHandler>()
         );
         
         private static LogCopyToClipboardCommand CreateLogCopyToClipboardCommand(IServiceProvider serviceProvider) => new
         (
-            databaseHandler: serviceProvider.GetRequiredService<IDatabaseHandler>()
+            _databaseHandler: serviceProvider.GetRequiredService<IDatabaseHandler>()
         );
 
         /// <summary>
@@ -254,29 +254,29 @@ namespace Solvelia.SSLVPN.Core.Factories
         /// </summary>
         private static ProfileChangedCommand CreateProfileChangedCommand(IServiceProvider serviceProvider) => new
         (
-            appSettingsHandler: serviceProvider.GetRequiredService<IAppSettingsHandler>(),
-            clientRegistryProvider: serviceProvider.GetRequiredService<IClientRegistryProvider>(),
-            appFunctionsHandler: serviceProvider.GetRequiredService<IAppFunctionsHandler>()
+            _appSettingsHandler: serviceProvider.GetRequiredService<IAppSettingsHandler>(),
+            _clientRegistryProvider: serviceProvider.GetRequiredService<IClientRegistryProvider>(),
+            _appFunctionsHandler: serviceProvider.GetRequiredService<IAppFunctionsHandler>()
         );
 
         private static UnenrollmentCommand CreateUnenrollmentCommand(IServiceProvider serviceProvider) => new
         (
-            appFunctionsHandler: serviceProvider.GetRequiredService<IAppFunctionsHandler>()
+            _appFunctionsHandler: serviceProvider.GetRequiredService<IAppFunctionsHandler>()
         );
 
         private static CloudStatusCommand CreateCloudStatusCommand(IServiceProvider serviceProvider) => new
         (
-            appFunctionsHandler: serviceProvider.GetRequiredService<IAppFunctionsHandler>()
+            _appFunctionsHandler: serviceProvider.GetRequiredService<IAppFunctionsHandler>()
         );
 
         private static EnrollmentChangedCommand CreateEnrollmentChangedCommand(IServiceProvider serviceProvider) => new
         (
-            appFunctionsHandler: serviceProvider.GetRequiredService<IAppFunctionsHandler>()
+            _appFunctionsHandler: serviceProvider.GetRequiredService<IAppFunctionsHandler>()
         );
 
         private static ConnectivityChangedCommand CreateConnectivityChangedCommand(IServiceProvider serviceProvider) => new
         (
-            appFunctionsHandler: serviceProvider.GetRequiredService<IAppFunctionsHandler>()
+            _appFunctionsHandler: serviceProvider.GetRequiredService<IAppFunctionsHandler>()
         );
 
         private static UpdaterStatusChangedCommand CreateUpdateStatusChangedCommand(IServiceProvider serviceProvider) => new
@@ -291,7 +291,7 @@ namespace Solvelia.SSLVPN.Core.Factories
 
         private static DiagnoseResultCommand CreateDiagnoseResultCommand(IServiceProvider serviceProvider) => new
         (
-            diagnosisHandler: serviceProvider.GetRequiredService<IDiagnosisHandler>()
+            _diagnosisHandler: serviceProvider.GetRequiredService<IDiagnosisHandler>()
         );
 
         /// <summary>
@@ -315,8 +315,8 @@ namespace Solvelia.SSLVPN.Core.Factories
         /// </summary>
         private static GetLogCommand CreateGetLogCommand(IServiceProvider serviceProvider) => new
         (
-            clientLogger: serviceProvider.GetRequiredService<IClientLogger>(),
-            pipeHandler: serviceProvider.GetRequiredService<IAsyncPipeHandler>()
+            _logger: serviceProvider.GetRequiredService<IClientLogger>(),
+            _asyncPipeClient: serviceProvider.GetRequiredService<IAsyncPipeHandler>()
         );
 
         private static ASCHandshakeCommand CreateASCHandshakeCommand(IServiceProvider serviceProvider) => new
@@ -330,13 +330,13 @@ namespace Solvelia.SSLVPN.Core.Factories
         /// </summary>
         private static ResetConnectionPinCommand CreateResetConnectionPinCommand(IServiceProvider serviceProvider) => new
         (
-            connectionStore: serviceProvider.GetRequiredService<IConnectionStore>(),
-            clientRegistryProvider: serviceProvider.GetRequiredService<IClientRegistryProvider>()
+            _connectionStore: serviceProvider.GetRequiredService<IConnectionStore>(),
+            _clientRegistryProvider: serviceProvider.GetRequiredService<IClientRegistryProvider>()
         );
 
         private static GetOTPCommand CreateGetOTPCommand(IServiceProvider serviceProvider) => new
         (
-            connectionStore: serviceProvider.GetRequiredService<IConnectionStore>()
+            _connectionStore: serviceProvider.GetRequiredService<IConnectionStore>()
         );
 
         private static OpenDefaultBrowserCommand CreateOpenDefaultBrowserCommand(IServiceProvider serviceProvider) => new

@@ -126,8 +126,8 @@ namespace Solvelia.SSLVPN.Core.Handler
         /// </summary>
         private void RegisterStartup()
         {
-            if (_profile?.Settings.Startup == Enumerations.SSLVpnFlags.Enable
-                || _profile?.Settings.Startup == Enumerations.SSLVpnFlags.Disable)
+            if (_profile?.Settings.Startup == Profiles.Enumerations.SettingsType.Aktivated
+                || _profile?.Settings.Startup == Profiles.Enumerations.SettingsType.Deactivated)
             {
                 _clientRegistryProvider.RegisterStartup(false);
             }
@@ -153,7 +153,7 @@ namespace Solvelia.SSLVPN.Core.Handler
         {
             // In portable mode there is no sync pipe, so the profile becomes null and
             // ProfileLoaded still fires.
-            _profile = _syncClientPipe?.SendPipeCommand<Profile>(CommandTypes.GetProfile, PayloadTypes.Profile, string.Empty);
+            _profile = _syncClientPipe?.SendPipeCommand<Profile>(CommandTypes.CMD_LOAD_PROFILE, PayloadTypes.PROFILE, string.Empty);
             await MigrateClientStartupAsync();
 
             ProfileLoaded?.Invoke();
@@ -170,7 +170,7 @@ namespace Solvelia.SSLVPN.Core.Handler
         {
             if (_asyncPipeClient is not null)
             {
-                await _asyncPipeClient.SendPipeCommand(CommandTypes.UpdatePerform, PayloadTypes.CheckUpdate, string.Empty);
+                await _asyncPipeClient.SendPipeCommand(CommandTypes.CMD_UPDATER_START_UPDATE, PayloadTypes.STRING, string.Empty);
             }
             else
             {
@@ -184,7 +184,7 @@ namespace Solvelia.SSLVPN.Core.Handler
             {
                 // The token goes to the service as the payload, tagged with the CheckUpdate
                 // payload type.
-                await _asyncPipeClient.SendPipeCommand(CommandTypes.EnrollmentDebug, PayloadTypes.CheckUpdate, token);
+                await _asyncPipeClient.SendPipeCommand(CommandTypes.CMD_ENROLLMENT_APPLY, PayloadTypes.STRING, token);
             }
             else
             {
@@ -246,8 +246,8 @@ namespace Solvelia.SSLVPN.Core.Handler
             {
                 EnrollmentFailed?.Invoke(new EnrollmentArgs
                 {
-                    Status = Enumerations.Cloud.EnrollmentStatus.Failed,
-                    ErrorCode = Enumerations.ErrorCode.EnrollmentInvalid
+                    Status = Enumerations.Cloud.EnrollmentStatus.UNENROLLED,
+                    ErrorCode = Enumerations.ErrorCode.ENROLLMENT_FAILED
                 });
                 return;
             }
@@ -272,7 +272,7 @@ namespace Solvelia.SSLVPN.Core.Handler
             else
             {
                 await _logger.LogInfo("User canceled update, sending informations to service");
-                await _asyncPipeClient.SendPipeCommand(CommandTypes.UpdateCanceled, PayloadTypes.UpdaterStatus, Enumerations.Update.UpgradeStatus.CheckUpdate);
+                await _asyncPipeClient.SendPipeCommand(CommandTypes.CMD_UPDATER_USER_CANCEL, PayloadTypes.UPDATER_STATUS, Enumerations.Update.UpgradeStatus.Avaliable);
             }
         }
 
@@ -285,7 +285,7 @@ namespace Solvelia.SSLVPN.Core.Handler
             }
             if (_asyncPipeClient is not null)
             {
-                await _asyncPipeClient.SendPipeCommand(CommandTypes.GetLongData, PayloadTypes.CheckUpdate, string.Empty);
+                await _asyncPipeClient.SendPipeCommand(CommandTypes.CMD_GET_LOG_LIST, PayloadTypes.STRING, string.Empty);
             }
             else
             {
@@ -320,14 +320,15 @@ namespace Solvelia.SSLVPN.Core.Handler
         {
             switch (args.Status)
             {
-                case Enumerations.Cloud.EnrollmentStatus.Successful:
+                case Enumerations.Cloud.EnrollmentStatus.ENROLLED:
                     EnrollmentSucceed?.Invoke(new EnrollmentArgs
                     {
-                        ErrorCode = Enumerations.ErrorCode.EnrollmentSuccessful
+                        Status = args.Status,
+                        ErrorCode = Enumerations.ErrorCode.ENROLLMENT_SUCCESS
                     });
                     break;
-                case Enumerations.Cloud.EnrollmentStatus.Failed:
-                    EnrollmentFailed?.Invoke(new EnrollmentArgs { ErrorCode = Enumerations.ErrorCode.EnrollmentInvalid });
+                case Enumerations.Cloud.EnrollmentStatus.UNENROLLED:
+                    EnrollmentFailed?.Invoke(new EnrollmentArgs { Status = args.Status, ErrorCode = Enumerations.ErrorCode.ENROLLMENT_FAILED });
                     break;
             }
         }
@@ -344,13 +345,13 @@ namespace Solvelia.SSLVPN.Core.Handler
         {
             switch (args.Status)
             {
-                case Enumerations.Update.UpgradeStatus.CheckUpdate:
+                case Enumerations.Update.UpgradeStatus.Avaliable:
                     UpdateAvailable?.Invoke(args);
                     break;
-                case Enumerations.Update.UpgradeStatus.CheckFailed:
+                case Enumerations.Update.UpgradeStatus.Failed:
                     UpdateFailed?.Invoke(args);
                     break;
-                case Enumerations.Update.UpgradeStatus.UpgTriggered:
+                case Enumerations.Update.UpgradeStatus.Progressing:
                     UpdateStarted?.Invoke(args);
                     break;
                 case Enumerations.Update.UpgradeStatus.Updated:

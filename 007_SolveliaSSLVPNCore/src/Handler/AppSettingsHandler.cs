@@ -69,7 +69,7 @@ namespace Solvelia.SSLVPN.Core.Handler
             syncAppSetting.ProtectUnprotectProperties(true);
             // A null reply means the service could not be reached; the exception is thrown before
             // the registry or the local copy changes.
-            var result = _syncPipe.SendPipeCommand<AppSettingsDTO>(CommandTypes.AddSettings, PayloadTypes.Settings, syncAppSetting) ?? throw new InvalidSettingsObjectException(ErrorCode.ServiceNotReachable);
+            var result = _syncPipe.SendPipeCommand<AppSettingsDTO>(CommandTypes.CMD_PROTECT_APP_SETTINGS, PayloadTypes.SETTINGS_APP, syncAppSetting) ?? throw new InvalidSettingsObjectException(ErrorCode.PIPE_SEND_FAILED);
             // The registry receives the DTO sent back by the service, not the one sent to it.
             await _clientRegistryProvider.AddSettings(result);
             OnAppSettingsChanged(appSettings);
@@ -79,8 +79,8 @@ namespace Solvelia.SSLVPN.Core.Handler
         {
             if (_initalized) return;
             // The registry copy is sent to the service, which returns the settings to use.
-            var clientSettings = _clientRegistryProvider.GetSettings() ?? throw new InvalidSettingsObjectException(ErrorCode.InvalidDTO);
-            var syncSettings = _syncPipe.SendPipeCommand<AppSettingsDTO>(CommandTypes.GetSettings, PayloadTypes.Settings, clientSettings) ?? throw new InvalidSettingsObjectException(ErrorCode.InvalidDTO);
+            var clientSettings = _clientRegistryProvider.GetSettings() ?? throw new InvalidSettingsObjectException(ErrorCode.APPSETTINGS_NULL);
+            var syncSettings = _syncPipe.SendPipeCommand<AppSettingsDTO>(CommandTypes.CMD_UNPROTECT_APP_SETTINGS, PayloadTypes.SETTINGS_APP, clientSettings) ?? throw new InvalidSettingsObjectException(ErrorCode.APPSETTINGS_NULL);
             syncSettings.ProtectUnprotectProperties(false);
             _appSettings = syncSettings?.ToAppSettings() ?? new AppSettings();
             OnAppSettingsChanged(_appSettings);
@@ -96,7 +96,7 @@ namespace Solvelia.SSLVPN.Core.Handler
 
         public async Task SetSystemSettingsAsync(SystemSettings systemSettings)
         {
-            await _asyncPipe.SendPipeCommand(CommandTypes.SystemSettingsChanged, PayloadTypes.SystemSettings, systemSettings);
+            await _asyncPipe.SendPipeCommand(CommandTypes.CMD_SET_SYSTEM_SETTINGS, PayloadTypes.SETTINGS_SYSTEM, systemSettings);
         }
 
         public async Task SetProfile(Profile profile)
@@ -107,13 +107,13 @@ namespace Solvelia.SSLVPN.Core.Handler
                 // unchanged and a failure response is sent.
                 await SetSettingsAsync(profile.UpdateAppSettings(_appSettings));
                 SetSystemSettings(profile.UpdateSystemSettings(_systemSettings));
-                await _asyncPipe.SendPipeCommand(CommandTypes.ProfileUpdated, PayloadTypes.ClientResponse, new ClientResponse(CommandTypes.ProfileSend, false, ErrorCode.NoError));
+                await _asyncPipe.SendPipeCommand(CommandTypes.CMD_CLIENT_RESPONSE, PayloadTypes.CLIENT_RESPONSE, new ClientResponse(CommandTypes.CMD_APPLY_PROFILE, false, ErrorCode.SUCCESS));
             }
             catch (Exception ex)
             {
                 // Any exception is reported back to the service as a failed ProfileSend response
                 // instead of being rethrown.
-                await _asyncPipe.SendPipeCommand(CommandTypes.ProfileUpdated, PayloadTypes.ClientResponse, new ClientResponse(CommandTypes.ProfileSend, true, ex));
+                await _asyncPipe.SendPipeCommand(CommandTypes.CMD_CLIENT_RESPONSE, PayloadTypes.CLIENT_RESPONSE, new ClientResponse(CommandTypes.CMD_APPLY_PROFILE, true, ex));
             }
         }
 

@@ -8,7 +8,6 @@ using Solvelia.SSLVPN.DataTransfere.Communication.Commands;
 using Solvelia.SSLVPN.DataTransfere.Enumerations;
 using Solvelia.SSLVPN.DataTransfere.Utilities;
 using Solvelia.SSLVPN.DTOs;
-using Solvelia.SSLVPN.Language;
 using Solvelia.SSLVPN.Logging.Loggers;
 using Solvelia.SSLVPN.Models.Diagnosis;
 using Solvelia.SSLVPN.Utilities;

@@ -50,7 +50,7 @@ namespace Solvelia.SSLVPN.Core.Handler
             // Fire-and-forget: the send is not awaited, so failures never reach the caller, and
             // nothing is sent if the service is not yet verified.
             _ = _asyncClientPipe?.SendDataCommand((CommandTypes)DiagnosisCommand.SetConnection,
-                PayloadTypes.Connection,
+                PayloadTypes.CONNECTION_DTO,
                 dto);
         }
 
@@ -67,7 +67,7 @@ namespace Solvelia.SSLVPN.Core.Handler
             // Only sends the request; the public address comes back later through a pipe command
             // and SetDiagnosisResult.
             _ = _asyncClientPipe?.SendPipeCommand((CommandTypes)DiagnosisCommand.GetPublicIP, 
-                PayloadTypes.None, 
+                PayloadTypes.STRING, 
                 string.Empty);
             return Task.CompletedTask;
         }
@@ -80,7 +80,7 @@ namespace Solvelia.SSLVPN.Core.Handler
         public void GetServerConnectivity()
         {
             _ = _asyncClientPipe?.SendPipeCommand((CommandTypes)DiagnosisCommand.GetServerConnectivity, 
-                PayloadTypes.None, 
+                PayloadTypes.STRING, 
                 string.Empty);
         }
 
@@ -93,7 +93,7 @@ namespace Solvelia.SSLVPN.Core.Handler
             // The client's error messages travel as a string list so the service can include them
             // in the result.
             _ = _asyncClientPipe?.SendPipeCommand((CommandTypes)DiagnosisCommand.GetVPNConnectivity, 
-                PayloadTypes.StringList, 
+                PayloadTypes.STRING, 
                 errorMessages);
         }
 
@@ -108,7 +108,7 @@ namespace Solvelia.SSLVPN.Core.Handler
             // The path is remembered here as well as being sent as the payload.
             _path = path;
             _ = _asyncClientPipe?.SendPipeCommand((CommandTypes)DiagnosisCommand.WriteReport, 
-                PayloadTypes.None, 
+                PayloadTypes.STRING, 
                 path);
         }
 

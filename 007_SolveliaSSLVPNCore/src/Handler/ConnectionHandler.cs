@@ -3,6 +3,7 @@ using Solvelia.SSLVPN.Core.Aggregates;
 using Solvelia.SSLVPN.Core.Exceptions;
 using Solvelia.SSLVPN.Core.Extensions;
 using Solvelia.SSLVPN.Core.Stores;
+using Solvelia.SSLVPN.Core.Validation;
 using Solvelia.SSLVPN.DataMigration;
 using Solvelia.SSLVPN.DTOs;
 using Solvelia.SSLVPN.Enumerations;
@@ -11,7 +12,6 @@ using Solvelia.SSLVPN.Logging;
 using Solvelia.SSLVPN.Logging.Loggers;
 using Solvelia.SSLVPN.Models;
 using Solvelia.SSLVPN.Models.Nrpt;
-using Solvelia.SSLVPN.Pipes;
 using Solvelia.SSLVPN.RegistryProviders;
 using Solvelia.SSLVPN.Security;
 using System;
@@ -94,7 +94,7 @@ namespace Solvelia.SSLVPN.Core.Handler
         {
             // Removal is sent for every disconnect, even when split DNS was off or never
             // registered; the result is not awaited.
-            _ = _asyncPipe.SendPipeCommand(CommandTypes.CommandSplitDnsRemove, PayloadTypes.PayloadConnectionId, connectionObject.Connection.Id);
+            _ = _asyncPipe.SendPipeCommand(CommandTypes.CMD_NRPT_REMOVE, PayloadTypes.STRING, connectionObject.Connection.Id);
         }
 
         private void OnConnectionConnected(ConnectionObject connectionObject)
@@ -170,7 +170,7 @@ namespace Solvelia.SSLVPN.Core.Handler
                 // The suffix is given a leading dot, e.g. "corp.local" becomes ".corp.local", as
                 // the namespace of the rule.
                 NrptConnectionObject nrptConnectionObject = new(ConnectionId, InterfaceName, InterfaceId, DnsServers, "." + conObj.Adapter.DnsSuffix);
-                _ = _asyncPipe.SendPipeCommand(CommandTypes.CommandSplitDnsRegister, PayloadTypes.PayloadConnectionId, nrptConnectionObject);
+                _ = _asyncPipe.SendPipeCommand(CommandTypes.CMD_NRPT_ADD, PayloadTypes.RULESET, nrptConnectionObject);
             }
         }
 
@@ -219,7 +219,7 @@ namespace Solvelia.SSLVPN.Core.Handler
             ConnectionSafeDTO connectionSafeDTO
                 = connection.ToSafeDTO();
 
-            await _asyncPipe.SendDataCommand(CommandTypes.CommandDeleteUserCredentials, PayloadTypes.PayloadConnection, connectionSafeDTO);
+            await _asyncPipe.SendDataCommand(CommandTypes.CMD_SYSCONNECTION_DELETE_USER_CREDENTIALS, PayloadTypes.CONNECTION_DTO, connectionSafeDTO);
         }
 
         /// <summary>
@@ -231,7 +231,7 @@ namespace Solvelia.SSLVPN.Core.Handler
             ConnectionDTO protectedConnectionDTO = new ConnectionDTO();
             DPAPIObjectEncrypter.ProtectSecureStringToObject(connectionSafeDTO, protectedConnectionDTO);
             ConnectionDTO protectedSystemConnectionDTO =
-                    _syncPipe.SendPipeCommand<ConnectionDTO>(CommandTypes.CommandUpdateConnectionContext, PayloadTypes.PayloadConnection, protectedConnectionDTO)
+                    _syncPipe.SendPipeCommand<ConnectionDTO>(CommandTypes.CMD_PROTECT_CONNECTION, PayloadTypes.CONNECTION_DTO, protectedConnectionDTO)
                             ?? throw new InvalidOperationException("Failed update '" + connectionSafeDTO.Name + "'");
 
             await _clientRegistryProvider.AddConnection(protectedSystemConnectionDTO);
@@ -241,7 +241,7 @@ namespace Solvelia.SSLVPN.Core.Handler
         {
             if (connection == null)
             {
-                throw new InvalidConnectionObjectException(ErrorCode.ConObjectNotSet);
+                throw new InvalidConnectionObjectException(ErrorCode.CONNECTION_OBJECT_IS_EMPTY);
             }
 
             // Every save stamps the config with version "1.0", so migration will not run again on
@@ -251,7 +251,7 @@ namespace Solvelia.SSLVPN.Core.Handler
 
             if (connection.IsSystemConnection)
             {
-                await _asyncPipe.SendDataCommand(CommandTypes.CommandAddSystemConnection, PayloadTypes.PayloadConnection, connectionSafeDTO);
+                await _asyncPipe.SendDataCommand(CommandTypes.CMD_SYSCONNECTION_ADD, PayloadTypes.CONNECTION_DTO, connectionSafeDTO);
                 return;
             }
 
@@ -262,11 +262,11 @@ namespace Solvelia.SSLVPN.Core.Handler
         {
             if (connection == null)
             {
-                throw new InvalidConnectionObjectException(ErrorCode.ConObjectNotSet);
+                throw new InvalidConnectionObjectException(ErrorCode.CONNECTION_OBJECT_IS_EMPTY);
             }
 
             ConnectionSafeDTO connectionDTO = connection.ToSafeDTO();
-            await _asyncPipe.SendDataCommand(CommandTypes.CommandUpdateSystemConnection, PayloadTypes.PayloadConnection, connectionDTO);
+            await _asyncPipe.SendDataCommand(CommandTypes.CMD_SYSCONNECTION_UPDATED, PayloadTypes.CONNECTION_DTO, connectionDTO);
         }
 
         private Connection SecureImportedTlsKeys(ConnectionDTO connectionDTO)
@@ -339,7 +339,7 @@ namespace Solvelia.SSLVPN.Core.Handler
         private async Task SaveConfigAsAlreadyImported(string connectionName, string importPath)
         {
             ConnectionMigratedDTO connectionMigratedDTO = new() { ConnectionName = connectionName, ImportPath = importPath };
-            await _asyncPipe.SendPipeCommand(CommandTypes.CommandSaveConfigAsAlreadyMigrated, PayloadTypes.PayloadConfigMigrate, connectionMigratedDTO);
+            await _asyncPipe.SendPipeCommand(CommandTypes.CMD_CONNECTION_MIGRATED, PayloadTypes.CONNECTION_MIGRATED_DTO, connectionMigratedDTO);
         }
 
         #endregion
@@ -387,8 +387,8 @@ namespace Solvelia.SSLVPN.Core.Handler
                     // skipped rather than aborting the whole load.
                     ConnectionDTO? unprotectedSystemConnectionDTO =
                     _syncPipe.SendPipeCommand<ConnectionDTO>
-                    (CommandTypes.CommandGetProtectedConnection,
-                     PayloadTypes.PayloadConnection,
+                    (CommandTypes.CMD_UNPROTECT_CONNECTION,
+                     PayloadTypes.CONNECTION_DTO,
                      VPNConnection);
 
                     if (unprotectedSystemConnectionDTO == null)
@@ -455,7 +455,7 @@ namespace Solvelia.SSLVPN.Core.Handler
         {
             if (connection.IsSystemConnection)
             {
-                await _asyncPipe.SendPipeCommand(CommandTypes.CommandRemoveConnection, PayloadTypes.PayloadString, connection.Id);
+                await _asyncPipe.SendPipeCommand(CommandTypes.CMD_SYSCONNECTION_REMOVE, PayloadTypes.STRING, connection.Id);
             }
             else
             {
@@ -507,7 +507,7 @@ namespace Solvelia.SSLVPN.Core.Handler
             if (connection.IsSystemConnection)
             {
                 ConnectionSafeDTO connectionSafeDTO = connection.ToSafeDTO();
-                await _asyncPipe.SendDataCommand(CommandTypes.CommandUpdateSystemConnection, PayloadTypes.PayloadConnection, connectionSafeDTO);
+                await _asyncPipe.SendDataCommand(CommandTypes.CMD_SYSCONNECTION_UPDATED, PayloadTypes.CONNECTION_DTO, connectionSafeDTO);
                 return;
             }
 
@@ -548,7 +548,7 @@ namespace Solvelia.SSLVPN.Core.Handler
             if (connection.IsSystemConnection)
             {
                 ConnectionSafeDTO connectionSafeDTO = connection.ToSafeDTO();
-                await _asyncPipe.SendDataCommand(CommandTypes.CommandDeletePin, PayloadTypes.PayloadConnection, connectionSafeDTO);
+                await _asyncPipe.SendDataCommand(CommandTypes.CMD_SYSCONNECTION_DELETE_PIN, PayloadTypes.CONNECTION_DTO, connectionSafeDTO);
                 return;
             }
 
@@ -559,7 +559,7 @@ namespace Solvelia.SSLVPN.Core.Handler
 
         public async Task SendOTPAsync(OTPDTO OTP)
         {
-            await _asyncPipe.SendDataCommand(CommandTypes.CommandSendOTP, PayloadTypes.PayloadOTP, OTP);
+            await _asyncPipe.SendDataCommand(CommandTypes.CMD_SENT_OTP, PayloadTypes.DTO_OTP, OTP);
         }
 
         public async Task AutoConnectToAsync(Connection connection)
@@ -577,7 +577,7 @@ namespace Solvelia.SSLVPN.Core.Handler
             }
 
             ConnectionSafeDTO connectionSafeDTO = connection.ToSafeDTO();
-            await _asyncPipe.SendDataCommand(CommandTypes.CommandConnect, PayloadTypes.PayloadConnection, connectionSafeDTO);
+            await _asyncPipe.SendDataCommand(CommandTypes.CMD_CONNECT, PayloadTypes.CONNECTION_DTO, connectionSafeDTO);
         }
 
         public async Task DisconnectFromAsync(Connection connection)
@@ -585,41 +585,41 @@ namespace Solvelia.SSLVPN.Core.Handler
             if (!connection.HasActiveStatus())
             {
                 throw new InvalidConnectionOperationException(
-                    ErrorCode.OpVpnConAlreadyDisconnected, "");
+                    ErrorCode.CONNHANDLER_ALREADY_DISCONNECTED, "");
             }
 
-            await _asyncPipe.SendPipeCommand(CommandTypes.CommandDisconnect, PayloadTypes.PayloadString, connection.Id);
+            await _asyncPipe.SendPipeCommand(CommandTypes.CMD_DISCONNECT, PayloadTypes.STRING, connection.Id);
         }
 
         public async Task DisconnectFromAllAsync()
         {
-            await _asyncPipe.SendPipeCommand(CommandTypes.CommandDisconnectAll, PayloadTypes.PayloadString, string.Empty);
+            await _asyncPipe.SendPipeCommand(CommandTypes.CMD_DISCONNECT_ALL, PayloadTypes.STRING, string.Empty);
         }
 
         public async Task<Connection> ImportConnectionAsync(ImportTypeEnum type, string? path, string name, bool isSystemConection)
         {
             if (string.IsNullOrEmpty(path))
             {
-                throw new InvalidImportOperationException(ErrorCode.ImportPathEmpty);
+                throw new InvalidImportOperationException(ErrorCode.CONNHANDLER_IMPORT_PATHNAME);
             }
 
             if (!File.Exists(path))
             {
-                throw new InvalidImportOperationException(ErrorCode.ImportFileNotFound);
+                throw new InvalidImportOperationException(ErrorCode.CONNHANDLER_IMPORT_NOSUCHFILE);
             }
 
             // The name is checked before parsing because it becomes a folder name under the config
             // directory.
             if (!_validator.Validate("checkWindowsConvention", name))
             {
-                throw new InvalidImportOperationException(ErrorCode.NameNotWindowsConform);
+                throw new InvalidImportOperationException(ErrorCode.DIALOG_RENAME_ERROR_WINDOWS_CONVENTION);
             }
 
             ConnectionDTO? connectionDTO = null;
 
             switch (type)
             {
-                case ImportTypeEnum.OpenVpn:
+                case ImportTypeEnum.Ovpn:
                     await _clientLogger.LogInfo("Import Connection - Fetching OPVN connection data for " + name, string.Empty);
                     connectionDTO = _importData.FromOvpn(path, name, isSystemConection);
                     break;
@@ -633,7 +633,7 @@ namespace Solvelia.SSLVPN.Core.Handler
             // invalid DTO.
             if (connectionDTO == null || String.IsNullOrEmpty(connectionDTO.Id))
             {
-                throw new InvalidConnectionObjectException(ErrorCode.ConImportInvalidDTO);
+                throw new InvalidConnectionObjectException(ErrorCode.CONNHANDLER_IMPORT_MISSING_OR_FORMAT);
             }
 
             var securedTlsKeysConnection = SecureImportedTlsKeys(connectionDTO);
@@ -654,7 +654,7 @@ namespace Solvelia.SSLVPN.Core.Handler
             if (!connectionExportResult)
             {
                 throw new InvalidExportOperationException(
-                    ErrorCode.ExportFailed, connection.Id, connection.Name);
+                    ErrorCode.CONNHANDLER_EXPORT, connection.Id, connection.Name);
             }
         }
 
@@ -674,11 +674,11 @@ namespace Solvelia.SSLVPN.Core.Handler
         {
             if (connection == null)
             {
-                throw new InvalidConnectionObjectException(ErrorCode.ConObjectNotSet);
+                throw new InvalidConnectionObjectException(ErrorCode.CONNECTION_OBJECT_IS_EMPTY);
             }
 
             ConnectionSafeDTO connectionSafeDTO = connection.ToSafeDTO();
-            await _asyncPipe.SendDataCommand(CommandTypes.CommandSetPin, PayloadTypes.PayloadConnection, connectionSafeDTO);
+            await _asyncPipe.SendDataCommand(CommandTypes.CMD_FORCE_PIN, PayloadTypes.CONNECTION_DTO, connectionSafeDTO);
         }
         #endregion
     }

@@ -106,7 +106,7 @@ internal class DatabaseHandler : IDatabaseHandler
         {
             _exportIsLoading = true;
             _exportDataPath.Append(path);
-            await _asyncPipe.SendPipeCommand(CommandTypes.PrExport, PayloadTypes.Empty, string.Empty);
+            await _asyncPipe.SendPipeCommand(CommandTypes.CMD_GET_DB_LOG_LIST, PayloadTypes.STRING, string.Empty);
         }
     }
 
@@ -161,7 +161,7 @@ internal class DatabaseHandler : IDatabaseHandler
         if (!_copyIsLoading)
         {
             _copyIsLoading = true;
-            await _asyncPipe.SendPipeCommand(CommandTypes.PrCopyToClipoard, PayloadTypes.Empty, 1000);
+            await _asyncPipe.SendPipeCommand(CommandTypes.CMD_GET_DB_LOG_LIST_BY_AMOUNT, PayloadTypes.INT_32, 1000);
         }
     }
 

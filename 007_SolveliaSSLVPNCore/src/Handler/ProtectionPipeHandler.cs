@@ -85,7 +85,7 @@ internal class ProtectionPipeHandler : IProtectionPipeHandler
         if (_reconnectTries == 0)
         {
             _eventLogger.LogError("Maximum reconnect attempts reached");
-            NotRespondingEvent?.Invoke(ErrorCode.ErrorConnectToProtectSevice, Array.Empty<string>());
+            NotRespondingEvent?.Invoke(ErrorCode.PIPE_NOT_RESPONDING, Array.Empty<string>());
             return;
         }
 

@@ -108,7 +108,7 @@ namespace Solvelia.SSLVPN.Core.Local
             {
                 // Here the extension and format follow each connection's own ImportType, so a
                 // mixed list yields a mix of .ovpn and .conf files in the chosen folder.
-                if (Enum.Parse<ImportTypeEnum>(connection.ImportType) == ImportTypeEnum.OVPN)
+                if (Enum.Parse<ImportTypeEnum>(connection.ImportType) == ImportTypeEnum.Ovpn)
                 {
                     // A connection name that repeats within the list maps to the same path, and
                     // FileMode.Create lets the later file replace the earlier one.
@@ -195,7 +195,7 @@ namespace Solvelia.SSLVPN.Core.Local
             {
                 // Enum.Parse throws if ImportType is not a known name, and that exception is
                 // caught and logged like any other export failure.
-                bool isOvpn = Enum.Parse<ImportTypeEnum>(connectionSafeDTO.ImportType) == ImportTypeEnum.OVPN;
+                bool isOvpn = Enum.Parse<ImportTypeEnum>(connectionSafeDTO.ImportType) == ImportTypeEnum.Ovpn;
                 await WriteConnectionBytes(isOvpn, connectionSafeDTO, ref writingBytes);
 
                 await _logProvider.LogInfo($"Successfully exported data for '{connectionSafeDTO.Name}'", "");
@@ -230,7 +230,7 @@ namespace Solvelia.SSLVPN.Core.Local
                 // The format chosen for the whole batch comes from the first connection only; the
                 // caller must pass a non-empty list, since First() throws before the try block on
                 // an empty one.
-                bool isOvpn = Enum.Parse<ImportTypeEnum>(firstConnection.ImportType) == ImportTypeEnum.OVPN;
+                bool isOvpn = Enum.Parse<ImportTypeEnum>(firstConnection.ImportType) == ImportTypeEnum.Ovpn;
                 await MultiWriteConnectionBytes(isOvpn, connectionSafeDTOs, ref writingBytes, seperatedFiles);
 
                 await _logProvider.LogInfo($"Successfully exported data for '{connectionSafeDTOs.Count}' connections", "");

@@ -1,6 +1,7 @@
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Solvelia.SSLVPN.Common;
+using Solvelia.SSLVPN.Core.Validation;
 using Solvelia.SSLVPN.DTOs;
 using Solvelia.SSLVPN.Enumerations;
 using Solvelia.SSLVPN.Logging.Loggers;
@@ -289,7 +290,7 @@ namespace Solvelia.SSLVPN.Core.Local
                 }
 
                 connectionDTO.Config = JsonConvert.SerializeObject(validatedConfig.Config);
-                connectionDTO.ImportType = ImportTypeEnum.OVPN.ToString();
+                connectionDTO.ImportType = ImportTypeEnum.Ovpn.ToString();
                 connectionDTO.UserName = validatedConfig.AuthUserPassUsername;
                 connectionDTO.UserPass = validatedConfig.AuthUserPassPassword;
 
@@ -439,7 +440,7 @@ namespace Solvelia.SSLVPN.Core.Local
                 }
 
                 connectionDTO.Config = JsonConvert.SerializeObject(ovpnConfig);
-                connectionDTO.ImportType = ImportTypeEnum.OVPN.ToString();
+                connectionDTO.ImportType = ImportTypeEnum.Ovpn.ToString();
                 connectionDTO.UserName = validatedConfig.AuthUserPassUsername;
                 connectionDTO.UserPass = validatedConfig.AuthUserPassPassword;
 

@@ -21,15 +21,15 @@ namespace Solvelia.SSLVPN.Core.Local
         /// Only Success and Error are terminal. Any other type raises the progress event with the
         /// given message.
         /// </summary>
-        public void SetUninstallerStatus(UninstallationType uninstallationType, string msg, OldClientUninstallMessageType uninstallMessageType = OldClientUninstallMessageType.Empty)
+        public void SetUninstallerStatus(UninstallationType uninstallationType, string msg, OldClientUninstallMessageType uninstallMessageType = default)
         {
             switch (uninstallationType)
             {
-                case UninstallationType.Success:
+                case UninstallationType.Completed:
                     UninstallationCompletedEvent?.Invoke();
                     break;
 
-                case UninstallationType.Error:
+                case UninstallationType.Failed:
                     UninstallationFailedEvent?.Invoke();
                     break;
 
@@ -77,6 +77,6 @@ namespace Solvelia.SSLVPN.Core.Local
             }
         }
 
-        public void OldClientRemoval() => _asyncPipe?.SendPipeCommand(Commands.CommandTypes.D, Commands.PayloadTypes.B, string.Empty);
+        public void OldClientRemoval() => _asyncPipe?.SendPipeCommand(SSLVPN.Commands.CommandTypes.CMD_UNINSTALL_OLD_CLIENT, SSLVPN.Commands.PayloadTypes.STRING, string.Empty);
     }
 }

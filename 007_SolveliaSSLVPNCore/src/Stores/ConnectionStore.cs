@@ -210,9 +210,9 @@ public class ConnectionStore : IConnectionStore, IDisposable
         // These statuses all end the session, so the adapter is released and
         // ConnectionDisconnected fires. The status and context are copied afterwards in every
         // case.
-        if (args.Status == ConnectionStatus.Disconnected || args.Status == ConnectionStatus.CancelByUser ||
-            args.Status == ConnectionStatus.PasswordNeeded || args.Status == ConnectionStatus.OTPNeeded || 
-            args.Status == ConnectionStatus.ConnectionError || args.Status == ConnectionStatus.InvalidCommandLine)
+        if (args.Status == ConnectionStatus.Disconnected || args.Status == ConnectionStatus.Disconnected ||
+            args.Status == ConnectionStatus.AuthFailed || args.Status == ConnectionStatus.AuthFailed || 
+            args.Status == ConnectionStatus.Failed || args.Status == ConnectionStatus.OptionsValidationFailed)
         {
             await connectionObject.Adapter.DisposeAsync();
             ConnectionDisconnected?.Invoke(connectionObject);

@@ -65,7 +65,7 @@ internal class ImportBaseCliCommand : CliCommandBase
             string name = GetConnectionName(configPath);
             // Files ending in ".ovpn" in any case are OpenVPN configs; every other file is treated
             // as a certificate import.
-            ImportTypeEnum type = configPath.EndsWith(".ovpn", StringComparison.OrdinalIgnoreCase) ? ImportTypeEnum.Ovpn : ImportTypeEnum.Sslcert;
+            ImportTypeEnum type = configPath.EndsWith(".ovpn", StringComparison.OrdinalIgnoreCase) ? ImportTypeEnum.Ovpn : ImportTypeEnum.Wireguard;
             var connection = await _connectionHandler.ImportConnectionAsync(type, configPath, name, isAdmin);
             ImportObject.SuccessNames.Add(connection.Name);
             _logger.LogInformation("Successfully imported configuration file '{Name}'", connection.Name);

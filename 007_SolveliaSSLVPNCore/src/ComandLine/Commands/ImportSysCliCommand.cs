@@ -1,5 +1,4 @@
 using Microsoft.Extensions.Logging;
-using Solvelia.SSLVPN.Application.Enumerations;
 using Solvelia.SSLVPN.Core.Utilities;
 using System.Text;
 
@@ -30,6 +29,6 @@ internal class ImportSysCliCommand(ILoggerFactory loggerFactory,IConnectionHandl
 
         LogInformations();
         ImportObject.Clear();
-        CloseApplication((int)ExitCode.Success);
+        CloseApplication((int)ExitCodes.Success);
     }
 }

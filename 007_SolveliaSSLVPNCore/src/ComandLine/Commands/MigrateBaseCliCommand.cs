@@ -1,5 +1,4 @@
 using Microsoft.Extensions.Logging;
-using Solvelia.SSLVPN.Application.Enumerations;
 using Solvelia.SSLVPN.Core.Exceptions;
 using Solvelia.SSLVPN.Core.Local;
 using Solvelia.SSLVPN.Core.Stores;
@@ -55,7 +54,7 @@ internal class MigrateBaseCliCommand : ImportBaseCliCommand
         if (!Vpn2ConfigData.CheckOldClientConfigDir())
         {
             _logger.LogInformation("Old solvelia vpn directory was not found");
-            throw new InvalidConnectionOperationException(ErrorCode.OldClientConfigDirectoryNotFound);
+            throw new InvalidConnectionOperationException(ErrorCode.MIGRATION_CONNECTIONS_COULD_NOT_IMPORT);
         }
 
         // Uses connections already in the store rather than reinitializing them, unlike the system
@@ -67,7 +66,7 @@ internal class MigrateBaseCliCommand : ImportBaseCliCommand
         if (OldConfigs == null || OldConfigs.Count == 0)
         {
             _logger.LogInformation("No connection(s) found");
-            throw new InvalidConnectionOperationException(ErrorCode.NoConfigsFoundForMigration);
+            throw new InvalidConnectionOperationException(ErrorCode.MIGRATION_CONNECTIONS_COULD_NOT_IMPORT);
         }
 
         _logger.LogInformation("{count} connection(s) found", OldConfigs.Count);

@@ -1,5 +1,5 @@
 using Microsoft.Extensions.Logging;
-using Solvelia.SSLVPN.Application.Enumerations;
+using Solvelia.SSLVPN.Core.Utilities;
 using Solvelia.SSLVPN.Core.Stores;
 
 namespace Solvelia.SSLVPN.Core.ComandLine.Commands;
@@ -23,6 +23,6 @@ internal class MigrateSystemCliCommand(ILoggerFactory loggerFactory, IAppSetting
         await UpdateAppSettingsAsync();
         ImportObject.Clear();
 
-        CloseApplication((int)ExitCode.Success);
+        CloseApplication((int)ExitCodes.Success);
     }
 }

@@ -1,5 +1,5 @@
 using Microsoft.Extensions.Logging;
-using Solvelia.SSLVPN.Application.Enumerations;
+using Solvelia.SSLVPN.Core.Utilities;
 using System.Text;
 
 namespace Solvelia.SSLVPN.Core.ComandLine.Commands;
@@ -47,7 +47,7 @@ internal class PreventDnsLeaksCliCommand(IAppSettingsHandler appSettingsHandler,
         else
         {
             _logger.LogInformation("Unexpected value '{valueString}' for PreventDnsLeaks. Expected: 'True' or 'False'", valueString);
-            CloseApplication((int)ExitCode.Argument);
+            CloseApplication((int)ExitCodes.Argument);
             return;
         }
 
@@ -57,6 +57,6 @@ internal class PreventDnsLeaksCliCommand(IAppSettingsHandler appSettingsHandler,
 
         _logger.LogInformation("Set PreventDnsLeaks to '{valueString}'", valueString);
 
-        CloseApplication((int)ExitCode.Success);
+        CloseApplication((int)ExitCodes.Success);
     }
 }

@@ -1,5 +1,5 @@
 using Microsoft.Extensions.Logging;
-using Solvelia.SSLVPN.Application.Enumerations;
+using Solvelia.SSLVPN.Core.Utilities;
 using System.Text;
 
 namespace Solvelia.SSLVPN.Core.ComandLine.Commands;
@@ -45,7 +45,7 @@ internal class ShowUpdateDialogCliCommand(IAppSettingsHandler appSettingsHandler
         else
         {
             _logger.LogInformation("Unexpected value '{valueString}' for ShowUpdateDialog. Expected: 'True' or 'False'", valueString);
-            CloseApplication((int)ExitCode.Argument);
+            CloseApplication((int)ExitCodes.Argument);
             return;
         }
 
@@ -55,6 +55,6 @@ internal class ShowUpdateDialogCliCommand(IAppSettingsHandler appSettingsHandler
 
         _logger.LogInformation("Set ShowUpdateDialog to '{valueString}'", valueString);
 
-        CloseApplication((int)ExitCode.Success);
+        CloseApplication((int)ExitCodes.Success);
     }
 }

@@ -1,5 +1,5 @@
 using Microsoft.Extensions.Logging;
-using Solvelia.SSLVPN.Application.Enumerations;
+using Solvelia.SSLVPN.Core.Utilities;
 using System.Text;
 
 namespace Solvelia.SSLVPN.Core.ComandLine.Commands;
@@ -44,7 +44,7 @@ internal class SplitDnsCliCommand(IAppSettingsHandler appSettingsHandler, ILogge
         else
         {
             _logger.LogInformation("Unexpected value '{valueString}' for SplitDns. Expected: 'True' or 'False'", valueString);
-            CloseApplication((int)ExitCode.Argument);
+            CloseApplication((int)ExitCodes.Argument);
             return;
         }
 
@@ -54,6 +54,6 @@ internal class SplitDnsCliCommand(IAppSettingsHandler appSettingsHandler, ILogge
 
         _logger.LogInformation("Set SplitDns to '{valueString}'", valueString);
 
-        CloseApplication((int)ExitCode.Success);
+        CloseApplication((int)ExitCodes.Success);
     }
 }

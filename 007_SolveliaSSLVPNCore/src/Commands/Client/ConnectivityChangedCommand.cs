@@ -7,9 +7,8 @@ internal class ConnectivityChangedCommand(IAppFunctionsHandler _appFunctionsHand
 {
     protected override Task ExecuteAsync(PipeCommand pipeCommand)
     {
-        // The payload is cast directly, so a boxed value of another type throws
-        // InvalidCastException.
-        var networkConnectivity = (NetworkConnectivity)pipeCommand.DataObject.Data;
+        // The JSON payload arrives as a boxed Int64, so it is converted before the cast.
+        var networkConnectivity = (NetworkConnectivity)Convert.ToInt32(pipeCommand.DataObject.Data);
         _appFunctionsHandler.InvokeNetworkChanged(networkConnectivity);
 
         return Task.CompletedTask;

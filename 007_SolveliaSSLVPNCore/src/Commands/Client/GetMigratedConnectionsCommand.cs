@@ -2,6 +2,7 @@ namespace Solvelia.SSLVPN.Core.Commands.Client;
 
 using Solvelia.SSLVPN.Commands;
 using Solvelia.SSLVPN.DTOs;
+using Solvelia.SSLVPN.Core.Stores;
 
 /// <summary>
 /// Passes the migrated connection list to the store.

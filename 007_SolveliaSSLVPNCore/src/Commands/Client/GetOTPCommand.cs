@@ -2,6 +2,7 @@ namespace Solvelia.SSLVPN.Core.Commands.Client;
 
 using Solvelia.SSLVPN.Commands;
 using Solvelia.SSLVPN.EventArguments;
+using Solvelia.SSLVPN.Core.Stores;
 
 /// <summary>
 /// Starts a one-time-password prompt for the connection described by the status args.

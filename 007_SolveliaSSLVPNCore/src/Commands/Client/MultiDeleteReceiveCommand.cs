@@ -1,5 +1,4 @@
 using Solvelia.SSLVPN.Commands;
-using Solvelia.SSLVPN.Commands.Payloads;
 using Solvelia.SSLVPN.Core.Stores;
 
 namespace Solvelia.SSLVPN.Core.Commands.Client;

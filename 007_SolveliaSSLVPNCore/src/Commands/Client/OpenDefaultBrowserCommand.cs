@@ -1,7 +1,6 @@
 using System.Diagnostics;
 
 using Solvelia.SSLVPN.Commands;
-using Solvelia.SSLVPN.Commands.Payloads;
 using Solvelia.SSLVPN.DataTransfere.Utilities;
 using Solvelia.SSLVPN.Enumerations.Connection;
 using Solvelia.SSLVPN.Logging.Loggers;

@@ -1,5 +1,4 @@
 using Solvelia.SSLVPN.Commands;
-using Solvelia.SSLVPN.Commands.Payloads;
 using Solvelia.SSLVPN.DataTransfere.Utilities;
 using Solvelia.SSLVPN.Models.Settings;
 

@@ -1,5 +1,4 @@
 using Solvelia.SSLVPN.Commands;
-using Solvelia.SSLVPN.Commands.Payloads;
 using Solvelia.SSLVPN.DataTransfere.Utilities;
 using Solvelia.SSLVPN.Enumerations;
 using Solvelia.SSLVPN.EventArguments;
@@ -21,7 +20,7 @@ internal class UninstallerCommand : PipeCommandBase, IPipeCommand
     {
         // Payloads of type OldClientUninstallArgs carry a message type and extra info; any other
         // payload is read as a plain uninstaller path.
-        if (pipeCommand.Payloadtype == PayloadTypes.OldClientUninstallArgs)
+        if (pipeCommand.Payloadtype == PayloadTypes.OLD_CLIENT_UNINSTALL_ARGS)
         {
             SetUninstallerStatusWithMessage(pipeCommand);
             return Task.CompletedTask;

@@ -2,6 +2,7 @@ namespace Solvelia.SSLVPN.Core.Commands.Cloud;
 
 using Solvelia.SSLVPN.Commands;
 using Solvelia.SSLVPN.Models;
+using Solvelia.SSLVPN.Core.Stores;
 
 /// <summary>
 /// Reactions to connection connect

@@ -14,6 +14,6 @@ internal class GetLogCommand(IClientLogger _logger, IAsyncPipeHandler _asyncPipe
         var logList = await _logger.ReadAllLogDataAsync(10_000);
 
         // Senden
-        await _asyncPipeClient.SendPipeCommand(CommandTypes.SendLogToClient, PayloadTypes.Object, logList);
+        await _asyncPipeClient.SendPipeCommand(CommandTypes.CMD_CLIENT_LOG_GET, PayloadTypes.LOG_DATA_LIST, logList);
     }
 }

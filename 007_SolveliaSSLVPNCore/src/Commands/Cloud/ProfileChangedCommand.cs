@@ -15,8 +15,8 @@ internal class ProfileChangedCommand(IAppSettingsHandler _appSettingsHandler,
     /// </summary>
     private void RegisterStartup(Profile profile)
     {
-        if ((profile is not null && profile.Settings.Startup == SettingsType.DisabledOnced) ||
-            (profile is not null && profile.Settings.Startup == SettingsType.DisabledPermanent))
+        if ((profile is not null && profile.Settings.Startup == SettingsType.Deactivated) ||
+            (profile is not null && profile.Settings.Startup == SettingsType.Deactivated))
         {
             _clientRegistryProvider.RegisterStartup(false);
         }

@@ -2,6 +2,7 @@ namespace Solvelia.SSLVPN.Core.Commands.Cloud;
 
 using Solvelia.SSLVPN.Commands;
 using Solvelia.SSLVPN.RegistryProviders;
+using Solvelia.SSLVPN.Core.Stores;
 
 /// <summary>
 /// Deletes the connection from the registry before removing it from the store.

@@ -2,6 +2,7 @@ namespace Solvelia.SSLVPN.Core.Commands.Cloud;
 
 using Solvelia.SSLVPN.Commands;
 using Solvelia.SSLVPN.RegistryProviders;
+using Solvelia.SSLVPN.Core.Stores;
 
 internal class ResetConnectionPinCommand(IConnectionStore _connectionStore, IClientRegistryProvider _clientRegistryProvider) : PipeCommandBase
 {

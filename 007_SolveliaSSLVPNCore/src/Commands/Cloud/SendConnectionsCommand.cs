@@ -3,6 +3,7 @@ namespace Solvelia.SSLVPN.Core.Commands.Cloud;
 using Solvelia.SSLVPN.Commands;
 using Solvelia.SSLVPN.DTOs;
 using Solvelia.SSLVPN.Models;
+using Solvelia.SSLVPN.Core.Stores;
 
 /// <summary>
 /// Sends only non-system connections, as information DTOs, to the service.
@@ -16,7 +17,7 @@ internal class SendConnectionsCommand(IConnectionStore _connectionStore, IAsyncP
         var connectionsToSend = connections.Where(connection => connection.IsSystemConnection.Equals(false))
                                            .Select(connection => connection.ToInformationDTO()).ToList();
 
-        await _asyncPipeClient.SendPipeCommand(CommandTypes.ConnectionsRetrieved, PayloadTypes.Collection, connectionsToSend);
+        await _asyncPipeClient.SendPipeCommand(CommandTypes.CMD_CONNECTIONS_LOADED, PayloadTypes.CONNECTION_USER, connectionsToSend);
 
         // The list is cleared only after the send has been awaited.
         connectionsToSend.Clear();

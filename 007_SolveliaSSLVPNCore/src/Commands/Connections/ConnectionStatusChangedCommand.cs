@@ -5,6 +5,7 @@ using Solvelia.SSLVPN.Core.Aggregates;
 using Solvelia.SSLVPN.EventArguments;
 using Solvelia.SSLVPN.Logging.Loggers;
 using Solvelia.SSLVPN.Models;
+using Solvelia.SSLVPN.Core.Stores;
 
 /// <summary>
 /// Applies a status update from the service to the matching connection, then persists it and

@@ -2,6 +2,7 @@ namespace Solvelia.SSLVPN.Core.Commands.Connections;
 
 using Solvelia.SSLVPN.DataTransfere.Communication.Commands;
 using Solvelia.SSLVPN.DTOs;
+using Solvelia.SSLVPN.Core.Stores;
 
 /// <summary>
 /// Adds a connection received as a DTO from the service to the store.

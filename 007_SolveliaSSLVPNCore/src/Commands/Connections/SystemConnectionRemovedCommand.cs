@@ -1,6 +1,7 @@
 namespace Solvelia.SSLVPN.Core.Commands.Connections;
 
 using Solvelia.SSLVPN.Commands;
+using Solvelia.SSLVPN.Core.Stores;
 
 /// <summary>
 /// Removes a system connection from the store by the id carried as the payload.

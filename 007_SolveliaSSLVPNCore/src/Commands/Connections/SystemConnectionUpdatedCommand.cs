@@ -2,6 +2,7 @@ namespace Solvelia.SSLVPN.Core.Commands.Connections;
 
 using Solvelia.SSLVPN.DataTransfere.Communication.Commands;
 using Solvelia.SSLVPN.DTOs;
+using Solvelia.SSLVPN.Core.Stores;
 
 /// <summary>
 /// Replaces the stored connection with the one received as a DTO.

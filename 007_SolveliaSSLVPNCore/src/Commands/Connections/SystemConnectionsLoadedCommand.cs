@@ -1,6 +1,7 @@
 namespace Solvelia.SSLVPN.Core.Commands.Connections;
 
 using Solvelia.SSLVPN.Commands;
+using Solvelia.SSLVPN.Core.Stores;
 
 /// <summary>
 /// Wird Aufgerufen wenn System VPN Verbindungen geholt wurden und im ViewModell gesammelt

@@ -75,7 +75,7 @@ namespace Solvelia.SSLVPN.Core.Portable.DTOs
             return language switch
             {
                 "System" => LanguageCulture.System,
-                "Deutsch" => LanguageCulture.German,
+                "Deutsch" => LanguageCulture.Deutsch,
                 "English" => LanguageCulture.English,
                 _ => LanguageCulture.System
             };

@@ -4,6 +4,7 @@ using Solvelia.SSLVPN.Core.Portable.DTOs;
 using Solvelia.SSLVPN.Core.Portable.Extensions;
 using Solvelia.SSLVPN.Core.Portable.Services;
 using Solvelia.SSLVPN.Core.Stores;
+using Solvelia.SSLVPN.Core.Validation;
 using Solvelia.SSLVPN.DTOs;
 using Solvelia.SSLVPN.Enumerations;
 using Solvelia.SSLVPN.Logging.Loggers;
@@ -284,7 +285,7 @@ internal class PortableConnectionHandler : PortableConnectionHandlerBase, IConne
 		{
 			// Export failure is reported as an exception carrying the connection id and name, not
 			// as a return value.
-			throw new InvalidExportOperationException(ErrorCode.CONNECTIONS_EXPORT_FAILED, connection.Id, connection.Name);
+			throw new InvalidExportOperationException(ErrorCode.CONNHANDLER_EXPORT, connection.Id, connection.Name);
 		}
 	}
 
@@ -298,19 +299,19 @@ internal class PortableConnectionHandler : PortableConnectionHandlerBase, IConne
 	{
 		if (string.IsNullOrEmpty(path))
 		{
-			throw new InvalidImportOperationException(ErrorCode.CONNECTIONS_IMPORT_OPEN_FILEDILOG_AGRUMENT_NULL);
+			throw new InvalidImportOperationException(ErrorCode.CONNHANDLER_IMPORT_PATHNAME);
 		}
 
 		if (!File.Exists(path))
 		{
-			throw new InvalidImportOperationException(ErrorCode.CONNECTIONS_IMPORT_OPEN_FILEDILOG_NO_FILE);
+			throw new InvalidImportOperationException(ErrorCode.CONNHANDLER_IMPORT_NOSUCHFILE);
 		}
 
 		// The name is checked before the file is parsed, so an invalid name fails without reading
 		// the import file.
 		if (!_validator.Validate("checkWindowsConvention", name))
 		{
-			throw new InvalidImportOperationException(ErrorCode.CONNECTIONS_IMPORT_CHECK_CLIENT_NAMING);
+			throw new InvalidImportOperationException(ErrorCode.GUIDED_INVALID_NAMING_CONVERTION);
 		}
 
 		ConnectionDTO? connectionDTO = null;
@@ -319,12 +320,12 @@ internal class PortableConnectionHandler : PortableConnectionHandlerBase, IConne
 		// exception below.
 		switch (type)
 		{
-			case Enumerations.ImportTypeEnum.OpenVPN:
+			case Enumerations.ImportTypeEnum.Ovpn:
 				await _clientLogger.LogInfo("Import Connection - Fetching OPVN connection data for " + name);
 				connectionDTO = _importData.FromOvpn(path, name, isSystemConection);
 				break;
 
-			case Enumerations.ImportTypeEnum.WireGuard:
+			case Enumerations.ImportTypeEnum.Wireguard:
 				await _clientLogger.LogInfo("Import Connection - Fetching WireGuard connection data for " + name);
 				connectionDTO = _importData.FromWireguard(path, name, isSystemConection);
 				break;
@@ -334,7 +335,7 @@ internal class PortableConnectionHandler : PortableConnectionHandlerBase, IConne
 		// key.
 		if (connectionDTO is null || string.IsNullOrEmpty(connectionDTO.Id))
 		{
-			throw new InvalidConnectionObjectException(ErrorCode.CONNECTIONS_IMPORT_CONNECTION_NOT_FOUND);
+			throw new InvalidConnectionObjectException(ErrorCode.CONNHANDLER_IMPORT_NOSUCHFILE);
 		}
 
 		var connection = connectionDTO.ToConnection();

@@ -72,7 +72,7 @@ internal class PortableConnectionHandlerBase
 	{
 		if (connection is null)
 		{
-			throw new InvalidConnectionOperationException(ErrorCode.CONNECTIONS_CONNECTION_NULL_REFERENCE);
+			throw new InvalidConnectionOperationException(ErrorCode.CONNECTION_OBJECT_IS_EMPTY);
 		}
 
 		// Every newly added connection is stamped with this version, whatever value it carried
@@ -97,7 +97,7 @@ internal class PortableConnectionHandlerBase
 	{
 		if (connection is null)
 		{
-			throw new InvalidConnectionOperationException(ErrorCode.CONNECTIONS_CONNECTION_NULL_REFERENCE);
+			throw new InvalidConnectionOperationException(ErrorCode.CONNECTION_OBJECT_IS_EMPTY);
 		}
 
 		// Updates follow the same encryption flag as adds, so a row is always written in the form

@@ -5,6 +5,7 @@ using Solvelia.SSLVPN.Core.Portable.Data;
 using Solvelia.SSLVPN.Core.Portable.Handler;
 using Solvelia.SSLVPN.Core.Stores;
 using Solvelia.SSLVPN.Core.Utilities;
+using Solvelia.SSLVPN.Worker.Mappers;
 using Solvelia.SSLVPN.EventArguments;
 using Solvelia.SSLVPN.Logging.Loggers;
 using Solvelia.SSLVPN.Models;
@@ -133,7 +134,7 @@ namespace Solvelia.SSLVPN.Core.Portable.Services
 
 			// A faulted status wipes stored user name and password and turns off auto reconnect
 			// and connect on startup, so a bad credential is not retried on its own.
-			if (args.Status == ConnectionStatus.Faulted)
+			if (args.Status == ConnectionStatus.AuthFailed)
 			{
 				await EmptyAndUpdateUserCredentials(connectionObject);
 			}
@@ -383,7 +384,7 @@ namespace Solvelia.SSLVPN.Core.Portable.Services
 		{
 			// Faulted or Aborted connections are never restarted, which keeps credential faults
 			// and user aborts from looping.
-			if (connection.Status.Equals(ConnectionStatus.Faulted) || connection.Status.Equals(ConnectionStatus.Aborted))
+			if (connection.Status.Equals(ConnectionStatus.AuthFailed) || connection.Status.Equals(ConnectionStatus.Disconnected))
 			{
 				return;
 			}
@@ -443,7 +444,7 @@ namespace Solvelia.SSLVPN.Core.Portable.Services
 		{
 
 			// A faulted connector gets no RemoveFwpm here, and no reconnect is tried.
-			if (connection.Status == ConnectionStatus.Faulted)
+			if (connection.Status == ConnectionStatus.AuthFailed)
 			{
 				CleanConnector(connector);
 				await InvokeConnectionStatusChanged(connector, connection);
@@ -607,7 +608,7 @@ namespace Solvelia.SSLVPN.Core.Portable.Services
 		}
 
 		public IConnector CreateConnector(int connectorNum, Connection connection) =>
-		ConnectorFactory.CreateConnectorInstance(connection.ImportType == ImportTypeEnum.Manual && connectorNum != -1 ? 5 : connectorNum, connection, LogDataAdded, true) ?? throw new ArgumentException("Maximum connections limit was reached.");
+		ConnectorFactory.CreateConnectorInstance(connection.ImportType == ImportTypeEnum.Wireguard && connectorNum != -1 ? 5 : connectorNum, connection, LogDataAdded, true) ?? throw new ArgumentException("Maximum connections limit was reached.");
 
 		public async Task ConnectAsync(Connection connection, IConnector connector)
 		{

@@ -1,0 +1,6 @@
+namespace Solvelia.SSLVPN.Core.ComandLine;
+
+public interface ICommandLineParser
+{
+    public ValueTask<CliOptions> ParseAsync(string[] args);
+}
