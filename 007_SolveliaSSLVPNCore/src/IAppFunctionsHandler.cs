@@ -27,4 +27,6 @@ public interface IAppFunctionsHandler
     public void SetEnrollment(EnrollmentArgs args);
     public void InvokeNetworkChanged(NetworkConnectivity connectivity);
     public void SetUpdaterStatus(UpdaterStatusArgs args);
+    public Task StartUpdate();
+    public Task UpdateCanceled();
 }

@@ -156,4 +156,5 @@ public enum ErrorCode
     MULTI_IMPORT_ERROR, //[C#][Shows that the multi import function has occurred an error while execute]
     MIGRATION_CONNECTIONS_COULD_NOT_IMPORT, //[C#][Shows that a connection of AppData (old client) could not be imported to the new client]
     MIGRATION_SUCCESS, //[C#][Shows that a migration for a connection is done]
+    ENABLE_PORTABLE_FNC, //[WPF][Shows that the option is not available in the portable edition]
 }

@@ -25,5 +25,7 @@ public enum ErrorTypes
   /// The close variants keep the warning and failure levels and also mark the message as closing.
   /// </summary>
   ERROR_WARNING_CLOSE,
-  ERROR_FAILURE_CLOSE
+  ERROR_FAILURE_CLOSE,
+  ERROR_INVALID_CERT,
+  ERROR_INVALID_KEY
 }

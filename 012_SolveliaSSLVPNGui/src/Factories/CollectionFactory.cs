@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Solvelia.SSLVPN.Core.Aggregates;
 using Solvelia.SSLVPN.Enumerations;
+using Solvelia.SSLVPN.Gui.Entities;
 using Solvelia.SSLVPN.Gui.Enumerations;
 using Solvelia.SSLVPN.Gui.Extensions;
 using Solvelia.SSLVPN.Logging.Enumerations;
@@ -118,8 +119,8 @@ internal sealed class CollectionFactory
     {
         return new List<string>
         {
-            LogPageLevelEnum.Verbose.GetLogLevelString(),
-            LogPageLevelEnum.Debug.GetLogLevelString()
+            LogPageLevelEnum.All.GetLogLevelString(),
+            LogPageLevelEnum.ErrorWarning.GetLogLevelString()
         };
     }
 
@@ -127,10 +128,10 @@ internal sealed class CollectionFactory
     {
         return new List<string>
         {
-            LogTag.Info.GetLogTagString(),
-            LogTag.Warning.GetLogTagString(),
-            LogTag.Error.GetLogTagString(),
-            LogTag.Security.GetLogTagString()
+            LogTag.All.GetLogTagString(),
+            LogTag.Client.GetLogTagString(),
+            LogTag.Connection.GetLogTagString(),
+            LogTag.Service.GetLogTagString()
         };
     }
 
@@ -141,9 +142,9 @@ internal sealed class CollectionFactory
     {
         return new List<string>
         {
-            LogTag.Info.GetLogTagString(),
-            LogTag.Warning.GetLogTagString(),
-            LogTag.Error.GetLogTagString()
+            LogTag.All.GetLogTagString(),
+            LogTag.Client.GetLogTagString(),
+            LogTag.Connection.GetLogTagString()
         };
     }
 

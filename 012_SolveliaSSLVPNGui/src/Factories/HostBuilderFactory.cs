@@ -20,7 +20,6 @@ using Solvelia.SSLVPN.Gui.Layouts;
 using Solvelia.SSLVPN.Gui.Pages.Import;
 using Solvelia.SSLVPN.Gui.States;
 using Solvelia.SSLVPN.Gui.Stores;
-using Solvelia.SSLVPN.Win32.Services;
 
 namespace Solvelia.SSLVPN.Gui.Factories
 {

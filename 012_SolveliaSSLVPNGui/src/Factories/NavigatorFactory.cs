@@ -10,7 +10,6 @@ using Solvelia.SSLVPN.Gui.Pages.Diagnosis;
 using Solvelia.SSLVPN.Gui.Pages.Editor;
 using Solvelia.SSLVPN.Gui.Pages.Guided;
 using Solvelia.SSLVPN.Gui.Pages.Guided.CertificatesStep;
-using Solvelia.SSLVPN.Gui.Pages.Guided.ImportStep;
 using Solvelia.SSLVPN.Gui.Pages.Guided.OptionsStep;
 using Solvelia.SSLVPN.Gui.Pages.Guided.RemoteHostsStep;
 using Solvelia.SSLVPN.Gui.Pages.Guided.SummaryStep;
@@ -155,8 +154,8 @@ namespace Solvelia.SSLVPN.Gui.Factories
                 connectionObject,
                 HomePageCommandFactory.CreateResetLoginDataCommand(serviceProvider),
                 HomePageCommandFactory.CreateCloseResetLoginDataCommand(serviceProvider),
-                usernameErrorType: ErrorTypes.ERROR_UNKNOWN,
-                header: connectionObject.Connection.Name);
+                errorType: ErrorTypes.ERROR_UNKNOWN,
+                connectionName: connectionObject.Connection.Name);
         }
 
         /// <summary>

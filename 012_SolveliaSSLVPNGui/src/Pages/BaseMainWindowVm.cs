@@ -13,7 +13,6 @@ using Solvelia.SSLVPN.Gui.Factories.ViewModelFactories.ContextWrappers.MainWindo
 using Solvelia.SSLVPN.Gui.Layouts;
 using Solvelia.SSLVPN.Gui.Navigators;
 using Solvelia.SSLVPN.Gui.Pages.Home;
-using Solvelia.SSLVPN.Gui.Services;
 using Solvelia.SSLVPN.Gui.States;
 using Solvelia.SSLVPN.Gui.Stores;
 using Solvelia.SSLVPN.Logging.Loggers;
@@ -151,7 +150,7 @@ namespace Solvelia.SSLVPN.Gui.Pages
         return false;
       }
 
-      if (connectionObject.Connection.Status != ConnectionStatus.connected)
+      if (connectionObject.Connection.Status != ConnectionStatus.Connected)
       {
         return false;
       }
@@ -220,7 +219,7 @@ namespace Solvelia.SSLVPN.Gui.Pages
 
       await _applicationStore.SetCollapsedStateAsync(false);
       await _applicationStore.ExpandApplicationAsync();
-      await _navigatorState.SetErrorAsync(ErrorTypes.ERROR_WARNING, ApplicationResourceExtension.GetErrorString(ErrorCode.ERROR_CODE_ROUTINE_SHUTDOWN_OUTSTANDING_CONNECTION));
+      await _navigatorState.SetErrorAsync(ErrorTypes.ERROR_WARNING, ApplicationResourceExtension.GetErrorString(ErrorCode.BLOCK_SHUTDOWN));
       _blockShutdownModalNavigator.Navigate();
     }
 
@@ -259,7 +258,7 @@ namespace Solvelia.SSLVPN.Gui.Pages
         return true;
       }
 
-      if (connectionObject.Connection.ImportType == ImportTypeEnum.BINARY &&
+      if (connectionObject.Connection.ImportType == ImportTypeEnum.Wireguard &&
           connectionObject.HasPin)
       {
         _minToMaxSizeNavigator.Navigate();
@@ -282,7 +281,7 @@ namespace Solvelia.SSLVPN.Gui.Pages
 
     private bool ShouldCreatePin(ConnectionObject connectionObject)
     {
-      if (connectionObject.Connection.ImportType != ImportTypeEnum.BINARY)
+      if (connectionObject.Connection.ImportType != ImportTypeEnum.Wireguard)
       {
         return false;
       }

@@ -2,7 +2,6 @@ using Solvelia.SSLVPN.Gui.Enumerations;
 using Solvelia.SSLVPN.Gui.Extensions;
 using Solvelia.SSLVPN.Gui.Layouts;
 using Solvelia.SSLVPN.Gui.Pages.Home;
-using Solvelia.SSLVPN.Gui.Themes;
 using System.Windows;
 
 namespace Solvelia.SSLVPN.Gui.Pages

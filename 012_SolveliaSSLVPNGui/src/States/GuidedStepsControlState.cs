@@ -75,7 +75,7 @@ internal class GuidedStepsControlState : StateBase
     public void SetConnectionType(ImportTypeEnum importTypeEnum)
     {
         _connectionCreationObject.ImportType = importTypeEnum;
-        if (importTypeEnum == ImportTypeEnum.SSLVPN)
+        if (importTypeEnum == ImportTypeEnum.Ovpn)
         {
             _connectionCreationObject.WgConfig = null;
             _connectionCreationObject.InitializeSslVpnConfig();

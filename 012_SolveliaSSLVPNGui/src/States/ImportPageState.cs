@@ -15,7 +15,7 @@ internal class ImportPageState : StateBase
     /// </summary>
     public void Dispose()
     {
-        ConfigurationImportType = ImportTypeEnum.SSLVPN;
+        ConfigurationImportType = ImportTypeEnum.Ovpn;
         ConfigurationImportPath = string.Empty;
         ConfigurationName = string.Empty;
         ConfigurationIsSystem = false;

@@ -12,7 +12,7 @@ internal class LogPageState : StateBase
 
     private LogTag _selectedLogTag;
 
-    private LogMaxRowEnum _selectedRows = LogMaxRowEnum.Fourtyeth;
+    private LogMaxRowEnum _selectedRows = LogMaxRowEnum.FIFTY;
 
     #region RaisePropertyChanged
     public LogPageLevelEnum SelectedLogLevel => _selectedLogLevel;
@@ -37,10 +37,10 @@ internal class LogPageState : StateBase
     {
         if (new Dictionary<string, LogTag>
         {
-                { ApplicationResourceExtension.GetLogTagString(LogTag.Metrics), LogTag.Metrics },
-                { ApplicationResourceExtension.GetLogTagString(LogTag.Frontend), LogTag.Frontend },
-                { ApplicationResourceExtension.GetLogTagString(LogTag.Backend), LogTag.Backend },
-                { ApplicationResourceExtension.GetLogTagString(LogTag.Undefined), LogTag.Undefined }
+                { ApplicationResourceExtension.GetLogTagString(LogTag.Connection), LogTag.Connection },
+                { ApplicationResourceExtension.GetLogTagString(LogTag.Client), LogTag.Client },
+                { ApplicationResourceExtension.GetLogTagString(LogTag.Service), LogTag.Service },
+                { ApplicationResourceExtension.GetLogTagString(LogTag.All), LogTag.All }
 
         }.TryGetValue(selectedLogTag, out LogTag logTag))
         {
@@ -59,12 +59,12 @@ internal class LogPageState : StateBase
     {
         LogMaxRowEnum logMaxRows = selecetedMaxLogRows switch
         {
-            "15" => LogMaxRowEnum.Fiveth,
-            "50" => LogMaxRowEnum.Fourtyeth,
-            "100" => LogMaxRowEnum.Hundered,
-            "500" => LogMaxRowEnum.FiveHundered,
-            "1000" => LogMaxRowEnum.Thousand,
-            _ => LogMaxRowEnum.Fourtyeth,
+            "15" => LogMaxRowEnum.FIFTEEN,
+            "50" => LogMaxRowEnum.FIFTY,
+            "100" => LogMaxRowEnum.HUNDRED,
+            "500" => LogMaxRowEnum.FIVEHUNDRED,
+            "1000" => LogMaxRowEnum.THOUSAND,
+            _ => LogMaxRowEnum.FIFTY,
         };
 
         _selectedRows = logMaxRows;

@@ -35,9 +35,9 @@ namespace Solvelia.SSLVPN.Gui.States
     /// <summary>
     /// Synchronous; sets the error before a modal is navigated to so that modal can read it.
     /// </summary>
-    public ValueTask SetErrorAsync(ErrorTypes errorType, string errorMessage)
+    public ValueTask SetErrorAsync(ErrorTypes errorType, string message)
     {
-      ErrorMessage = errorMessage;
+      ErrorMessage = message;
       ErrorType = errorType;
       return ValueTask.CompletedTask;
     }

@@ -34,6 +34,32 @@ public class AppSettings : SettingsBase
     public bool StartMinimalGui { get; set; }
     public bool BlockPasswordReset { get; set; }
 
+    public AppSettings()
+    {
+    }
+
+    /// <summary>
+    /// A copy to change without touching the stored instance; the password is copied too.
+    /// </summary>
+    public AppSettings(AppSettings other)
+    {
+        Language = other.Language;
+        Display = other.Display;
+        Migration = other.Migration;
+        Startup = other.Startup;
+        BlockShutdown = other.BlockShutdown;
+        Popup = other.Popup;
+        Minimize = other.Minimize;
+        LastConnection = other.LastConnection;
+        ShowFlyout = other.ShowFlyout;
+        AllowMultiConnections = other.AllowMultiConnections;
+        MinimizedStartup = other.MinimizedStartup;
+        IsSecure = other.IsSecure;
+        AppPassword = other.AppPassword.Copy();
+        StartMinimalGui = other.StartMinimalGui;
+        BlockPasswordReset = other.BlockPasswordReset;
+    }
+
     /// <summary>
     /// Converts the settings into their stored form, the inverse of <see cref="AppSettingsDTO.ToAppSettings"/>.
     /// </summary>

@@ -20,6 +20,18 @@ public class SystemSettings : SettingsBase
     /// </summary>
     public bool ShowUpdateDialog { get; set; } = true;
 
+    public SystemSettings()
+    {
+    }
+
+    public SystemSettings(SystemSettings other)
+    {
+        AutoUpdate = other.AutoUpdate;
+        PreventDnsLeaks = other.PreventDnsLeaks;
+        SplitDns = other.SplitDns;
+        ShowUpdateDialog = other.ShowUpdateDialog;
+    }
+
     public SystemSettingsDTO ToDTO()
     {
         return new SystemSettingsDTO

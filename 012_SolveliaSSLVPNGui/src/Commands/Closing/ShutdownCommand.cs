@@ -1,3 +1,5 @@
+using System.Windows;
+
 namespace Solvelia.SSLVPN.Gui.Commands.Closing;
 
 /// <summary>

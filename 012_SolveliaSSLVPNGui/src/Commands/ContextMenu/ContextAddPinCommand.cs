@@ -41,7 +41,7 @@ internal class ContextAddPinCommand : BaseCommandAsync
 
         if (_connectionObject is null)
         {
-            throw new OperationException(ErrorCode.ConnectionObjectNull);
+            throw new OperationException(ErrorCode.CONNECTION_OBJECT_IS_EMPTY);
         }
 
         // The main layout is shown first so the PIN modal opens over it rather than over whatever

@@ -54,7 +54,7 @@ internal class ContextConnectCommand : BaseCommandAsync
 
         if (_connectionObject is null)
         {
-            throw new InvalidConnectionOperationException(ErrorCode.ConnectionObjectNull, "");
+            throw new InvalidConnectionOperationException(ErrorCode.CONNECTION_OBJECT_IS_EMPTY, "");
         }
 
         // Checked before any dialog is shown, so an exceeded limit stops the command even when

@@ -44,7 +44,7 @@ internal class ContextDeletePinCommand : BaseCommandAsync
         {
             // A missing connection throws an OperationException with an error code, not an
             // ArgumentException as in the other context-menu commands.
-            throw new OperationException(ErrorCode.NoConnection);
+            throw new OperationException(ErrorCode.CONNECTION_OBJECT_IS_EMPTY);
         }
 
         // The main layout is shown first, because the PIN modal opens on top of it.

@@ -62,15 +62,15 @@ internal class ContextEditConnectionCommand : BaseCommandAsync
         string exceptionMessage;
         // An inner exception's message is shown only when the error is of the Exception kind;
         // every other error uses the generic validation-failed text.
-        if (exception?.Message != null && exception.Message == ConfigErrorMessage.Exception)
+        if (exception?.Message != null && exception.Message == ConfigErrorMessage.Other)
         {
             // Even in the Exception case, a missing inner exception falls back to the generic
             // text, so the message is never null.
-            exceptionMessage = exception?.Exception?.Message ?? ErrorCode.KeyForConfigValidationFailed.GetErrorString();
+            exceptionMessage = exception?.Exception?.Message ?? ErrorCode.CONNHANDLER_IMPORT_MISSING_OR_FORMAT.GetErrorString();
         }
         else
         {
-            exceptionMessage = ErrorCode.KeyForConfigValidationFailed.GetErrorString();
+            exceptionMessage = ErrorCode.CONNHANDLER_IMPORT_MISSING_OR_FORMAT.GetErrorString();
         }
 
         throw new InvalidOperationException(exceptionMessage);
@@ -217,7 +217,7 @@ internal class ContextEditConnectionCommand : BaseCommandAsync
     {
         if (validConfig.Config == null)
         {
-            throw new GuidedStepException(ErrorCode.NullReferenceException);
+            throw new GuidedStepException(ErrorCode.GUIDED_INVALID_SSL_VPN_CONFIG_NULL);
         }
 
         // The cast is valid only because the caller uses this method only for OVPN imports.
@@ -255,13 +255,13 @@ internal class ContextEditConnectionCommand : BaseCommandAsync
         var validator = new Validator(_logProvider);
         // Any type other than OVPN is validated as WireGuard; the second argument is passed as
         // false.
-        ValidatedConfig? validConfig = editorVm.ConnectionObject!.Connection.ImportType == ImportTypeEnum.OVPN ? validator.IsValidOVPNConfig(input) : validator.IsValidWireguardConfig(input, false);
+        ValidatedConfig? validConfig = editorVm.ConnectionObject!.Connection.ImportType == ImportTypeEnum.Ovpn ? validator.IsValidOVPNConfig(input) : validator.IsValidWireguardConfig(input, false);
 
         // should never happen, unless IsValidOVPNConfig method creation
         // process has changed.
         if (validConfig.Config == null)
         {
-            throw new GuidedStepException(ErrorCode.NullReferenceException);
+            throw new GuidedStepException(ErrorCode.GUIDED_INVALID_SSL_VPN_CONFIG_NULL);
         }
 
         // throw exception, when the configuration is not valid.
@@ -269,7 +269,7 @@ internal class ContextEditConnectionCommand : BaseCommandAsync
 
         // Changes go to a copy; the stored connection stays as it was until both updates run.
         Connection? connection = new Connection(editorVm.ConnectionObject.Connection);
-        if (editorVm.ConnectionObject!.Connection.ImportType == ImportTypeEnum.OVPN)
+        if (editorVm.ConnectionObject!.Connection.ImportType == ImportTypeEnum.Ovpn)
         {
             connection = GetCheckedOVPNConnnection(validConfig, connection);
         }

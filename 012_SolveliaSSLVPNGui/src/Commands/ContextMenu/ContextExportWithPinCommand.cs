@@ -60,7 +60,7 @@ internal class ContextExportWithPinCommand : BasePinCommand
         // check matching pins.
         if (!CompareBytes(inputPinSecure, Connection?.Pin))
         {
-            throw new OperationException(ErrorCode.PinsDoNotMatch);
+            throw new OperationException(ErrorCode.PIN_NOT_EAQUAL);
         }
     }
 
@@ -70,7 +70,7 @@ internal class ContextExportWithPinCommand : BasePinCommand
         if (_pinModalControlVm.Connection == null)
         {
             // The message is passed as the parameter name, since this constructor takes only that.
-            throw new ArgumentNullException(ErrorCode.NoConnection.GetErrorString());
+            throw new ArgumentNullException(ErrorCode.CONNECTION_OBJECT_IS_EMPTY.GetErrorString());
         }
 
         // check matching pins.

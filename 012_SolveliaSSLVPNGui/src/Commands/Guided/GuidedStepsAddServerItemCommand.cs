@@ -54,7 +54,7 @@ internal class GuidedStepsAddServerItemCommand : BaseCommandAsync
             return;
         }
 
-        throw new GuidedStepException(ErrorCode.GuidedStepsHostnameInvalid);
+        throw new GuidedStepException(ErrorCode.GUIDED_INVALID_REMOTE_HOST_NAME);
     }
 
     private async Task ValidateDNS()
@@ -66,7 +66,7 @@ internal class GuidedStepsAddServerItemCommand : BaseCommandAsync
         if (!valid.HasValue)
         {
             _logger.LogError("Invalid DNS entry '{name}'", _guidedStepsControlState.ServerToAdd.Name);
-            throw new GuidedStepException(ErrorCode.GuidedStepsDNSInvalidEntry);
+            throw new GuidedStepException(ErrorCode.GUIDED_INVALID_DNS_ENTRY);
         }
 
         await AddServerAsync();
@@ -76,7 +76,7 @@ internal class GuidedStepsAddServerItemCommand : BaseCommandAsync
         if (valid == false)
         {
             _logger.LogWarning("DNS entry '{name}' is not a valid IP or the hostname could not be resolved", _guidedStepsControlState.ServerToAdd.Name);
-            throw new GuidedStepException(ErrorCode.GuidedStepsDNSInvalidOrUnresolved);
+            throw new GuidedStepException(ErrorCode.GUIDED_WARNING_DNS_ENTRY);
         }
     }
 
@@ -88,7 +88,7 @@ internal class GuidedStepsAddServerItemCommand : BaseCommandAsync
             return;
         }
 
-        throw new GuidedStepException(ErrorCode.GuidedStepsAIPsInvalidIp);
+        throw new GuidedStepException(ErrorCode.GUIDED_INVALID_AIP_ENTRY);
     }
 
     private async Task AddServerAsync()

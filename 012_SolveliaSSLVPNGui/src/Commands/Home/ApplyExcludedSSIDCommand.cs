@@ -1,4 +1,5 @@
 using Solvelia.SSLVPN.Core;
+using Aggregates = Solvelia.SSLVPN.Core.Aggregates;
 using Solvelia.SSLVPN.Gui.Navigators;
 using Solvelia.SSLVPN.Gui.Pages.Home;
 

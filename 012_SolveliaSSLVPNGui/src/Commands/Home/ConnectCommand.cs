@@ -1,4 +1,5 @@
 using Solvelia.SSLVPN.Core;
+using Aggregates = Solvelia.SSLVPN.Core.Aggregates;
 using Solvelia.SSLVPN.Core.Extensions;
 using Solvelia.SSLVPN.Core.Stores;
 using Solvelia.SSLVPN.Gui.Factories.CommandFactories.ContextWrapper.HomePageCommanContextWrappers;
@@ -53,7 +54,7 @@ internal class ConnectCommand : BaseCommandAsync
         // checked once here.
         if (ConnectionObject == null)
         {
-            throw new Core.Exceptions.InvalidConnectionOperationException(Enumerations.ErrorCode.ConnectionNotFound, "");
+            throw new Core.Exceptions.InvalidConnectionOperationException(SSLVPN.Enumerations.ErrorCode.CONNECTION_OBJECT_IS_EMPTY, "");
         }
 
         // The limit check runs before any modal opens, so a user over the limit is never asked for

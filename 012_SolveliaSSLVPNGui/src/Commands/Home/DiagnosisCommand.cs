@@ -1,5 +1,6 @@
 using Solvelia.SSLVPN.Commands;
 using Solvelia.SSLVPN.Core;
+using Aggregates = Solvelia.SSLVPN.Core.Aggregates;
 
 namespace Solvelia.SSLVPN.Gui.Commands.Home;
 
@@ -23,6 +24,6 @@ internal class DiagnosisCommand : BaseCommandAsync
 
     protected override async Task ExecuteAsync(object parameter)
     {
-        await _asyncPipeClient.SendPipeCommand(CommandTypes.Diagnosis, PayloadTypes.Json, _connectionObject.Connection.ToInformationDTO());
+        await _asyncPipeClient.SendPipeCommand(CommandTypes.CMD_GET_DIAGNOSIS, PayloadTypes.CONNECTION_DTO, _connectionObject.Connection.ToInformationDTO());
     }
 }

@@ -113,7 +113,7 @@ internal class ModalConnectCommand : BaseCommandAsync
 
         if (_credentialsDialogModalVm?.Connection == null)
         {
-            throw new Core.Exceptions.InvalidConnectionOperationException(Enumerations.ErrorCode.ConnectionNotFound, "");
+            throw new Core.Exceptions.InvalidConnectionOperationException(SSLVPN.Enumerations.ErrorCode.CONNECTION_OBJECT_IS_EMPTY, "");
         }
 
         // At most 5 connections are allowed with multi-connections enabled, otherwise 1. For
@@ -122,7 +122,7 @@ internal class ModalConnectCommand : BaseCommandAsync
             (_connectionStore.ConnectionsInProgressCount >= 1 && !_appSettingsHandler.Settings.AllowMultiConnections))
         {
             int maximumConnections = _appSettingsHandler.Settings.AllowMultiConnections ? 5 : 1;
-            throw new Core.Exceptions.InvalidConnectionOperationException(Enumerations.ErrorCode.ConnectionLimitReached, maximumConnections.ToString());
+            throw new Core.Exceptions.InvalidConnectionOperationException(SSLVPN.Enumerations.ErrorCode.CONNHANDLER_LIMIT_REACHED, maximumConnections.ToString());
         }
 
         if (_credentialsDialogModalVm.SaveCredentials)

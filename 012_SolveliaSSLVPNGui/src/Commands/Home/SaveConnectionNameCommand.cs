@@ -40,7 +40,7 @@ internal class SaveConnectionNameCommand : BaseCommandAsync
         }
         catch
         {
-            throw new Exception(Enumerations.ErrorCode.ValidationErrorUmlauts.GetErrorString());
+            throw new Exception(SSLVPN.Enumerations.ErrorCode.DIALOG_RENAME_ERROR_ASCII.GetErrorString());
         }
 
         try
@@ -49,7 +49,7 @@ internal class SaveConnectionNameCommand : BaseCommandAsync
         }
         catch
         {
-            throw new Exception(Enumerations.ErrorCode.ValidationErrorOnWindowsConvention.GetErrorString());
+            throw new Exception(SSLVPN.Enumerations.ErrorCode.DIALOG_RENAME_ERROR_WINDOWS_CONVENTION.GetErrorString());
         }
     }
 
@@ -59,7 +59,7 @@ internal class SaveConnectionNameCommand : BaseCommandAsync
         // because the connection itself is in the store.
         if (_connectionStore.Connections.Where(connection => connection.Connection.Name == connnectionName).Any())
         {
-            throw new Exception(Enumerations.ErrorCode.ValidationConnctionAlreadyExisting.GetErrorString());
+            throw new Exception(SSLVPN.Enumerations.ErrorCode.DIALOG_RENAME_ERROR_ALREADY_EXISTING.GetErrorString());
         }
     }
 
@@ -69,7 +69,7 @@ internal class SaveConnectionNameCommand : BaseCommandAsync
 
         if (connection == null)
         {
-            throw new ArgumentException(Enumerations.ErrorCode.ValidationConnectionNotFound.GetErrorString());
+            throw new ArgumentException(SSLVPN.Enumerations.ErrorCode.DIALOG_RENAME_ERROR_NULL.GetErrorString());
         }
 
         string connectionName = _editConnectionNameModalVm.UserNameInput;

@@ -23,7 +23,7 @@ namespace Solvelia.SSLVPN.Gui.Commands.Information
         public override void Execute(object parameter)
         {
             string policy;
-            if (_applicationStore.Settings.Language == LanguageCulture.en)
+            if (_applicationStore.Settings.Language == LanguageCulture.English)
             {
                 policy = PRIVACY_POLICY_EN;
             }

@@ -31,7 +31,7 @@ namespace Solvelia.SSLVPN.Gui.Commands.Logging
             Clipboard.SetDataObject(String.Join(Environment.NewLine, _logsScrollViewerControlVm.GetCompleteLogFiltered()));
             await _pageState.SetErrorAsync(
                 Gui.Enumerations.ErrorTypes.ERROR_SUCCESS,
-                ApplicationResourceExtension.GetErrorString(ErrorCode.LOG_COPY_SUCCESSFUL)
+                ApplicationResourceExtension.GetErrorString(ErrorCode.LOG_COPY_SUCCESS)
             );
             // The message is set before navigating so the modal opens with it.
             _openErrorModal.Navigate();

@@ -57,7 +57,7 @@ namespace Solvelia.SSLVPN.Gui.Commands.Logging
             Clipboard.SetDataObject(String.Join(Environment.NewLine, list));
             await _pageState.SetErrorAsync(
                 ErrorTypes.ERROR_SUCCESS,
-                ApplicationResourceExtension.GetErrorString(ErrorCode.LOG_COPY_SUCCESSFUL)
+                ApplicationResourceExtension.GetErrorString(ErrorCode.LOG_COPY_SUCCESS)
             );
             _openErrorModal.Navigate();
         }

@@ -34,7 +34,7 @@ namespace Solvelia.SSLVPN.Gui.Commands.LoginData
         {
             if (Connection is null)
             {
-                throw new OperationException(ErrorCode.CONNECTION_NULL);
+                throw new OperationException(ErrorCode.CONNECTION_OBJECT_IS_EMPTY);
             }
 
             // If this throws, the modal stays open and CanExecuteNext stays unchanged.

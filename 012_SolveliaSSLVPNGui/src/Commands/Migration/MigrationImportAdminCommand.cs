@@ -10,7 +10,6 @@ using Solvelia.SSLVPN.Enumerations;
 using Solvelia.SSLVPN.Gui.Extensions;
 using Solvelia.SSLVPN.Gui.Pages.Migration.Steps;
 using Solvelia.SSLVPN.Gui.States;
-using Solvelia.SSLVPN.Localization;
 using Solvelia.SSLVPN.Models;
 
 namespace Solvelia.SSLVPN.Gui.Commands.Migration
@@ -67,7 +66,7 @@ namespace Solvelia.SSLVPN.Gui.Commands.Migration
             if (_migrationFailedConnections.Count > 0)
             {
                 string formattedConnections = string.Join(", ", _migrationFailedConnections);
-                var formattedErrorText = ApplicationResourceExtension.GetErrorString(ErrorCode.MIGRATION_CONNECTIONS_NOT_IMPORTED, formattedConnections);
+                var formattedErrorText = ApplicationResourceExtension.GetErrorString(ErrorCode.MIGRATION_CONNECTIONS_COULD_NOT_IMPORT, formattedConnections);
                 _exception(new Exception(formattedErrorText));
             }
             else
@@ -84,7 +83,7 @@ namespace Solvelia.SSLVPN.Gui.Commands.Migration
             item.Migration = true;
             item.MigrationEnabled = true;
 
-            Connection? connection = await ImportSingleFileAsync(ImportTypeEnum.FILE, item.ConfigPath, item.Name, item.IsSystemSelected);
+            Connection? connection = await ImportSingleFileAsync(ImportTypeEnum.Ovpn, item.ConfigPath, item.Name, item.IsSystemSelected);
             if (connection is null)
             {
                 item.Imported = false;

@@ -12,7 +12,6 @@ using Solvelia.SSLVPN.Enumerations;
 using Solvelia.SSLVPN.Gui.Extensions;
 using Solvelia.SSLVPN.Gui.Pages.Migration.Steps;
 using Solvelia.SSLVPN.Gui.States;
-using Solvelia.SSLVPN.Localization;
 using Solvelia.SSLVPN.Models;
 
 namespace Solvelia.SSLVPN.Gui.Commands.Migration
@@ -66,7 +65,7 @@ namespace Solvelia.SSLVPN.Gui.Commands.Migration
             if (_migrationFailedConnections.Count > 0)
             {
                 string formattedConnections = string.Join(", ", _migrationFailedConnections);
-                string formattedErrorText = ApplicationResourceExtension.GetErrorString(ErrorCode.MIGRATION_CONNECTIONS_NOT_IMPORTED, formattedConnections);
+                string formattedErrorText = ApplicationResourceExtension.GetErrorString(ErrorCode.MIGRATION_CONNECTIONS_COULD_NOT_IMPORT, formattedConnections);
                 _exception(new Exception(formattedErrorText));
             }
             else
@@ -82,7 +81,7 @@ namespace Solvelia.SSLVPN.Gui.Commands.Migration
             item.Migration = true;
 
             // isAdmin is always false here, so every import is a user connection.
-            Connection? connection = await ImportSingleFileAsync(ImportTypeEnum.FILE, item.ConfigPath, item.Name, false);
+            Connection? connection = await ImportSingleFileAsync(ImportTypeEnum.Ovpn, item.ConfigPath, item.Name, false);
             if (connection is null)
             {
                 item.Imported = false;

@@ -4,8 +4,6 @@ using Solvelia.SSLVPN.Core.Stores;
 using Solvelia.SSLVPN.Enumerations;
 using Solvelia.SSLVPN.Gui.Pages.OTP;
 using Solvelia.SSLVPN.Gui.States;
-using Solvelia.SSLVPN.Gui.ViewModels;
-using Solvelia.SSLVPN.Infrastructure.Commands;
 using Solvelia.SSLVPN.Models;
 
 namespace Solvelia.SSLVPN.Gui.Commands.OTP;
@@ -36,7 +34,7 @@ internal class OTPCloseCommand : BaseCommandAsync
         // Without a connection there is no Id to cancel against.
         if (Connection == null)
         {
-            throw new OperationException(ErrorCode.NullConnection);
+            throw new OperationException(ErrorCode.CONNECTION_OBJECT_IS_EMPTY);
         }
 
         // Cancel = true marks the request as an abort, and OTPValue is a fixed placeholder rather

@@ -52,7 +52,7 @@ namespace Solvelia.SSLVPN.Gui.Commands.OTP
         {
             if (Connection == null)
             {
-                throw new OperationException(ErrorCode.CONNECTION_NULL);
+                throw new OperationException(ErrorCode.CONNECTION_OBJECT_IS_EMPTY);
             }
 
             OTPDTO otpDto = new OTPDTO

@@ -1,7 +1,6 @@
 using Solvelia.SSLVPN.Core;
 using Solvelia.SSLVPN.Core.Aggregates;
 using Solvelia.SSLVPN.Gui.States;
-using Solvelia.SSLVPN.Infrastructure.Commands;
 
 namespace Solvelia.SSLVPN.Gui.Commands.Portable;
 

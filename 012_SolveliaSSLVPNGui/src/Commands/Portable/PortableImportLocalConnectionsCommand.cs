@@ -7,7 +7,6 @@ using Solvelia.SSLVPN.Core.Utilities;
 using Solvelia.SSLVPN.Enumerations;
 using Solvelia.SSLVPN.Gui.Factories.CommandFactories.ContextWrapper.PortableCommandContextWrapper;
 using Solvelia.SSLVPN.Gui.Navigators;
-using Solvelia.SSLVPN.Infrastructure.Commands;
 using Solvelia.SSLVPN.Logging.Loggers;
 using Solvelia.SSLVPN.Models;
 
@@ -57,7 +56,7 @@ internal class PortableImportLocalConnectionsCommand : PortableBaseCommand
             // XML. Names come from ExistingConnections, which is not refreshed between files in
             // one run.
             var connection = await _connectionHandler.ImportConnectionAsync(
-                config.EndsWith(".ovpn", StringComparison.OrdinalIgnoreCase) ? ImportTypeEnum.FileConnection : ImportTypeEnum.XMLFileConnection,
+                config.EndsWith(".ovpn", StringComparison.OrdinalIgnoreCase) ? ImportTypeEnum.Ovpn : ImportTypeEnum.Wireguard,
                 config,
                 ConfigReader.GetUniqueConnectionName(
                     Path.GetFileNameWithoutExtension(config),

@@ -1,7 +1,6 @@
 using Solvelia.SSLVPN.Core.Portable.DbContexts;
 using Solvelia.SSLVPN.Core.Stores;
 using Solvelia.SSLVPN.Gui.Navigators;
-using Solvelia.SSLVPN.Infrastructure.Commands;
 
 namespace Solvelia.SSLVPN.Gui.Commands.Portable;
 

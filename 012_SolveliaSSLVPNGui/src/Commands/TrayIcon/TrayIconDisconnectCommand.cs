@@ -39,7 +39,7 @@ internal class TrayIconDisconnectCommand : BaseCommandAsync
         // A null connection is reported as an error rather than ignored, so the user sees why
         // nothing happened.
         if (_connectionObject == null)
-            throw new ArgumentException(ErrorCode.NoConnectionSelected.GetErrorString());
+            throw new ArgumentException(ErrorCode.CUMSTOM_TRAY_ICON_NO_CONNECTION.GetErrorString());
 
         await _connectionHandler.DisconnectFromAsync(_connectionObject.Connection);
     }

@@ -1,7 +1,6 @@
 using Solvelia.SSLVPN.Core;
 using Solvelia.SSLVPN.Gui.Commands;
 using Solvelia.SSLVPN.Gui.Commands.Home;
-using Solvelia.SSLVPN.Gui.Commands.Logs;
 using Solvelia.SSLVPN.Gui.Delegates;
 using Solvelia.SSLVPN.Gui.Factories.ViewModelFactories;
 using Solvelia.SSLVPN.Gui.Navigators;

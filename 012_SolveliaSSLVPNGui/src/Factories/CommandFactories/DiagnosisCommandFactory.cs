@@ -1,9 +1,6 @@
 using Solvelia.SSLVPN.Core;
 using Solvelia.SSLVPN.Core.Aggregates;
 using Solvelia.SSLVPN.Gui.Commands;
-using Solvelia.SSLVPN.Gui.Commands.Editor;
-using Solvelia.SSLVPN.Gui.Commands.Editor.EditorAuthenticationMethodContextMenu;
-using Solvelia.SSLVPN.Gui.Commands.Editor.EditorVerificationMode;
 using Solvelia.SSLVPN.Gui.Commands.Home;
 using Solvelia.SSLVPN.Gui.Delegates;
 using Solvelia.SSLVPN.Gui.Navigators;
@@ -12,8 +9,6 @@ using Solvelia.SSLVPN.Gui.Pages.Home;
 using Solvelia.SSLVPN.Gui.States;
 using Solvelia.SSLVPN.Gui.Stores;
 using Solvelia.SSLVPN.Logging.Loggers;
-using Solvelia.SSLVPN.Logging.Managers;
-using Solvelia.SSLVPN.Logging.Managers.Archiver;
 using Microsoft.Extensions.DependencyInjection;
 using System;
 

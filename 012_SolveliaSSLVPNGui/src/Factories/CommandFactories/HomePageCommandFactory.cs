@@ -12,7 +12,6 @@ using Solvelia.SSLVPN.Gui.Factories.CommandFactories.ContextWrapperFactories;
 using Solvelia.SSLVPN.Gui.Pages;
 using Solvelia.SSLVPN.Gui.Pages.Home;
 using Solvelia.SSLVPN.Gui.Pages.Modals;
-using Solvelia.SSLVPN.Gui.Pages.Navigator.Home;
 using Solvelia.SSLVPN.Gui.Pages.Pin;
 using Solvelia.SSLVPN.Gui.Pages.Settings;
 using Solvelia.SSLVPN.Gui.Stores;

@@ -7,7 +7,6 @@ using Solvelia.SSLVPN.Gui.Commands.Portable;
 using Solvelia.SSLVPN.Gui.Delegates;
 using Solvelia.SSLVPN.Gui.Factories.CommandFactories.ContextWrapperFactories;
 using Solvelia.SSLVPN.Gui.Pages.Portable;
-using Solvelia.SSLVPN.Gui.Pages.Portable.Migration;
 using Solvelia.SSLVPN.Gui.Pages.Portable.Steps;
 using Solvelia.SSLVPN.Gui.States;
 using System;

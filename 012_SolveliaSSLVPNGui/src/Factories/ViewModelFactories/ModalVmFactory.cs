@@ -19,7 +19,6 @@ using Solvelia.SSLVPN.Gui.States;
 using Solvelia.SSLVPN.Gui.Stores;
 using Solvelia.SSLVPN.Models;
 using Solvelia.SSLVPN.Logging.Loggers;
-using Solvelia.SSLVPN.Win32.Helper;
 using Solvelia.SSLVPN.Gui.Pages.Settings.SettingsTabs;
 
 namespace Solvelia.SSLVPN.Gui.Factories.ViewModelFactories;
@@ -234,8 +233,8 @@ internal static class ModalVmFactory
 
     
     /// <summary>
-    /// This is currently identical to CreatePinModalControlVm, using the same command context
-    /// wrapper. Only the delete variant below uses a different wrapper.
+    /// Like CreatePinModalControlVm, but its submit command exports the connection once the PIN
+    /// matches.
     /// </summary>
     public static PinModalControlVm CreateExportWithPinModalControlVm(IServiceProvider serviceProvider, ConnectionObject connectionObject, PinCreationTypes pinCreationTypes)
     {
@@ -243,7 +242,7 @@ internal static class ModalVmFactory
             pinCreationTypes,
             ModalContextWrapperFactory.CreateHomePageModalStateContextWrapper(serviceProvider),
             connectionObject,
-            ModalContextWrapperFactory.CreatePinModalCommandContextWrapper(serviceProvider)
+            ModalContextWrapperFactory.CreatePinExportModalCommandContextWrapper(serviceProvider)
         );
     }
 

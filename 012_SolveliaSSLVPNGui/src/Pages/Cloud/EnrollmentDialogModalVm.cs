@@ -26,8 +26,8 @@ namespace Solvelia.SSLVPN.Gui.Pages.Cloud
             // applying replaces it; no status at all gives the unknown style.
             get => _applicationStore.CloudStatus?.ConnectionInformations.Status switch
             {
-                CloudStatus.CLOUD_OKAY => ErrorTypes.ERROR_WARNING,
-                CloudStatus.CLOUD_TOKEN_WARN => ErrorTypes.ERROR_WARNING,
+                CloudStatus.CONNECTED => ErrorTypes.ERROR_WARNING,
+                CloudStatus.DATA_RECEIVED => ErrorTypes.ERROR_WARNING,
                 _ => ErrorTypes.ERROR_UNKNOWN
             };
         }
@@ -38,8 +38,8 @@ namespace Solvelia.SSLVPN.Gui.Pages.Cloud
             // anything else as a new enrollment.
             get => _applicationStore.CloudStatus?.ConnectionInformations.Status switch
             {
-                CloudStatus.CLOUD_OKAY => "OVERRIDE_ENROLLMENT".GetString(),
-                CloudStatus.CLOUD_TOKEN_WARN => "OVERRIDE_ENROLLMENT".GetString(),
+                CloudStatus.CONNECTED => "OVERRIDE_ENROLLMENT".GetString(),
+                CloudStatus.DATA_RECEIVED => "OVERRIDE_ENROLLMENT".GetString(),
                 _ => "NEW_ENROLLMENT".GetString()
             };
         }

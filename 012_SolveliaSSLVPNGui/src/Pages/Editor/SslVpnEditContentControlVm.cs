@@ -90,7 +90,7 @@ namespace Solvelia.SSLVPN.Gui.Pages.Editor
 
 			// The import command is chosen once, here; a connection whose import type changes
 			// later keeps the command picked at construction.
-			ImportCertifiacteCommand = _connectionObject.Connection.ImportType == ImportTypeEnum.TYPE_CERTIFICATE ?
+			ImportCertifiacteCommand = _connectionObject.Connection.ImportType == ImportTypeEnum.Ovpn ?
 				navigationContextWrapper.NavigateImportNewCertificateCommand(_connectionObject, ExceptionCallback) :
 				navigationContextWrapper.NavigateKeyPairControlCommand(_connectionObject, ExceptionCallback);
 
@@ -170,7 +170,7 @@ namespace Solvelia.SSLVPN.Gui.Pages.Editor
 			// WireGuard configurations are rebuilt from the serialized DTO, with the preshared key
 			// and certificate filled from the stored secure strings, so the editor shows them in
 			// clear text.
-			if (connectionObject.Connection.ImportType == ImportTypeEnum.TYPE_WIREGUARD)
+			if (connectionObject.Connection.ImportType == ImportTypeEnum.Wireguard)
 			{
 				if (JsonConvert.DeserializeObject<WireguardConfig>(connectionObject.Connection.ToSafeDTO().Config) is not WireguardConfig wireguardConfig)
 				{
@@ -182,10 +182,10 @@ namespace Solvelia.SSLVPN.Gui.Pages.Editor
 				wireguardConfig.PresharedKey = connectionObject.Connection.RootCa.ConvertToUnsecureString();
 				wireguardConfig.Cert = connectionObject.Connection.PublicKey.ConvertToUnsecureString();
 
-				return wireguardConfig.AsString(dtlsOnly: false, apply: false);
+				return wireguardConfig.AsString();
 			}
 
-			return connectionObject.Connection.ConnectionConfigAsString(dtlsOnly: false);
+			return connectionObject.Connection.ConnectionConfigAsString();
 		}
 
 		private async void UpdateConnectionConfig(ConnectionObject connectionObject)
@@ -195,7 +195,7 @@ namespace Solvelia.SSLVPN.Gui.Pages.Editor
 				// A successful reload also opens a success modal, so every matching store update
 				// shows a message to the user.
 				ConfigLines = GetConfig(connectionObject).TrimEnd();
-				await _editorPageState.SetErrorAsync(ErrorTypes.ERROR_SUCCESS, ErrorCode.CODE_0025.GetErrorString());
+				await _editorPageState.SetErrorAsync(ErrorTypes.ERROR_SUCCESS, ErrorCode.CONNECTION_EDIT_SUCCESS.GetErrorString());
 				_openErrorModalNavigator.Navigate();
 			}
 			catch (Exception ex)

@@ -30,10 +30,10 @@ namespace Solvelia.SSLVPN.Gui.Pages.Guided
         {
             // Reads false whenever SSL VPN import is restricted, even if the stored type is
             // OpenVpn, so NextCommand then takes the WireGuard route.
-            get => SslVpnIsEnabled && NewConnection.ImportType == ImportTypeEnum.OpenVpn;
+            get => SslVpnIsEnabled && NewConnection.ImportType == ImportTypeEnum.Ovpn;
             set
             {
-                _guidedStepsControlState.SetConnectionType(value ? ImportTypeEnum.OpenVpn : ImportTypeEnum.WireGuardVpn);
+                _guidedStepsControlState.SetConnectionType(value ? ImportTypeEnum.Ovpn : ImportTypeEnum.Wireguard);
                 OnPropertyChanged(nameof(IsSslVpn));
                 // NextCommand depends on IsSslVpn, so the bound command has to be fetched again
                 // after the type changes.
@@ -106,7 +106,7 @@ namespace Solvelia.SSLVPN.Gui.Pages.Guided
         {
             // Any type other than OpenVpn is normalised to WireGuardVpn, so the state always holds
             // one of the two types the step can show.
-            _guidedStepsControlState.SetConnectionType(NewConnection.ImportType == ImportTypeEnum.OpenVpn ? ImportTypeEnum.OpenVpn : ImportTypeEnum.WireGuardVpn);
+            _guidedStepsControlState.SetConnectionType(NewConnection.ImportType == ImportTypeEnum.Ovpn ? ImportTypeEnum.Ovpn : ImportTypeEnum.Wireguard);
         }
 
         private void RegisterEvents()

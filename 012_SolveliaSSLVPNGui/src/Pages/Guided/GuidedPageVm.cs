@@ -65,7 +65,7 @@ namespace Solvelia.SSLVPN.Gui.Pages.Guided
         {
             // Every connection the store adds while this page is alive is reported through the
             // modal as a success, not as an error.
-            await _guidePageState.SetErrorAsync(ErrorTypes.ERROR_SUCCESS, ErrorCode.ERR_HOMESTEP_SUCCESS_CONNECTION_ADDED.GetErrorString(connectionObject.Connection.Name));
+            await _guidePageState.SetErrorAsync(ErrorTypes.ERROR_SUCCESS, ErrorCode.GUIDED_CONNECTION_ADDED.GetErrorString(connectionObject.Connection.Name));
             _openModalNavigator.Navigate();
         }
 

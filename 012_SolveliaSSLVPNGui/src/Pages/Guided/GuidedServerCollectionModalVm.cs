@@ -37,7 +37,7 @@ namespace Solvelia.SSLVPN.Gui.Pages.Guided
         /// Connections and DnsServers entries carry only a host, so the port field is hidden for
         /// them.
         /// </summary>
-        public bool ServerPortIsVisible => !(_serverCollectionTypes == ServerCollectionTypes.Connections || _serverCollectionTypes == ServerCollectionTypes.DnsServers);
+        public bool ServerPortIsVisible => !(_serverCollectionTypes == ServerCollectionTypes.AllowedIps || _serverCollectionTypes == ServerCollectionTypes.DnsServers);
 
         public string ServerPort
         {

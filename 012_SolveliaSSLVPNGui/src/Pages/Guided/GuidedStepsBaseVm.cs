@@ -53,7 +53,7 @@ namespace Solvelia.SSLVPN.Gui.Pages.Guided
             {
                 // Only a failed key check maps to the invalid key error; every other step error is
                 // shown as an invalid certificate.
-                var errorType = guidedStepException.Error == Solvelia.SSLVPN.Enumerations.ErrorCode.ERR_CHECK_KEY_FAILED
+                var errorType = guidedStepException.Error == Solvelia.SSLVPN.Enumerations.ErrorCode.GUIDED_INVALID_PRIVATE_KEY
                     ? ErrorTypes.ERROR_INVALID_KEY
                     : ErrorTypes.ERROR_INVALID_CERT;
 

@@ -13,7 +13,6 @@ using Solvelia.SSLVPN.Core.Stores;
 using Solvelia.SSLVPN.Enumerations.Connection;
 using Solvelia.SSLVPN.Gui.Extensions;
 using Solvelia.SSLVPN.Gui.Factories.ViewModelFactories.ContextWrappers.HomePageContextWrappers;
-using Solvelia.SSLVPN.Gui.ICommands;
 using Solvelia.SSLVPN.Gui.Stores;
 using Solvelia.SSLVPN.Models;
 using SkiaSharp;
@@ -58,7 +57,7 @@ internal class ConnectionDetailsControlVm : VmBase
             // Initialize keep the theme that was active when the control was created.
             var backgroundColor = new SolidColorPaint
             {
-                Color = _applicationStore.Settings.Display == Enumerations.Settings.DisplayMode.Dark
+                Color = _applicationStore.Settings.Display == SSLVPN.Enumerations.Settings.DisplayMode.Dark
                   ? new SKColor(246, 246, 247)
                   : new SKColor(84, 88, 97)
             };
@@ -91,7 +90,7 @@ internal class ConnectionDetailsControlVm : VmBase
         {
             Stroke = new SolidColorPaint
             {
-                Color = _applicationStore.Settings.Display == Enumerations.Settings.DisplayMode.Dark
+                Color = _applicationStore.Settings.Display == SSLVPN.Enumerations.Settings.DisplayMode.Dark
                   ? new SKColor(246, 246, 247)
                   : new SKColor(84, 88, 97),
                 StrokeThickness = .1f
@@ -132,18 +131,18 @@ internal class ConnectionDetailsControlVm : VmBase
         {
             CustomSeparators = GetSeparators(),
             AnimationsSpeed = TimeSpan.FromMilliseconds(0),
-            SeparatorsPaint = new SolidColorPaint(_applicationStore.Settings.Display == Enumerations.Settings.DisplayMode.Dark
+            SeparatorsPaint = new SolidColorPaint(_applicationStore.Settings.Display == SSLVPN.Enumerations.Settings.DisplayMode.Dark
                   ? new SKColor(246, 246, 247)
                   : new SKColor(84, 88, 97)),
             LabelsPaint = new SolidColorPaint
             {
-                Color = _applicationStore.Settings.Display == Enumerations.Settings.DisplayMode.Dark
+                Color = _applicationStore.Settings.Display == SSLVPN.Enumerations.Settings.DisplayMode.Dark
                   ? new SKColor(246, 246, 247)
                   : new SKColor(84, 88, 97)
             },
             NamePaint = new SolidColorPaint
             {
-                Color = _applicationStore.Settings.Display == Enumerations.Settings.DisplayMode.Dark
+                Color = _applicationStore.Settings.Display == SSLVPN.Enumerations.Settings.DisplayMode.Dark
                   ? new SKColor(246, 246, 247)
                   : new SKColor(84, 88, 97)
             },
@@ -153,24 +152,24 @@ internal class ConnectionDetailsControlVm : VmBase
         };
         _yAxis = new Axis
         {
-            SeparatorsPaint = new SolidColorPaint(_applicationStore.Settings.Display == Enumerations.Settings.DisplayMode.Dark
+            SeparatorsPaint = new SolidColorPaint(_applicationStore.Settings.Display == SSLVPN.Enumerations.Settings.DisplayMode.Dark
                   ? new SKColor(246, 246, 247)
                   : new SKColor(84, 88, 97)),
             LabelsPaint = new SolidColorPaint
             {
-                Color = _applicationStore.Settings.Display == Enumerations.Settings.DisplayMode.Dark
+                Color = _applicationStore.Settings.Display == SSLVPN.Enumerations.Settings.DisplayMode.Dark
                   ? new SKColor(246, 246, 247)
                   : new SKColor(84, 88, 97)
             },
             NamePaint = new SolidColorPaint
             {
-                Color = _applicationStore.Settings.Display == Enumerations.Settings.DisplayMode.Dark
+                Color = _applicationStore.Settings.Display == SSLVPN.Enumerations.Settings.DisplayMode.Dark
                   ? new SKColor(246, 246, 247)
                   : new SKColor(84, 88, 97)
             },
             ZeroPaint = new SolidColorPaint
             {
-                Color = _applicationStore.Settings.Display == Enumerations.Settings.DisplayMode.Dark
+                Color = _applicationStore.Settings.Display == SSLVPN.Enumerations.Settings.DisplayMode.Dark
                   ? new SKColor(246, 246, 247)
                   : new SKColor(84, 88, 97)
             },

@@ -20,7 +20,7 @@ internal class DeleteItemControlVm : VmBase
     /// <summary>
     /// Connected and connecting connections cannot be chosen for deletion.
     /// </summary>
-    public bool CanBeSelected => ConnectionObject.Connection.Status is not ConnectionStatus.ConnectedConnection and not ConnectionStatus.ConnectingConnection;
+    public bool CanBeSelected => ConnectionObject.Connection.Status is not ConnectionStatus.Connected and not ConnectionStatus.Connecting;
 
     private bool _selected;
     public bool Selected

@@ -1,5 +1,4 @@
 using Solvelia.SSLVPN.Core.Aggregates;
-using Solvelia.SSLVPN.Gui.Commands.Base;
 using Solvelia.SSLVPN.Gui.Delegates;
 using Solvelia.SSLVPN.Gui.Enumerations;
 using Solvelia.SSLVPN.Gui.Extensions;
@@ -89,7 +88,7 @@ internal class ExcludeIPsModalControlVm : VmBase
     /// </summary>
     private async void ExceptionCallback(Exception ex)
     {
-        await _homePageState.SetErrorAsync(ErrorTypes.ERROR_FAILURE, ApplicationResourceExtension.GetErrorString(Solvelia.SSLVPN.Enumerations.ErrorCode.CONNECTION_OPERATION, ex.Message));
+        await _homePageState.SetErrorAsync(ErrorTypes.ERROR_FAILURE, ApplicationResourceExtension.GetErrorString(Solvelia.SSLVPN.Enumerations.ErrorCode.INTERNAL_ERROR, ex.Message));
         _openErrorModalNavigator.Navigate();
     }
 

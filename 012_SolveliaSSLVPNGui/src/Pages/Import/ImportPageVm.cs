@@ -73,7 +73,7 @@ internal class ImportPageVm:VmBaseWithConnections
 
             // Clearing this flag falls back to WireGuard, so the import type always names one of
             // the two file kinds even when neither radio is set.
-            _importPageState.ConfigurationImportType = value ? ImportTypeEnum.SSLVPN : ImportTypeEnum.WIREGUARD;
+            _importPageState.ConfigurationImportType = value ? ImportTypeEnum.Ovpn : ImportTypeEnum.Wireguard;
             OnPropertyChanged(nameof(IsSslVpn));
             OnPropertyChanged(nameof(IsWgVpn));
             OnPropertyChanged(nameof(IsDirectoryVpn));
@@ -99,7 +99,7 @@ internal class ImportPageVm:VmBaseWithConnections
 
             // Clearing this flag falls back to SSLVPN; the import type therefore never holds a
             // value the file filter switch treats as unknown.
-            _importPageState.ConfigurationImportType = value ? ImportTypeEnum.WIREGUARD : ImportTypeEnum.SSLVPN;
+            _importPageState.ConfigurationImportType = value ? ImportTypeEnum.Wireguard : ImportTypeEnum.Ovpn;
             OnPropertyChanged(nameof(IsSslVpn));
             OnPropertyChanged(nameof(IsWgVpn));
             OnPropertyChanged(nameof(IsDirectoryVpn));
@@ -210,7 +210,7 @@ internal class ImportPageVm:VmBaseWithConnections
             _openModalNavigator.Navigate();
             return;
         }
-        await _importPageState.SetErrorAsync(ErrorTypes.ERROR_FAILURE, ErrorCode.UnknownException.GetErrorString(ex.Message));
+        await _importPageState.SetErrorAsync(ErrorTypes.ERROR_FAILURE, ErrorCode.INTERNAL_ERROR.GetErrorString(ex.Message));
         _openModalNavigator.Navigate();
     }
 
@@ -226,7 +226,7 @@ internal class ImportPageVm:VmBaseWithConnections
         // Set before SetErrorAsync so the type is already success while the message is being
         // stored.
         _importPageState.ErrorType = ErrorTypes.ERROR_SUCCESS;
-        await _importPageState.SetErrorAsync(ErrorTypes.ERROR_SUCCESS, ErrorCode.ImportSuccess.GetErrorString(connectionObject.Connection.Name));
+        await _importPageState.SetErrorAsync(ErrorTypes.ERROR_SUCCESS, ErrorCode.CONNHANDLER_IMPORT_SUCCESS.GetErrorString(connectionObject.Connection.Name));
         _openModalNavigator.Navigate();
     }
 
@@ -254,8 +254,8 @@ internal class ImportPageVm:VmBaseWithConnections
 
         string filter = _importPageState.ConfigurationImportType switch
         {
-            ImportTypeEnum.SSLVPN => "OpenVPN Config (*.ovpn) |*.ovpn; |All files (*.*)|*.*",
-            ImportTypeEnum.WIREGUARD => "Wireguard Config (*.conf *.ini *cfg) |*.conf; *.ini; *cfg |All files (*.*)|*.*",
+            ImportTypeEnum.Ovpn => "OpenVPN Config (*.ovpn) |*.ovpn; |All files (*.*)|*.*",
+            ImportTypeEnum.Wireguard => "Wireguard Config (*.conf *.ini *cfg) |*.conf; *.ini; *cfg |All files (*.*)|*.*",
             _ => "All Files (*.*)|*.*",
         };
 

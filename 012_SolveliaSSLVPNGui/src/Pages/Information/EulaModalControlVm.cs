@@ -74,14 +74,14 @@ namespace Solvelia.SSLVPN.Gui.Pages.Information
             string eulaFileName = NAMESPACE_WITH_DOT;
             switch (eulaType)
             {
-                case LanguageCulture.EN:
+                case LanguageCulture.English:
                     {
                         eulaFileName += EULA_EN;                        
                         break;
                     }
                 // Every language other than EN, DE included, uses eula.rtf.
                 default:
-                case LanguageCulture.DE:
+                case LanguageCulture.Deutsch:
                     {
                         eulaFileName += EULA_DE;
                         break;

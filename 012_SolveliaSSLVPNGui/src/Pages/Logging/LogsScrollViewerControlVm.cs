@@ -1,7 +1,6 @@
 using Solvelia.SSLVPN.Core;
 using Solvelia.SSLVPN.Gui.States;
 using Solvelia.SSLVPN.Gui.Stores;
-using Solvelia.SSLVPN.Infrastructure.Helper;
 using Solvelia.SSLVPN.Logging.DTOs;
 using Solvelia.SSLVPN.Logging.Loggers;
 using Solvelia.SSLVPN.Logging.Stores;

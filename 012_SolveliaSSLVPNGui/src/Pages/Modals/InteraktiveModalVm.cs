@@ -100,8 +100,8 @@ internal class InteraktiveModalVm : VmModalBase
     {
         // Every exception, an OperationException included, is shown as the common failure with its
         // message.
-        await _state.SetErrorAsync(type: ErrorTypes.ERROR_FAILURE,
-                                   message: ApplicationResourceExtension.GetErrorString(code: SSLVPN.Enumerations.ErrorCode.ERROR_COMMON_FAILURE,
+        await _state.SetErrorAsync(errorType: ErrorTypes.ERROR_FAILURE,
+                                   message: ApplicationResourceExtension.GetErrorString(code: SSLVPN.Enumerations.ErrorCode.INTERNAL_ERROR,
                                                                                         parameter: ex.Message));
     }
 
@@ -114,8 +114,8 @@ internal class InteraktiveModalVm : VmModalBase
         {
             // Always uses the already-running text with the connection name, whatever error type
             // was passed.
-            await _state.SetErrorAsync(type: _errorType.Value,
-                                       message: ApplicationResourceExtension.GetErrorString(code: SSLVPN.Enumerations.ErrorCode.ERROR_SSLVPN_CONNECT_ALREADY_RUNNING,
+            await _state.SetErrorAsync(errorType: _errorType.Value,
+                                       message: ApplicationResourceExtension.GetErrorString(code: SSLVPN.Enumerations.ErrorCode.CONNECTION_HAS_ACTIVE_STATUS,
                                                                                             parameter: _connectionName));
         }
     }

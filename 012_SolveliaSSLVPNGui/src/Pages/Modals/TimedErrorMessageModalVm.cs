@@ -69,7 +69,7 @@ internal class TimedErrorMessageModalVm : VmModalBase
         {
             // The constructor sets the first text without a change notification. The view picks it
             // up when it first reads the binding.
-            _timerText = ApplicationResourceExtension.GetErrorString(SSLVPN.Enumerations.ErrorCode.ERROR_SSLVPN_ACCOUNT_DISABLED_RECONNECT_IN_X_SECONDS,
+            _timerText = ApplicationResourceExtension.GetErrorString(SSLVPN.Enumerations.ErrorCode.DIALOG_CLOSING_IN,
                                                                      _remainingTime.Seconds.ToString());
             // Background priority can delay ticks under load. The countdown counts ticks, not
             // wall-clock time.
@@ -103,7 +103,7 @@ internal class TimedErrorMessageModalVm : VmModalBase
         {
             // The text is built before the decrement. Ticks show 10, 9, ... 1, and the tenth tick
             // leaves 0 and closes, so "10" is visible for about two seconds.
-            _timerText = ApplicationResourceExtension.GetErrorString(SSLVPN.Enumerations.ErrorCode.ERROR_SSLVPN_ACCOUNT_DISABLED_RECONNECT_IN_X_SECONDS,
+            _timerText = ApplicationResourceExtension.GetErrorString(SSLVPN.Enumerations.ErrorCode.DIALOG_CLOSING_IN,
                                                                      _remainingTime.Seconds.ToString());
             _remainingTime -= TimeSpan.FromSeconds(1);
             OnPropertyChanged(nameof(TimerText));

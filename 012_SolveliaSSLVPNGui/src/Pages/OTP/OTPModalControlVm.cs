@@ -178,14 +178,14 @@ internal class OTPModalControlVm : VmBase
         {
             // The error is stored before Navigate, because the error modal reads the error type
             // while it is being built.
-            await _homePageState.SetErrorAsync(type: ErrorTypes.ERROR_FAILURE,
-                                               message: ApplicationResourceExtension.GetErrorString(code: ErrorCode.ERROR_COMMON_FAILURE,
+            await _homePageState.SetErrorAsync(errorType: ErrorTypes.ERROR_FAILURE,
+                                               message: ApplicationResourceExtension.GetErrorString(code: ErrorCode.INTERNAL_ERROR,
                                                                                                     parameter: ex.Message));
             _errorMessageModalNavigator.Navigate();
             return;
         }
 
-        await _homePageState.SetErrorAsync(type: ErrorTypes.ERROR_FAILURE,
+        await _homePageState.SetErrorAsync(errorType: ErrorTypes.ERROR_FAILURE,
                                            message: ApplicationResourceExtension.GetErrorString(code: operationException.ErrorCode));
         _errorMessageModalNavigator.Navigate();
     }

@@ -7,7 +7,6 @@ using Solvelia.SSLVPN.Gui.Extensions;
 using Solvelia.SSLVPN.Gui.Factories.ViewModelFactories.ContextWrappers.ModalContextWrappers;
 using Solvelia.SSLVPN.Gui.Navigators;
 using Solvelia.SSLVPN.Gui.States;
-using Solvelia.SSLVPN.Gui.Utilities;
 using Solvelia.SSLVPN.Models;
 
 namespace Solvelia.SSLVPN.Gui.Pages.Pin;
@@ -95,14 +94,14 @@ internal class PinModalControlVm : VmBase
         if (ex is not Core.Exceptions.OperationException oex)
         {
             await _homePageState.SetErrorAsync(ErrorTypes.ERROR_FAILURE,
-                ApplicationResourceExtension.GetErrorString(SSLVPN.Enumerations.ErrorCode.ERROR_FAILURE, ex.Message));
+                ApplicationResourceExtension.GetErrorString(SSLVPN.Enumerations.ErrorCode.INTERNAL_ERROR, ex.Message));
             _errorMessageModalNavigator.Navigate();
             return;
         }
 
         switch (oex.ErrorCode)
         {
-            case SSLVPN.Enumerations.ErrorCode.ERROR_INVALID_PIN:
+            case SSLVPN.Enumerations.ErrorCode.PIN_NOT_FOUND:
                 _errorMessage = ApplicationResourceExtension.GetErrorString(oex.ErrorCode);
                 OnPropertyChanged(nameof(ErrorMessage));
                 break;

@@ -67,7 +67,7 @@ internal class AppPasswordModalVm : VmBase
     private void ExceptionCallback(Exception ex)
     {
         // The exception's own message is ignored, so every failure reads as wrong credentials.
-        ErrorMessage = ErrorCode.ERROR_WRONG_CREDENTIALS.GetErrorString();
+        ErrorMessage = ErrorCode.PASSWORD_INVALID.GetErrorString();
     }
 
     #endregion

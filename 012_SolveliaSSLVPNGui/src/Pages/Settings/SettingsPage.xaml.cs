@@ -1,7 +1,5 @@
 using System.Windows.Controls;
 
-using Solvelia.SSLVPN.Gui.Utilities;
-using Solvelia.SSLVPN.Utilities.UtilityExtensions;
 
 namespace Solvelia.SSLVPN.Gui.Pages.Settings;
 /// <summary>

@@ -180,7 +180,7 @@ namespace Solvelia.SSLVPN.Gui.Pages.TrayIcon
         {
             // Only the command for the current state is rebuilt; the other one keeps its earlier
             // instance, and that command's entry is collapsed.
-            if (connectionObject.Connection.Status != SSLVPN.Enumerations.Connection.ConnectionStatus.CONNECTED && connectionObject.Connection.Status != SSLVPN.Enumerations.Connection.ConnectionStatus.CONNECTING)
+            if (connectionObject.Connection.Status != SSLVPN.Enumerations.Connection.ConnectionStatus.Connected && connectionObject.Connection.Status != SSLVPN.Enumerations.Connection.ConnectionStatus.Connecting)
             {
                 _isConnected = false;
                 ConnectCommand = _createConnectCommand(this, connectionObject, ExceptionCallback);

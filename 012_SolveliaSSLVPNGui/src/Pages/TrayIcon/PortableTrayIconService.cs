@@ -84,12 +84,12 @@ namespace Solvelia.SSLVPN.Gui.Pages.TrayIcon
         /// </summary>
         private static string GetConnectionStatusString(ConnectionObject connectionObject)
         {
-            if (connectionObject.Connection.Status == ConnectionStatus.CONNECTED)
+            if (connectionObject.Connection.Status == ConnectionStatus.Connected)
             {
                 return GetString("TRAYICON_CONNECTION_CONNECTED");
 
             }
-            else if (connectionObject.Connection.Status == ConnectionStatus.DISCONNECTED)
+            else if (connectionObject.Connection.Status == ConnectionStatus.Disconnected)
             {
                 return GetString("TRAYICON_CONNECTION_DISCONNECTED");
             }
@@ -103,7 +103,7 @@ namespace Solvelia.SSLVPN.Gui.Pages.TrayIcon
         {
             // The notice appears only when the context reports an actual status change, and never
             // for CONNECTING. The icon below is updated every time.
-            if (connectionObject.Connection.Context.StatusChanged && connectionObject.Connection.Status != ConnectionStatus.CONNECTING)
+            if (connectionObject.Connection.Context.StatusChanged && connectionObject.Connection.Status != ConnectionStatus.Connecting)
             {
                 ShowBallonTooltip(connectionObject.Connection.Name, GetConnectionStatusString(connectionObject));
             }
@@ -115,7 +115,7 @@ namespace Solvelia.SSLVPN.Gui.Pages.TrayIcon
         {
             try
             {
-                _trayIcon.Icon = GetCurrentConnectionStatusIcon(ConnectionStatus.DISCONNECTED);
+                _trayIcon.Icon = GetCurrentConnectionStatusIcon(ConnectionStatus.Disconnected);
             }
             catch (Exception)
             {
@@ -222,9 +222,9 @@ namespace Solvelia.SSLVPN.Gui.Pages.TrayIcon
         {
             Icon icon = connectionStatus switch
             {
-                ConnectionStatus.CONNECTED => GetIconFromRessource("icon_connection_connected.ico"),
-                ConnectionStatus.DISCONNECTED => GetDisconnectIcon(),
-                ConnectionStatus.CONNECTING => GetIconFromRessource("icon_connection_connecting.ico"),
+                ConnectionStatus.Connected => GetIconFromRessource("icon_connection_connected.ico"),
+                ConnectionStatus.Disconnected => GetDisconnectIcon(),
+                ConnectionStatus.Connecting => GetIconFromRessource("icon_connection_connecting.ico"),
                 _ => GetIconFromRessource("icon_connection_failed.ico"),
             };
             return icon;

@@ -111,7 +111,7 @@ public class TrayIconService
 
     private static string GetConnectionStatusString(ConnectionObject connectionObject)
     {
-        if (connectionObject.Connection.Status == ConnectionStatus.Established)
+        if (connectionObject.Connection.Status == ConnectionStatus.Connected)
         {
             return "TRAYICON_CONNECTION_CONNECTED".GetString();
         }
@@ -148,11 +148,11 @@ public class TrayIconService
     private void ChangeTrayIconText()
     {
         // Only these three statuses change the text; any other status keeps the previous text.
-        if (_cloudStatus == CloudStatus.Success || _cloudStatus == CloudStatus.CloudGatewayConnected)
+        if (_cloudStatus == CloudStatus.CONNECTED || _cloudStatus == CloudStatus.DATA_RECEIVED)
         {
             _trayIcon.Text = "TRAYICON_CLOUD_CONNECTED".GetString();
         }
-        else if (_cloudStatus == CloudStatus.UsernameOrPasswordIncorrect)
+        else if (_cloudStatus == CloudStatus.DISCONNECTED)
         {
             _trayIcon.Text = "TRAYICON_CLOUD_DISCONNECTED".GetString();
         }
@@ -269,7 +269,7 @@ public class TrayIconService
 
         switch (connectionStatus)
         {
-            case ConnectionStatus.Established:
+            case ConnectionStatus.Connected:
                 icon = GetIconFromRessource("icon_connection_connected.ico");
                 break;
             case ConnectionStatus.Disconnected:

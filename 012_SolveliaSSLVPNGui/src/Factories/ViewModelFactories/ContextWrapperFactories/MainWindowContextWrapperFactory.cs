@@ -8,7 +8,6 @@ using Solvelia.SSLVPN.Gui.Pages.Home;
 using Solvelia.SSLVPN.Gui.Pages.Migration;
 using Solvelia.SSLVPN.Gui.Stores;
 using Solvelia.SSLVPN.Gui.States;
-using Solvelia.SSLVPN.Infrastructure.Interfaces;
 using Solvelia.SSLVPN.Logging.Loggers;
 
 namespace Solvelia.SSLVPN.Gui.Factories.ViewModelFactories.ContextWrapperFactories;

@@ -101,6 +101,21 @@ static class ModalContextWrapperFactory
     }
 
     /// <summary>
+    /// Creates an instance of the <see cref="PinModalCommandContextWrapper"/> class whose submit
+    /// command exports the connection once the PIN matches.
+    /// </summary>
+    /// <param name="serviceProvider">The service provider.</param>
+    /// <returns>An instance of the <see cref="PinModalCommandContextWrapper"/> class.</returns>
+    public static PinModalCommandContextWrapper CreatePinExportModalCommandContextWrapper(IServiceProvider serviceProvider)
+    {
+        return new PinModalCommandContextWrapper(
+            ModalCommandFactory.CreateCloseModalCommand<HomePageState>(serviceProvider),
+            ModalCommandFactory.CreatePinCreateCommand(serviceProvider),
+            HomePageCommandFactory.CreateContextExportWithPinCommand(serviceProvider)
+        );
+    }
+
+    /// <summary>
     /// Creates an instance of the <see cref="PinModalCommandContextWrapper"/> class.
     /// </summary>
     /// <param name="serviceProvider">The service provider.</param>

@@ -69,8 +69,8 @@ namespace Solvelia.SSLVPN.Gui.Pages.Cloud.CloudTabs
         private async void Initialize()
         {
             _connectionStart = _applicationStore.CloudStatus?.ConnectionInformations.Start ?? DateTime.MinValue;
-            if(_applicationStore.CloudStatus?.ConnectionInformations.Status == CloudStatus.Connected
-            || _applicationStore.CloudStatus?.ConnectionInformations.Status == CloudStatus.DataReceived)
+            if(_applicationStore.CloudStatus?.ConnectionInformations.Status == CloudStatus.CONNECTED
+            || _applicationStore.CloudStatus?.ConnectionInformations.Status == CloudStatus.DATA_RECEIVED)
             {
                 await UpdateConnectionDurationAsync();
                 await StartCloudConnectionTimer();
@@ -91,11 +91,11 @@ namespace Solvelia.SSLVPN.Gui.Pages.Cloud.CloudTabs
         {
             // Stopping also resets the duration to zero and drops the timer, so a reconnect builds
             // a fresh one.
-            if(_applicationStore.CloudStatus?.ConnectionInformations.Status == CloudStatus.Disconnected)
+            if(_applicationStore.CloudStatus?.ConnectionInformations.Status == CloudStatus.DISCONNECTED)
                 await StopCloudConnectionTimer();
 
-            if(_applicationStore.CloudStatus?.ConnectionInformations.Status == CloudStatus.Connected
-            || _applicationStore.CloudStatus?.ConnectionInformations.Status == CloudStatus.DataReceived)
+            if(_applicationStore.CloudStatus?.ConnectionInformations.Status == CloudStatus.CONNECTED
+            || _applicationStore.CloudStatus?.ConnectionInformations.Status == CloudStatus.DATA_RECEIVED)
             {
                 // The start time is refreshed on every Connected or DataReceived event; the timer
                 // is not restarted if already running.
@@ -149,10 +149,10 @@ namespace Solvelia.SSLVPN.Gui.Pages.Cloud.CloudTabs
         {
             return _applicationStore.CloudStatus?.ConnectionInformations.Status switch
             {
-                CloudStatus.Connected => "STATUS_CONNECTED".GetString(),
-                CloudStatus.Disconnected => "STATUS_DISCONNECTED".GetString(),
-                CloudStatus.DataReceived => "STATUS_DATA_RECEIVED".GetString(),
-                CloudStatus.Reconnecting => "STATUS_RECONNECTING".GetString(),
+                CloudStatus.CONNECTED => "STATUS_CONNECTED".GetString(),
+                CloudStatus.DISCONNECTED => "STATUS_DISCONNECTED".GetString(),
+                CloudStatus.DATA_RECEIVED => "STATUS_DATA_RECEIVED".GetString(),
+                CloudStatus.RECONNECTING => "STATUS_RECONNECTING".GetString(),
                 _ => "STATUS_EXCEPTION".GetString()
             };
         }

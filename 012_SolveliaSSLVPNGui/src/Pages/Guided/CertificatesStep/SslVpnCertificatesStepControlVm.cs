@@ -89,37 +89,37 @@ internal class SslVpnCertificatesStepControlVm : VmBase
         }
     }
 
-    public bool TlsAuthEnabled = true;
+    public bool TlsAuthEnabled { get; set; } = true;
 
     public bool IsOff
     {
         // The three mode flags are views of one enum value, so exactly one of them reads true.
-        get => _guidedStepsControlState.ConnectionCreationObject.StaticKeyTypeEnum == StaticKeyTypeEnum.OFF;
+        get => _guidedStepsControlState.ConnectionCreationObject.StaticKeyTypeEnum == StaticKeyTypeEnum.Off;
         set
         {
             // Setting any mode flag picks that mode regardless of the value passed, since radio
             // buttons only send true for the chosen one.
-            _guidedStepsControlState.ConnectionCreationObject.StaticKeyTypeEnum = StaticKeyTypeEnum.OFF;
+            _guidedStepsControlState.ConnectionCreationObject.StaticKeyTypeEnum = StaticKeyTypeEnum.Off;
             OnKeySelectionChanged();
         }
     }
 
     public bool IsTlsCrypt
     {
-        get => _guidedStepsControlState.ConnectionCreationObject.StaticKeyTypeEnum == StaticKeyTypeEnum.TLS_CRYPT;
+        get => _guidedStepsControlState.ConnectionCreationObject.StaticKeyTypeEnum == StaticKeyTypeEnum.TlsCrypt;
         set
         {
-            _guidedStepsControlState.ConnectionCreationObject.StaticKeyTypeEnum = StaticKeyTypeEnum.TLS_CRYPT;
+            _guidedStepsControlState.ConnectionCreationObject.StaticKeyTypeEnum = StaticKeyTypeEnum.TlsCrypt;
             OnKeySelectionChanged();
         }
     }
 
     public bool IsTlsAuth
     {
-        get => _guidedStepsControlState.ConnectionCreationObject.StaticKeyTypeEnum == StaticKeyTypeEnum.TLS_AUTH;
+        get => _guidedStepsControlState.ConnectionCreationObject.StaticKeyTypeEnum == StaticKeyTypeEnum.TlsAuth;
         set
         {
-            _guidedStepsControlState.ConnectionCreationObject.StaticKeyTypeEnum = StaticKeyTypeEnum.TLS_AUTH;
+            _guidedStepsControlState.ConnectionCreationObject.StaticKeyTypeEnum = StaticKeyTypeEnum.TlsAuth;
             OnKeySelectionChanged();
         }
     }

@@ -1,4 +1,3 @@
-using Solvelia.SSLVPN.Gui.Buttons;
 using Solvelia.SSLVPN.Gui.Delegates;
 using Solvelia.SSLVPN.Gui.Enumerations;
 using System.Windows;

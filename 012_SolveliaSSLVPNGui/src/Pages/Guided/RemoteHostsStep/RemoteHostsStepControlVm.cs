@@ -1,8 +1,6 @@
 using Solvelia.SSLVPN.Gui.Delegates;
 using Solvelia.SSLVPN.Gui.Enumerations;
-using Solvelia.SSLVPN.Gui.ModalPages.ErrorModalPages;
 using Solvelia.SSLVPN.Models;
-using Solvelia.SSLVPN.Models.Dialup;
 using System;
 using System.Collections.Specialized;
 using System.Windows.Controls;
@@ -30,9 +28,7 @@ namespace Solvelia.SSLVPN.Gui.Pages.Guided.RemoteHostsStep
                 // the option changes the entry before it is added.
                 ServerToAdd.Protocol = _networkProtocolIsTCP ? "tcp" : "udp"; 
 
-                // The event is raised with the backing field name, not NetworkProtocolIsTCP, so
-                // bindings to the property are not notified by it.
-                OnPropertyChanged(nameof(_networkProtocolIsTCP));
+                OnPropertyChanged(nameof(NetworkProtocolIsTCP));
             }
         }
         public string RemoteHostName

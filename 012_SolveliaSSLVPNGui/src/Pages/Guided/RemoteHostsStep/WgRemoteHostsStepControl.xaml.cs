@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Solvelia.SSLVPN.Gui.Elements;
 using Solvelia.SSLVPN.Gui.Enumerations;
 using Solvelia.SSLVPN.Models;
 using System;

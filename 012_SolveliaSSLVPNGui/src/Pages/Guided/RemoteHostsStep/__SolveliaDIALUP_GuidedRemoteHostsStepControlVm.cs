@@ -1,8 +1,6 @@
 using Solvelia.SSLVPN.Gui.Delegates;
 using Solvelia.SSLVPN.Gui.Enumerations;
-using Solvelia.SSLVPN.Gui.ModalPages.ErrorModalPages;
 using Solvelia.SSLVPN.Models;
-using Solvelia.SSLVPN.Models.Dialup;
 using System;
 using System.Collections.Specialized;
 using System.Windows.Controls;

@@ -7,7 +7,6 @@ using Solvelia.SSLVPN.Gui.Extensions;
 using Solvelia.SSLVPN.Gui.Factories.ViewModelFactories.ContextWrappers.MigrationContextWrappers;
 using Solvelia.SSLVPN.Gui.Navigators;
 using Solvelia.SSLVPN.Gui.States;
-using Solvelia.SSLVPN.Gui.ViewModels;
 
 namespace Solvelia.SSLVPN.Gui.Pages.Migration.Steps
 {
@@ -99,7 +98,7 @@ namespace Solvelia.SSLVPN.Gui.Pages.Migration.Steps
         /// </summary>
         private async void ExceptionCallback(Exception exception)
         {
-            await _migrationStepsControlState.SetErrorAsync(ErrorTypes.ERROR_WARNING, ErrorCode.ERROR_NOT_SPECIFIED.GetErrorString(exception.Message));
+            await _migrationStepsControlState.SetErrorAsync(ErrorTypes.ERROR_WARNING, ErrorCode.INTERNAL_ERROR.GetErrorString(exception.Message));
 
             _openModalNavigator.Navigate();
         }
@@ -131,7 +130,7 @@ namespace Solvelia.SSLVPN.Gui.Pages.Migration.Steps
         {
             _isUninstalling = false;
             UninstallText = string.Empty;
-            UninstallContent = UninstallationType.Install;
+            UninstallContent = UninstallationType.Completed;
 
             UninstallPropertyChanged();
         }

@@ -18,7 +18,6 @@ using Solvelia.SSLVPN.Gui.Extensions;
 using Solvelia.SSLVPN.Gui.Factories.ViewModelFactories.ContextWrappers.MigrationContextWrappers;
 using Solvelia.SSLVPN.Gui.Navigators;
 using Solvelia.SSLVPN.Gui.States;
-using Solvelia.SSLVPN.Gui.ViewModels;
 using Solvelia.SSLVPN.Models;
 
 namespace Solvelia.SSLVPN.Gui.Pages.Migration.Steps
@@ -117,7 +116,7 @@ namespace Solvelia.SSLVPN.Gui.Pages.Migration.Steps
 
         private async void ExceptionCallback(Exception exception)
         {
-            await _migrationStepsControlState.SetErrorAsync(ErrorTypes.ERROR_WARNING, ErrorCode.ERROR_NOT_SPECIFIED.GetErrorString(exception.Message));
+            await _migrationStepsControlState.SetErrorAsync(ErrorTypes.ERROR_WARNING, ErrorCode.INTERNAL_ERROR.GetErrorString(exception.Message));
 
             _openModalNavigator.Navigate();
         }
@@ -127,7 +126,7 @@ namespace Solvelia.SSLVPN.Gui.Pages.Migration.Steps
         /// </summary>
         public async void OnSuccess()
         {
-            await _migrationStepsControlState.SetErrorAsync(ErrorTypes.ERROR_SUCCESS, ErrorCode.ERROR_SUCCESS.GetErrorString());
+            await _migrationStepsControlState.SetErrorAsync(ErrorTypes.ERROR_SUCCESS, ErrorCode.MIGRATION_SUCCESS.GetErrorString());
 
             _openModalNavigator.Navigate();
         }
@@ -150,7 +149,7 @@ namespace Solvelia.SSLVPN.Gui.Pages.Migration.Steps
             // is not missed.
             _connectionsStore.MigratedConnectionsLoaded += async paths => await AddExistingConnectionAsync(oldConnections, paths);
 
-            await _asyncPipeHandler.SendPipeCommand(CommandTypes.GET_MIGRATED_CONNECTIONS, PayloadTypes.PROFILE_NAME, string.Empty);
+            await _asyncPipeHandler.SendPipeCommand(CommandTypes.CMD_GET_MIGRATED_CONNECTIONS, PayloadTypes.STRING, string.Empty);
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Solvelia.SSLVPN.Core;
 using Solvelia.SSLVPN.Core.Aggregates;
 using Solvelia.SSLVPN.Core.Stores;
-using Solvelia.SSLVPN.Gui.ViewModels;
 using Solvelia.SSLVPN.Models;
 
 namespace Solvelia.SSLVPN.Gui.Pages.Migration.Steps

@@ -66,13 +66,13 @@ internal class MigrationImportStepControlVm : VmBaseWithConnections
     /// </summary>
     private async void ExceptionCallback(Exception exception)
     {
-        await _migrationStepsControlState.SetErrorAsync(ErrorTypes.ERROR_WARNING, ErrorCode.METHOD_FAILED_WITH_MESSAGE.GetErrorString(exception.Message));
+        await _migrationStepsControlState.SetErrorAsync(ErrorTypes.ERROR_WARNING, ErrorCode.INTERNAL_ERROR.GetErrorString(exception.Message));
         _openModalNavigator.Navigate();
     }
 
     public async void OnSuccess()
     {
-        await _migrationStepsControlState.SetErrorAsync(ErrorTypes.ERROR_SUCCESS, ErrorCode.SECURECONNECT_IMPORTED.GetErrorString());
+        await _migrationStepsControlState.SetErrorAsync(ErrorTypes.ERROR_SUCCESS, ErrorCode.MIGRATION_SUCCESS.GetErrorString());
         _openModalNavigator.Navigate();
     }
 
@@ -94,7 +94,7 @@ internal class MigrationImportStepControlVm : VmBaseWithConnections
         {
             await AddExistingConnectionAsync(oldConnections, paths);
         };
-        await _asyncPipeHandler.SendPipeCommand(CommandTypes.CMD_GET_MIGRATION_CONFIGS, PayloadTypes.STRING, string.Empty);
+        await _asyncPipeHandler.SendPipeCommand(CommandTypes.CMD_GET_MIGRATED_CONNECTIONS, PayloadTypes.STRING, string.Empty);
     }
 
     private async Task AddExistingConnectionAsync(IEnumerable<ExistingVpnConnection> connections, List<string> migratedConnectionList)

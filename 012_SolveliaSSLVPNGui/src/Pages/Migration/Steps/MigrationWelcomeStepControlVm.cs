@@ -46,7 +46,7 @@ internal class MigrationWelcomeStepControlVm : VmBase
     /// </summary>
     private async void ExceptionCallback(Exception exception)
     {
-        await _migrationStepsControlState.SetErrorAsync(ErrorTypes.ERROR_WARNING, ErrorCode.METHOD_FAILED_WITH_MESSAGE.GetErrorString(exception.Message));
+        await _migrationStepsControlState.SetErrorAsync(ErrorTypes.ERROR_WARNING, ErrorCode.INTERNAL_ERROR.GetErrorString(exception.Message));
         _openModalNavigator.Navigate();
     }
 

@@ -31,7 +31,7 @@ internal class AdministrationTabControlVm : VmBaseWithSettings
 
     public bool IsAutoUpdateEnabled => !IsPortable;
 
-    public bool IsAutoUpdateVisible => ProfileSettings == null || ProfileSettings.EnableAutoUpdates == Profiles.Enumerations.SettingsType.Show;
+    public bool IsAutoUpdateVisible => ProfileSettings == null || ProfileSettings.EnableAutoUpdates == Profiles.Enumerations.SettingsType.Custom;
     public bool IsCheckedAutoupdate
     {
         get => SystemSettings.AutoUpdate;
@@ -42,7 +42,7 @@ internal class AdministrationTabControlVm : VmBaseWithSettings
         }
     }
 
-    public bool IsDnsLeakVisible => ProfileSettings == null || ProfileSettings.PreventDnsLeaks == Profiles.Enumerations.SettingsType.Show;
+    public bool IsDnsLeakVisible => ProfileSettings == null || ProfileSettings.PreventDnsLeaks == Profiles.Enumerations.SettingsType.Custom;
     public bool IsCheckedDnsLeak
     {
         get => SystemSettings.PreventDnsLeaks;

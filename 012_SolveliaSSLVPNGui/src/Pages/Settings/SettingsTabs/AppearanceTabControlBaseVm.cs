@@ -53,9 +53,9 @@ internal abstract class AppearanceTabControlBaseVm : VmBaseWithSettings
 		{
 			if (!IsPortable)
 			{
-				return ErrorCode.ERROR_WRITE_FAULT.GetErrorString();
+				return ErrorCode.SETTING_CLOUD_CONTROLLED.GetErrorString();
 			}
-			return ErrorCode.ERROR_RING_ELEMENT_EXISTS.GetErrorString();
+			return ErrorCode.SETTING_ENCRYPTED.GetErrorString();
 		}
 	}
 
@@ -122,7 +122,7 @@ internal abstract class AppearanceTabControlBaseVm : VmBaseWithSettings
 	/// <summary>
 	/// A missing profile (null) counts the same as a LOCKED entry.
 	/// </summary>
-	public bool IsShowPopupVisible => ProfileSettings == null || ProfileSettings.Popup == SettingsType.LOCKED;
+	public bool IsShowPopupVisible => ProfileSettings == null || ProfileSettings.Popup == SettingsType.Custom;
 
 	public bool IsCheckedPopup
 	{
@@ -136,7 +136,7 @@ internal abstract class AppearanceTabControlBaseVm : VmBaseWithSettings
 		}
 	}
 
-	public bool IsDarkmodeVisible => ProfileSettings == null || ProfileSettings.DisplayMode == DisplayType.LOCKED;
+	public bool IsDarkmodeVisible => ProfileSettings == null || ProfileSettings.DisplayMode == DisplayType.Custom;
 
 	public bool IsCheckedDark
 	{
@@ -159,7 +159,7 @@ internal abstract class AppearanceTabControlBaseVm : VmBaseWithSettings
 		}
 	}
 
-	public bool IsLanguageVisible => ProfileSettings == null || ProfileSettings.Language == LanguageType.LOCKED;
+	public bool IsLanguageVisible => ProfileSettings == null || ProfileSettings.Language == LanguageType.Custom;
 
 	/// <summary>
 	/// The list is rebuilt whenever the app settings change, so bindings must re-read it after
@@ -255,11 +255,11 @@ internal abstract class AppearanceTabControlBaseVm : VmBaseWithSettings
 	{
 		if (language.Equals("Deutsch") || language.Equals("German"))
 		{
-			return LanguageCulture.de_DE;
+			return LanguageCulture.Deutsch;
 		}
 		if (language.Equals("English") || language.Equals("Englisch"))
 		{
-			return LanguageCulture.en_DE;
+			return LanguageCulture.English;
 		}
 		if (language.Equals("System"))
 		{

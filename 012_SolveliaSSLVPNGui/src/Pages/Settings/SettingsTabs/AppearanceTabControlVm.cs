@@ -16,7 +16,7 @@ internal class AppearanceTabControlVm : AppearanceTabControlBaseVm
 	/// <summary>
 	/// True when no profile is loaded or the profile locks StartMinimalGui.
 	/// </summary>
-	public override bool IsStartMinimalGuiVisible => ProfileSettings == null || ProfileSettings.StartMinimalGui == SettingsType.LOCKED;
+	public override bool IsStartMinimalGuiVisible => ProfileSettings == null || ProfileSettings.StartMinimalGui == SettingsType.Custom;
 
 	public AppearanceTabControlVm(IAppSettingsHandler appSettingsHandler, ApplicationStore applicationStore, Func<IList<string>> createLanguageList)
 		: base(appSettingsHandler, applicationStore, createLanguageList)

@@ -21,7 +21,7 @@ internal class ConnectionsTabControlVm : VmBaseWithSettings
 	/// </summary>
 	public bool AdminInfoTextVisible => !IsMinimizeVisible && !IsMultiConnectionVisible && !IsBlockShutdownVisible;
 
-	public bool IsMinimizeVisible => ProfileSettings == null || ProfileSettings.Minimize == SettingsType.LOCKED;
+	public bool IsMinimizeVisible => ProfileSettings == null || ProfileSettings.Minimize == SettingsType.Custom;
 
 	public bool IsCheckedMinimize
 	{
@@ -35,7 +35,7 @@ internal class ConnectionsTabControlVm : VmBaseWithSettings
 		}
 	}
 
-	public bool IsMultiConnectionVisible => ProfileSettings == null || ProfileSettings.AllowMultiConnections == SettingsType.LOCKED;
+	public bool IsMultiConnectionVisible => ProfileSettings == null || ProfileSettings.AllowMultiConnections == SettingsType.Custom;
 
 	public bool IsCheckedMultiConnection
 	{
@@ -49,7 +49,7 @@ internal class ConnectionsTabControlVm : VmBaseWithSettings
 		}
 	}
 
-	public bool IsBlockShutdownVisible => ProfileSettings == null || ProfileSettings.BlockShutdown == SettingsType.LOCKED;
+	public bool IsBlockShutdownVisible => ProfileSettings == null || ProfileSettings.BlockShutdown == SettingsType.Custom;
 
 	public bool IsCheckedBlockShutdown
 	{
@@ -66,7 +66,7 @@ internal class ConnectionsTabControlVm : VmBaseWithSettings
 	/// <summary>
 	/// Unlike the other tabs, the tooltip text does not depend on the portable edition.
 	/// </summary>
-	public string ToolTipText => ErrorCode.ERROR_WRITE_FAULT.GetErrorString();
+	public string ToolTipText => ErrorCode.SETTING_CLOUD_CONTROLLED.GetErrorString();
 
 	public bool IsMinimizeChangable => !IsMinimizeVisible;
 

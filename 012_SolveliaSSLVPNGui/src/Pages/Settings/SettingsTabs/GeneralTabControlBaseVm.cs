@@ -29,9 +29,9 @@ internal abstract class GeneralTabControlBaseVm : VmBaseWithSettings
 		{
 			if (!IsPortable)
 			{
-				return ErrorCode.ERROR_WRITE_FAULT.GetErrorString();
+				return ErrorCode.SETTING_CLOUD_CONTROLLED.GetErrorString();
 			}
-			return ErrorCode.ERROR_RING_ELEMENT_EXISTS.GetErrorString();
+			return ErrorCode.SETTING_ENCRYPTED.GetErrorString();
 		}
 	}
 

@@ -11,9 +11,9 @@ namespace Solvelia.SSLVPN.Gui.Pages.Settings.SettingsTabs;
 /// </summary>
 internal class GeneralTabControlVm : GeneralTabControlBaseVm
 {
-	public override bool IsStartupVisible => ProfileSettings == null || ProfileSettings.Startup == SettingsType.LOCKED;
+	public override bool IsStartupVisible => ProfileSettings == null || ProfileSettings.Startup == SettingsType.Custom;
 
-	public override bool IsMinimizedStartupVisible => ProfileSettings == null || ProfileSettings.MinimizedStartup == SettingsType.LOCKED;
+	public override bool IsMinimizedStartupVisible => ProfileSettings == null || ProfileSettings.MinimizedStartup == SettingsType.Custom;
 
 	/// <summary>
 	/// Migration is enabled only outside the portable edition.
@@ -23,7 +23,7 @@ internal class GeneralTabControlVm : GeneralTabControlBaseVm
 	/// <summary>
 	/// True when no profile is loaded or the profile locks Migration.
 	/// </summary>
-	public override bool IsMigrationVisible => ProfileSettings == null || ProfileSettings.Migration == SettingsType.LOCKED;
+	public override bool IsMigrationVisible => ProfileSettings == null || ProfileSettings.Migration == SettingsType.Custom;
 
 	public override bool IsStartupChangable => !IsStartupVisible;
 
