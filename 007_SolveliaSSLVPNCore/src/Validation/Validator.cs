@@ -88,7 +88,7 @@ public class Validator : IValidation
         }
     }
 
-    private static bool IsWindowsConformName(string name)
+    public static bool IsWindowsConformName(string name)
     {
         if (string.IsNullOrWhiteSpace(name) || name.EndsWith('.') || name.EndsWith(' '))
         {

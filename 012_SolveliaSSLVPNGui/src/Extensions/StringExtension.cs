@@ -1,6 +1,7 @@
 using System.Net;
 using System.Net.Sockets;
 using Solvelia.SSLVPN.Common;
+using Solvelia.SSLVPN.Core.Validation;
 
 namespace Solvelia.SSLVPN.Gui.Extensions;
 
@@ -10,13 +11,6 @@ namespace Solvelia.SSLVPN.Gui.Extensions;
 /// </summary>
 public static class StringExtension
 {
-    private static readonly string[] ReservedWindowsNames =
-    [
-        "CON", "PRN", "AUX", "NUL",
-        "COM1", "COM2", "COM3", "COM4", "COM5", "COM6", "COM7", "COM8", "COM9",
-        "LPT1", "LPT2", "LPT3", "LPT4", "LPT5", "LPT6", "LPT7", "LPT8", "LPT9"
-    ];
-
     /// <summary>
     /// The string resource of the key; see <see cref="ApplicationResourceExtension.GetString"/>.
     /// </summary>
@@ -60,10 +54,7 @@ public static class StringExtension
     /// </summary>
     public static void ValidateWindowsConventions(this string value)
     {
-        if (string.IsNullOrWhiteSpace(value) ||
-            value.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 ||
-            value.EndsWith('.') || value.EndsWith(' ') ||
-            ReservedWindowsNames.Contains(Path.GetFileNameWithoutExtension(value).ToUpperInvariant()))
+        if (!Validator.IsWindowsConformName(value))
         {
             throw new ArgumentException($"'{value}' is no valid Windows name");
         }
