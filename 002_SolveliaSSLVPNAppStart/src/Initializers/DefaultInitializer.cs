@@ -3,6 +3,7 @@ namespace Solvelia.SSLVPN.AppStart.Initializers
     using Microsoft.Extensions.DependencyInjection;
     using Microsoft.Extensions.Hosting;
     using Microsoft.Extensions.Logging;
+    using Solvelia.SSLVPN.AppStart.Utilities;
     using Solvelia.SSLVPN.Core;
     using Solvelia.SSLVPN.Core.Aggregates;
     using Solvelia.SSLVPN.Core.Stores;
@@ -241,7 +242,7 @@ namespace Solvelia.SSLVPN.AppStart.Initializers
 
         private static void ShowErrorMessageBox()
         {
-            MessageBox.Show(ApplicationResourceExtension.GetErrorString(ErrorCode.AppIsRunningAsAdminError)
+            MessageBox.Show(ApplicationResourceExtension.GetErrorString(ErrorCode.STARTED_ADMIN_USER_NOT_ADMIN)
                 , "Solvelia VPN Client", MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK, MessageBoxOptions.DefaultDesktopOnly);
         }
 

@@ -50,7 +50,7 @@ namespace Solvelia.SSLVPN.AppStart.Initializers
 
         private void OnEnrollmentFailed(EnrollmentArgs args)
         {
-            if (args.Status == EnrollmentStatus.EnrollmentFailed)
+            if (args.Status == EnrollmentStatus.UNENROLLED)
             {
                 _logger.LogError("Failed enrolling client, enrollment-status: '{args}'", args.Status);
             }
@@ -65,7 +65,7 @@ namespace Solvelia.SSLVPN.AppStart.Initializers
 
         private void OnEnrollmentSucceed(EnrollmentArgs args)
         {
-            if (args.Status == EnrollmentStatus.Enrolled)
+            if (args.Status == EnrollmentStatus.ENROLLED)
             {
                 _logger.LogInformation("Successfully enrolled client, enrollment-status: '{args}'", args.Status);
             }

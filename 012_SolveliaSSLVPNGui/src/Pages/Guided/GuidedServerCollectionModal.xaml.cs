@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace Solvelia.SSLVPN.Gui.Pages.Guided;
+
+public partial class GuidedServerCollectionModal : UserControl
+{
+    public GuidedServerCollectionModal()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace Solvelia.SSLVPN.Gui.Pages.Information;
+
+public partial class InformationPage : UserControl
+{
+    public InformationPage()
+    {
+        InitializeComponent();
+    }
+}

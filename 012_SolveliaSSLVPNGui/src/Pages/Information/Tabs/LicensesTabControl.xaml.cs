@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace Solvelia.SSLVPN.Gui.Pages.Information.Tabs;
+
+public partial class LicensesTabControl : UserControl
+{
+    public LicensesTabControl()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace Solvelia.SSLVPN.Gui.Pages.Updates;
+
+public partial class UpdateAvaliableControl : UserControl
+{
+    public UpdateAvaliableControl()
+    {
+        InitializeComponent();
+    }
+}
