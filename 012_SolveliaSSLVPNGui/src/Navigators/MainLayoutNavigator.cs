@@ -36,7 +36,7 @@ namespace Solvelia.SSLVPN.Gui.Navigators
             _updateAvaliableControlVm = updateAvaliableControlVm;
         }
 
-        public void Navigate()
+        public virtual void Navigate()
         {
             _navigatorState.CurrentVm = new MainLayoutVm(_applicationStore, _headerControlVm.Invoke(), _leftMenuVm.Invoke(), _createVm.Invoke(), _updateAvaliableControlVm);
         }

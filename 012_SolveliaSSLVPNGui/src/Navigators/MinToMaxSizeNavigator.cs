@@ -12,14 +12,9 @@ namespace Solvelia.SSLVPN.Gui.Navigators
     /// Shows the target view model in the main layout, leaving the collapsed window first, so a
     /// modal opened next on the page's state is seen at full size.
     /// </summary>
-    internal class MinToMaxSizeNavigator<TViewModel> : INavigator where TViewModel : VmBase
+    internal class MinToMaxSizeNavigator<TViewModel> : MainLayoutNavigator<TViewModel> where TViewModel : VmBase
     {
         private readonly ApplicationStore _applicationStore;
-        private readonly NavigatorState _navigatorState;
-        private readonly Func<HeaderControlVm> _headerControlVm;
-        private readonly Func<LeftMenuControlVm> _leftMenuVm;
-        private readonly Func<TViewModel> _createVm;
-        private readonly Func<UpdateAvaliableControlVm> _updateAvaliableControlVm;
 
         public MinToMaxSizeNavigator(ApplicationStore applicationStore,
                                      NavigatorState navigatorState,
@@ -27,16 +22,12 @@ namespace Solvelia.SSLVPN.Gui.Navigators
                                      Func<LeftMenuControlVm> leftMenuVm,
                                      Func<TViewModel> createVm,
                                      Func<UpdateAvaliableControlVm> updateAvaliableControlVm)
+            : base(applicationStore, navigatorState, headerControlVm, leftMenuVm, createVm, updateAvaliableControlVm)
         {
             _applicationStore = applicationStore;
-            _navigatorState = navigatorState;
-            _headerControlVm = headerControlVm;
-            _leftMenuVm = leftMenuVm;
-            _createVm = createVm;
-            _updateAvaliableControlVm = updateAvaliableControlVm;
         }
 
-        public async void Navigate()
+        public override async void Navigate()
         {
             if (_applicationStore.IsCollapsed)
             {
@@ -44,7 +35,7 @@ namespace Solvelia.SSLVPN.Gui.Navigators
                 await _applicationStore.ExpandApplicationAsync();
             }
 
-            _navigatorState.CurrentVm = new MainLayoutVm(_applicationStore, _headerControlVm.Invoke(), _leftMenuVm.Invoke(), _createVm.Invoke(), _updateAvaliableControlVm);
+            base.Navigate();
         }
     }
 }
