@@ -19,6 +19,8 @@ using Solvelia.SSLVPN.Worker.CloudCommands;
 using Solvelia.SSLVPN.Worker.CloudCommands.Client;
 using Solvelia.SSLVPN.Worker.CloudCommands.Connections;
 using Solvelia.SSLVPN.Worker.CloudCommands.Information;
+using Solvelia.SSLVPN.Worker.Commands;
+using Solvelia.SSLVPN.Worker.Commands.Loading;
 using Solvelia.SSLVPN.Worker.Factories;
 using Solvelia.SSLVPN.Worker.Handler;
 using Solvelia.SSLVPN.Worker.Mappers;
@@ -61,12 +63,32 @@ internal sealed class UnconnectedPipe : IAsyncServerPipe
     public void Stop() => throw new NotSupportedException();
 }
 
+/// <summary>
+/// Stands in for the service's protection pipe: hands the handler's callback to the test and keeps
+/// what the service answers.
+/// </summary>
+internal sealed class RecordingProtectionPipe : IProtectionServerPipe
+{
+    public Action<DataTranfereCommand>? Received;
+    public List<DataTranfereCommand> Sent { get; } = [];
+    public string PipeName => "recording";
+    public bool IsConnected => true;
+    public NamedPipeServerStream PipeStream => throw new NotSupportedException();
+    public event Action? ClientConnected { add { } remove { } }
+    public event Action? ClientDisconnected { add { } remove { } }
+    public event Action? StartFailed { add { } remove { } }
+    public void Initialize(Action<DataTranfereCommand> dataReceivedCallback, Func<bool>? clientValidationCallback) => Received = dataReceivedCallback;
+    public void Send(DataTranfereCommand dataTranfereCommand) => Sent.Add(new() { DataTypes = dataTranfereCommand.DataTypes, Data = [.. dataTranfereCommand.Data!] });
+    public void Start() { }
+    public void Stop() { }
+}
+
 public class WorkerTests
 {
     /// <summary>
     /// The service's container as Program builds it, without the Windows service host.
     /// </summary>
-    private static IServiceProvider BuildService(LogCapture logCapture)
+    private static IServiceProvider BuildService(LogCapture logCapture, Action<IServiceCollection>? replace = null)
     {
         var hostBuilder = Host.CreateDefaultBuilder()
             .ConfigureLogging(options => { options.ClearProviders(); options.AddProvider(logCapture); });
@@ -76,6 +98,7 @@ public class WorkerTests
             .ConfigureServices(CloudCommandMapperFactory.CreateCloudCommandMapper)
             .ConfigureServices(WorkerFactory.CreateHostedService)
             .ConfigureServices(services => services.AddTransient<IAsyncServerPipe, UnconnectedPipe>())
+            .ConfigureServices(services => replace?.Invoke(services))
             .Build().Services;
     }
 
@@ -127,6 +150,31 @@ public class WorkerTests
         await asyncPipeHandler.DataReceivedCallback(JsonMessage(CommandTypes.CMD_SET_SYSTEM_SETTINGS, PayloadTypes.SETTINGS_SYSTEM, new SystemSettingsDTO()));
 
         Assert.Contains(logCapture.Messages, message => message.Contains($"Insuffient rights for command: {CommandTypes.CMD_SET_SYSTEM_SETTINGS}"));
+    }
+
+    [Fact]
+    public void ProtectionPipe_AnswersEachRequestOfTheGui()
+    {
+        var mapper = BuildService(new LogCapture()).GetRequiredService<ICommandMapper>();
+        Assert.IsType<LoadProfileCommand>(mapper.CreateLoadCommand(CommandTypes.CMD_LOAD_PROFILE));
+
+        var pipe = new RecordingProtectionPipe();
+        var services = BuildService(new LogCapture(), collection => collection.AddTransient<IProtectionServerPipe>(_ => pipe));
+        services.GetRequiredService<ProtectionPipeHandler>().StartPipe();
+        (CommandTypes Command, PayloadTypes Payload, object Data)[] requests =
+        [
+            (CommandTypes.CMD_UNPROTECT_APP_SETTINGS, PayloadTypes.SETTINGS_APP, new AppSettingsDTO()),
+            (CommandTypes.CMD_PROTECT_APP_SETTINGS, PayloadTypes.SETTINGS_APP, new AppSettingsDTO()),
+            (CommandTypes.CMD_UNPROTECT_CONNECTION, PayloadTypes.CONNECTION_DTO, new ConnectionDTO { Id = "c1" }),
+            (CommandTypes.CMD_PROTECT_CONNECTION, PayloadTypes.CONNECTION_DTO, new ConnectionDTO { Id = "c1" }),
+        ];
+        foreach (var request in requests)
+        {
+            pipe.Received!(JsonMessage(request.Command, request.Payload, request.Data));
+        }
+
+        // The GUI waits for every answer with a blocking read; each comes back under its request's command.
+        Assert.Equal(requests.Select(request => request.Command), pipe.Sent.Select(answer => ReceiveHandler.Handle<PipeCommand>(answer.Data!)!.Command));
     }
 
     private static WireGuardDTO WireGuardJob(string name) => new()

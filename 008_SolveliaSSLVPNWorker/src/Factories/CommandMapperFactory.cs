@@ -2,6 +2,7 @@ using System.Runtime.Versioning;
 using Microsoft.Extensions.DependencyInjection;
 using Solvelia.SSLVPN.Commands;
 using Solvelia.SSLVPN.DataTransfere.Communication.Commands;
+using Solvelia.SSLVPN.DTOs;
 using Solvelia.SSLVPN.Logging.Loggers;
 using Solvelia.SSLVPN.Managers;
 using Solvelia.SSLVPN.RegistryProviders;
@@ -98,6 +99,11 @@ internal static class CommandMapperFactory
         return new()
         {
             { CommandTypes.CMD_LOAD_PROFILE, () => new LoadProfileCommand(Get<IServiceRegistryProvider>(sp)) },
+            { CommandTypes.CMD_UNPROTECT_APP_SETTINGS, () => new ProtectUnprotectCommand<AppSettingsDTO>(false) },
+            { CommandTypes.CMD_PROTECT_APP_SETTINGS, () => new ProtectUnprotectCommand<AppSettingsDTO>(true) },
+            // The client keeps a connection's Id and Version readable in the registry.
+            { CommandTypes.CMD_UNPROTECT_CONNECTION, () => new ProtectUnprotectCommand<ConnectionDTO>(false, nameof(ConnectionDTO.Id), nameof(ConnectionDTO.Version)) },
+            { CommandTypes.CMD_PROTECT_CONNECTION, () => new ProtectUnprotectCommand<ConnectionDTO>(true, nameof(ConnectionDTO.Id), nameof(ConnectionDTO.Version)) },
         };
     }
 }

@@ -107,7 +107,7 @@ internal class ConnectionHandler : HandlerBase
     internal async Task UpdateSysConnection(ConnectionSafeDTO connectionSafeDTO)
     {
         var connection = connectionSafeDTO.ToConnection();
-        await _serviceRegistryProvider.UpdateConnectionContext(connection.ToDTO());
+        await _serviceRegistryProvider.AddConnection(connection.ToDTO());
         _connectionStore.UpdateConnectionList(connection);
     }
 

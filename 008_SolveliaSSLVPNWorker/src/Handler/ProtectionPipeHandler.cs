@@ -108,8 +108,8 @@ internal class ProtectionPipeHandler
     }
 
     /// <summary>
-    /// JSON requests are pipe commands, other types binary data commands; either way only the
-    /// command type is read, and the load command mapped to it answers.
+    /// JSON requests are pipe commands, other types binary data commands; the load command mapped
+    /// to the command type gets the request and answers.
     /// </summary>
     private void DataReceivedCallback(DataTranfereCommand dataTranfereCommand)
     {
@@ -122,21 +122,25 @@ internal class ProtectionPipeHandler
         try
         {
             CommandTypes commandType;
+            object receivedCommand;
             if (dataTranfereCommand.DataTypes == DataTypes.JsonData)
             {
                 var pipeCommand = ReceiveHandler.Handle<PipeCommand>(dataTranfereCommand.Data)
                     ?? throw new InvalidOperationException("Pipe command is (null)");
                 commandType = pipeCommand.Command;
-                pipeCommand.Dispose();
+                receivedCommand = pipeCommand;
             }
             else
             {
-                commandType = DataCommandFactory.DeserializeBaseCommand(dataTranfereCommand.Data).Command;
+                var dataCommand = DataCommandFactory.DeserializeBaseCommand(dataTranfereCommand.Data);
+                commandType = dataCommand.Command;
+                receivedCommand = dataCommand;
             }
 
             ILoadCommand loadCommand = _commandMapper.CreateLoadCommand(commandType)
                 ?? throw new ArgumentNullException($"Couldn't find command: {commandType}");
-            loadCommand.Execute(_protectionServerPipe);
+            loadCommand.Execute(_protectionServerPipe, receivedCommand);
+            (receivedCommand as PipeCommand)?.Dispose();
         }
         catch (Exception ex)
         {

@@ -19,7 +19,7 @@ namespace Solvelia.SSLVPN.Worker.Commands.Loading
             _serviceRegistryProvider = serviceRegistryProvider;
         }
 
-        public void Execute(DataTransfere.Communication.IProtectionServerPipe protectionServerPipe)
+        public void Execute(DataTransfere.Communication.IProtectionServerPipe protectionServerPipe, object receivedCommand)
         {
             Profile profile = _serviceRegistryProvider.ReadProfile();
             var commandProfiles = new PipeCommand(CommandTypes.CMD_LOAD_PROFILE, PayloadTypes.PROFILE, profile);

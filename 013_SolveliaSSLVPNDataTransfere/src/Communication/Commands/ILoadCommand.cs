@@ -12,6 +12,7 @@ public interface ILoadCommand
     /// Executes the load command using the provided protection server pipe.
     /// </summary>
     /// <param name="protectionServerPipe">The protection server pipe the command works with.</param>
-    void Execute(IProtectionServerPipe protectionServerPipe);
+    /// <param name="receivedCommand">The request as received: the pipe command of a JSON request, the data command of a binary one.</param>
+    void Execute(IProtectionServerPipe protectionServerPipe, object receivedCommand);
 
 }
