@@ -14,6 +14,8 @@ public interface IAppFunctionsHandler
     public event Action? EnrollmentProcessExited;
     public event Action<CloudConnectionArgs>? CloudStatusChanged;
     public event Action? ProfileLoaded;
+    public event Action? ProfileChanged;
+    public event Action<CloudConnectionArgs>? UnenrollmentApplied;
 
     public Profile? Profile { get; }
 

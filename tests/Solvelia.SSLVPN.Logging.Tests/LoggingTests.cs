@@ -149,6 +149,22 @@ public class LoggingTests
         Assert.Equal("m29", store.LogCollection[^1].Message);
     }
 
+    [Fact]
+    public async Task LogsStoreShowsOnlyWarningsAndErrorsAtThatLevel()
+    {
+        var store = new LogsStore();
+        var start = DateTime.Now;
+        await store.UpdateList(Enum.GetValues<LogSeverity>().Select((severity, i) =>
+            new LogDTO(start.AddSeconds(i), severity, LogTag.Connection, severity.ToString(), "")));
+
+        store.FilterCollection(LogTag.All, (int)LogMaxRowEnum.FIFTY, LogPageLevelEnum.ErrorWarning);
+        // Entries arriving later pass the same filter.
+        await store.AddLogAsync(new LogDTO(start.AddSeconds(5), LogSeverity.Info, LogTag.Connection, "later info", ""));
+        await store.AddLogAsync(new LogDTO(start.AddSeconds(6), LogSeverity.Error, LogTag.Connection, "later error", ""));
+
+        Assert.Equal(["Warning", "Error", "later error"], store.LogCollection.Select(l => l.Message));
+    }
+
     /// <summary>
     /// The registrations of 008's WorkerFactory.ConfigureLog (service) or 007's
     /// CoreFactory.ConfigureLog (client), on a temporary SQLite file.

@@ -9,6 +9,7 @@ namespace Solvelia.SSLVPN.AppStart.Initializers
     using Solvelia.SSLVPN.Core.Stores;
     using Solvelia.SSLVPN.Core.Utilities;
     using Solvelia.SSLVPN.Enumerations;
+    using Solvelia.SSLVPN.EventArguments;
     using Solvelia.SSLVPN.Gui.Extensions;
     using Solvelia.SSLVPN.Gui.Pages;
     using Solvelia.SSLVPN.Gui.Pages.TrayIcon;
@@ -233,11 +234,34 @@ namespace Solvelia.SSLVPN.AppStart.Initializers
             // INITIALIZE SETTINGS
             await InitializeSettingsAsync();
 
+            // APPLY PROFILES THE CLOUD PUSHES FROM NOW ON
+            _appFunctionsHandler.ProfileChanged += OnProfileChanged;
+            _appFunctionsHandler.UnenrollmentApplied += OnUnenrollmentApplied;
+
             // INITIALIZE CONNECTIONS
             await InitializeConnectionsAsync();
 
             // CLOSE INITIALIZER WINDOW & SHOW MAIN-WINDOW
             await StartMainWindow();
+        }
+
+        /// <summary>
+        /// A profile the cloud pushes is saved into the settings, which answers the service, and
+        /// handed to the store, which applies its settings and locks to the pages.
+        /// </summary>
+        private async void OnProfileChanged()
+        {
+            await _appSettingsHandler.SetProfile(_appFunctionsHandler.Profile);
+            await _applicationStore.SetProfile(_appFunctionsHandler.Profile);
+        }
+
+        /// <summary>
+        /// After an unenrollment the store drops the profile and shows the new cloud status.
+        /// </summary>
+        private async void OnUnenrollmentApplied(CloudConnectionArgs args)
+        {
+            await _applicationStore.SetProfile(null);
+            await _applicationStore.SetCloudStatus(args);
         }
 
         private static void ShowErrorMessageBox()

@@ -1,3 +1,4 @@
+using Solvelia.SSLVPN.Enumerations;
 using Solvelia.SSLVPN.Logging.DTOs;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -33,9 +34,10 @@ public interface ILogsStore
     Task UpdateList(IEnumerable<LogDTO> logUpdateListData);
 
     /// <summary>
-    /// maxRows is a plain count. For example, (int)LogMaxRowEnum.HUNDRED passes 100.
+    /// maxRows is a plain count. For example, (int)LogMaxRowEnum.HUNDRED passes 100. The level
+    /// keeps all entries or only warnings and errors.
     /// </summary>
-    void FilterCollection(Enumerations.LogTag tag, int maxRows);
+    void FilterCollection(Enumerations.LogTag tag, int maxRows, LogPageLevelEnum level = LogPageLevelEnum.All);
 
     public void SortCollectionByDate();
 }

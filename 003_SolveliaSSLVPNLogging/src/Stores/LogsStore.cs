@@ -1,6 +1,7 @@
 using Solvelia.SSLVPN.Logging.DTOs;
 using System.Collections.ObjectModel;
 using Solvelia.SSLVPN.Logging.Enumerations;
+using Solvelia.SSLVPN.Enumerations;
 
 namespace Solvelia.SSLVPN.Logging.Stores
 {
@@ -23,6 +24,7 @@ namespace Solvelia.SSLVPN.Logging.Stores
         private int _lastMaxRow = 50;
         private bool _logDataLoaded = false;
         private LogTag _lastLogTag = LogTag.All;
+        private LogPageLevelEnum _lastLogLevel = LogPageLevelEnum.All;
 
         public ObservableCollection<LogDTO> LogCollection
         {
@@ -49,7 +51,7 @@ namespace Solvelia.SSLVPN.Logging.Stores
 
                 // The displayed view may hold entries just removed, so it is rebuilt with the last
                 // tag and row limit.
-                FilterCollection(_lastLogTag, _lastMaxRow);
+                FilterCollection(_lastLogTag, _lastMaxRow, _lastLogLevel);
             }
         }
 
@@ -86,26 +88,28 @@ namespace Solvelia.SSLVPN.Logging.Stores
         }
 
         /// <summary>
-        /// The tag and limit are remembered so that AddLogAsync and DeleteOldestLogs can apply the
-        /// same filter later.
+        /// The tag, limit and level are remembered so that AddLogAsync and DeleteOldestLogs can
+        /// apply the same filter later.
         /// </summary>
-        public void FilterCollection(LogTag tag, int maxRows)
+        public void FilterCollection(LogTag tag, int maxRows, LogPageLevelEnum level = LogPageLevelEnum.All)
         {
             _lastLogTag = tag;
             _lastMaxRow = maxRows;
+            _lastLogLevel = level;
 
             IEnumerable<LogDTO> filteredLogs = _completeLogs;
+            IEnumerable<LogDTO> levelLogs = _completeLogs.Where(MatchesLevel);
 
             if (tag != LogTag.All)
             {
-                filteredLogs = _completeLogs
+                filteredLogs = levelLogs
                     .Where(logData => logData.Tag == tag)
                     .OrderBy(logData => logData.Date)
                     .TakeLast(maxRows);
             }
             else
             {
-                filteredLogs = _completeLogs
+                filteredLogs = levelLogs
                     .OrderBy(logData => logData.Date)
                     .TakeLast(maxRows);
             }
@@ -133,6 +137,14 @@ namespace Solvelia.SSLVPN.Logging.Stores
             }
         }
 
+        /// <summary>
+        /// ErrorWarning keeps the warnings and errors, All every entry.
+        /// </summary>
+        private bool MatchesLevel(LogDTO logData)
+        {
+            return _lastLogLevel == LogPageLevelEnum.All || logData.Severity is LogSeverity.Warning or LogSeverity.Error;
+        }
+
         public Task AddLogAsync(LogDTO dto)
         {
             // Trimming runs before the add, so the store can briefly hold MAX_LOGS_STORE + 1
@@ -146,7 +158,7 @@ namespace Solvelia.SSLVPN.Logging.Stores
                 _completeLogs.Add(dto);
 
                 //If all log data should be displayed, is used here
-                if (_lastLogTag == dto.Tag || _lastLogTag == LogTag.All)
+                if ((_lastLogTag == dto.Tag || _lastLogTag == LogTag.All) && MatchesLevel(dto))
                 {
                     LogCollection.Add(dto);
                 }

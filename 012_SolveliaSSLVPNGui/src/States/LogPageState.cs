@@ -52,6 +52,21 @@ internal class LogPageState : StateBase
     }
 
     /// <summary>
+    /// Same lookup as SetLogTagAsync, by the levels' display strings; unknown text changes nothing.
+    /// </summary>
+    public void SetLogLevel(string selectedLogLevel)
+    {
+        foreach (LogPageLevelEnum logLevel in Enum.GetValues<LogPageLevelEnum>())
+        {
+            if (logLevel.GetLogLevelString() == selectedLogLevel)
+            {
+                _selectedLogLevel = logLevel;
+                SelectedLogLevelChanged?.Invoke();
+            }
+        }
+    }
+
+    /// <summary>
     /// Any unlisted text falls back to Fourtyeth, the same enum used for "50" and the field
     /// default, and the change event is always raised.
     /// </summary>
@@ -82,6 +97,8 @@ internal class LogPageState : StateBase
 
     #region Events
     public event Action SelectedLogTagChanged;
+
+    public event Action SelectedLogLevelChanged;
     #endregion
 
 }

@@ -21,8 +21,10 @@ internal class BlockPasswordResetCliCommand : CliCommandBase, ICliCommand
     public Task Execute(CliOptions cliOption)
     {
         _cliOption = cliOption;
-        // Applied when AppSettingsChanged next fires, then unsubscribed so it runs once.
-        _appSettingsHandler.AppSettingsChanged += AppSettingsChanged;
+        // The settings were loaded when the pipe connected, before this runs, so AppSettingsChanged
+        // has already fired; Initialize loads them only if that failed, then the value is written.
+        _appSettingsHandler.Initialize();
+        AppSettingsChanged();
         return Task.CompletedTask;
     }
 

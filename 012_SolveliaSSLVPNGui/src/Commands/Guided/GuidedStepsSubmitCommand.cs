@@ -1,9 +1,13 @@
 using Solvelia.SSLVPN.Core;
 using Solvelia.SSLVPN.Core.Stores;
 using Solvelia.SSLVPN.Enumerations;
+using Solvelia.SSLVPN.Generators;
 using Solvelia.SSLVPN.Gui.Factories.CommandFactories.ContextWrapper.GuidedCommandContextWrappers;
 using Solvelia.SSLVPN.Gui.Pages;
 using Solvelia.SSLVPN.Gui.States;
+using Solvelia.SSLVPN.Utilities;
+using System.Security;
+using System.Text;
 
 namespace Solvelia.SSLVPN.Gui.Commands.Guided;
 
@@ -42,6 +46,12 @@ internal class GuidedStepsSubmitCommand<TViewModel> : BaseCommandAsync where TVi
         {
             ReadSslVpnKeyFiles();
         }
+        // With "autogenerate keys" the WireGuard key step needs no private key, so an empty one
+        // is generated here.
+        else if (connectionCreationObject.PrivateKey.Length == 0)
+        {
+            connectionCreationObject.PrivateKey = GenerateWireGuardPrivateKey();
+        }
 
         var connection = connectionCreationObject.ToConnection();
 
@@ -49,6 +59,19 @@ internal class GuidedStepsSubmitCommand<TViewModel> : BaseCommandAsync where TVi
         await _connectionStore.AddConnectionAsync(connection);
 
         _guidedStepsControlState.DisposeConnectionCreationObject();
+    }
+
+    /// <summary>
+    /// A new X25519 private key, Base64 as WireGuard keys are written.
+    /// </summary>
+    private static SecureString GenerateWireGuardPrivateKey()
+    {
+        byte[]? privateKey = null;
+        byte[]? publicKey = null;
+        X25519KeyGenerator.GenerateKeyPair(ref privateKey, ref publicKey);
+        byte[]? privateKeyBase64Bytes = Encoding.UTF8.GetBytes(Convert.ToBase64String(privateKey!));
+        DataWiper.ClearNullableByteArray(ref privateKey);
+        return SecureStringConverter.BytesToSecureString(ref privateKeyBase64Bytes);
     }
 
     /// <summary>

@@ -26,6 +26,15 @@ internal class LogsPageVm : VmBase
     private readonly IList<string> _logMaxRowList;
 
     public IList<string> LogLevel => _logLevelList;
+    public string SelectedLogLevel
+    {
+        get => _logPageState.SelectedLogLevel.GetLogLevelString();
+        set
+        {
+            _logPageState.SetLogLevel(value);
+            OnPropertyChanged();
+        }
+    }
 
     public IList<string> LogTag => _logTagList;
     public string SelectedLogTag

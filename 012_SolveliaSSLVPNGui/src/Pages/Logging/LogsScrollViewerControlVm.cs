@@ -66,6 +66,7 @@ namespace Solvelia.SSLVPN.Gui.Pages.Logging
         private void RegisterEvents()
         {
             _logPageState.SelectedLogTagChanged += OnSelectedLogTagChanged;
+            _logPageState.SelectedLogLevelChanged += OnSelectedLogTagChanged;
             _logPageState.SelectedMaxRowsChanged += OnSelectedMaxRowsChanged;
             _logsStore.LogCollection.CollectionChanged += OnCollectionChanged;            
         }
@@ -73,6 +74,7 @@ namespace Solvelia.SSLVPN.Gui.Pages.Logging
         private void UnregisterEvents()
         {
             _logPageState.SelectedLogTagChanged -= OnSelectedLogTagChanged;
+            _logPageState.SelectedLogLevelChanged -= OnSelectedLogTagChanged;
             _logPageState.SelectedMaxRowsChanged -= OnSelectedMaxRowsChanged;
             _logsStore.LogCollection.CollectionChanged -= OnCollectionChanged;
         }
@@ -81,12 +83,12 @@ namespace Solvelia.SSLVPN.Gui.Pages.Logging
         {            
             // Both handlers reapply the same filter from the current tag and row limit. If the
             // store signals Reset, OnCollectionChanged rebuilds the displayed list.
-            _logsStore.FilterCollection(_logPageState.SelectedLogTag, (int)_logPageState.SelectedMaxRows);
+            _logsStore.FilterCollection(_logPageState.SelectedLogTag, (int)_logPageState.SelectedMaxRows, _logPageState.SelectedLogLevel);
         }
 
         private void OnSelectedLogTagChanged()
         {            
-            _logsStore.FilterCollection(_logPageState.SelectedLogTag, (int)_logPageState.SelectedMaxRows);
+            _logsStore.FilterCollection(_logPageState.SelectedLogTag, (int)_logPageState.SelectedMaxRows, _logPageState.SelectedLogLevel);
         }
 
 
@@ -119,7 +121,7 @@ namespace Solvelia.SSLVPN.Gui.Pages.Logging
             {
                 // In finally, so the filter is applied even if enumeration throws, for example
                 // when the collection changes during a yield.
-                _logsStore.FilterCollection(_logPageState.SelectedLogTag, (int)_logPageState.SelectedMaxRows);
+                _logsStore.FilterCollection(_logPageState.SelectedLogTag, (int)_logPageState.SelectedMaxRows, _logPageState.SelectedLogLevel);
             }
         }
 
