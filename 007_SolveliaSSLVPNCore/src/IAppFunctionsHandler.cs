@@ -12,6 +12,7 @@ public interface IAppFunctionsHandler
     public event Action<EnrollmentArgs>? EnrollmentSucceed;
     public event Action<EnrollmentArgs>? EnrollmentFailed;
     public event Action? EnrollmentProcessExited;
+    public event Action<UpdaterStatusArgs>? UpdateAvailable;
     public event Action<CloudConnectionArgs>? CloudStatusChanged;
     public event Action? ProfileLoaded;
 

@@ -8,8 +8,8 @@ using Solvelia.AutoUpdater.Core.Extensions;
 using Solvelia.AutoUpdater.Core.Models;
 using Solvelia.AutoUpdater.Core.Services;
 using Solvelia.AutoUpdater.Core.Stores;
-using Solvelia.SSLVPN.DTOs.Update;
 using Solvelia.SSLVPN.Enumerations.Update;
+using Solvelia.SSLVPN.Extensions;
 using Stubs.Update;
 
 namespace Solvelia.AutoUpdater.AppStart.Tests;
@@ -19,7 +19,7 @@ namespace Solvelia.AutoUpdater.AppStart.Tests;
 /// WPF dispatcher, so the JSON is taken from SilentInitializer's own TryCreateOutput. The installed
 /// version is read from a real assembly at the client's exe path (Program Files is the current
 /// directory on Linux); the installer checksum, a registry value, is put into the store. The
-/// service reads the output as 004's UpdateOutputDTO.
+/// service reads the output as 004's UpdateOutputDTO, from among the lines the updater's host logs.
 /// </summary>
 public sealed class SilentOutputTests : IDisposable
 {
@@ -31,6 +31,11 @@ public sealed class SilentOutputTests : IDisposable
         Directory.SetCurrentDirectory(_previousDir);
         Directory.Delete(_tempDir, true);
     }
+
+    private static string WithHostLines(string json) =>
+        "info: Microsoft.Hosting.Lifetime[0]\r\n      Application started. Press Ctrl+C to shut down.\r\n" +
+        "info: Microsoft.Hosting.Lifetime[0]\r\n      Content root path: C:\\Program Files\\Solvelia VPN Client\r\n" +
+        json + "\r\ninfo: Microsoft.Hosting.Lifetime[0]\r\n      Application is shutting down...\r\n";
 
     [Fact]
     public async Task AFinishedCheckPrintsTheJsonTheServiceReads()
@@ -64,8 +69,18 @@ public sealed class SilentOutputTests : IDisposable
         var output = (string)typeof(SilentInitializer).GetMethod("TryCreateOutput", BindingFlags.NonPublic | BindingFlags.Instance)!
             .Invoke(initializer, null)!;
 
-        var result = JsonConvert.DeserializeObject<UpdateOutputDTO>(output)!;
+        var result = WithHostLines(output).ConvertToUpdateOutputDTO()!;
         Assert.Equal(UpgradeStatus.Avaliable, result.Status);
         Assert.Equal("2.0.0", result.Version);
+    }
+
+    [Theory]
+    [InlineData(UpdaterStatus.Success, UpgradeStatus.Updated)]
+    [InlineData(UpdaterStatus.UpToDate, UpgradeStatus.UpToDate)]
+    public void TheServiceReadsTheUpdaterStatusByMeaning(UpdaterStatus updaterStatus, UpgradeStatus status)
+    {
+        var output = JsonConvert.SerializeObject(new ProcessOutputObject(null, updaterStatus, "2.0.0", string.Empty));
+
+        Assert.Equal(status, WithHostLines(output).ConvertToUpdateOutputDTO()!.Status);
     }
 }

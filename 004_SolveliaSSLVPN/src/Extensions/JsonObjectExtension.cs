@@ -16,7 +16,8 @@ namespace Solvelia.SSLVPN.Extensions
                     return null;
                 }
 
-                string dataToProcess = data[startIndex..];
+                // The JSON line alone: the updater's host writes its log lines around it.
+                string dataToProcess = data[startIndex..].Split('\n')[0];
 
                 return JsonConvert.DeserializeObject<UpdateOutputDTO>(dataToProcess);
             }

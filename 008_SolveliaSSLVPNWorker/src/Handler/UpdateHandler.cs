@@ -1,8 +1,8 @@
-using Newtonsoft.Json;
 using Solvelia.SSLVPN.Commands;
 using Solvelia.SSLVPN.DTOs.Update;
 using Solvelia.SSLVPN.Enumerations.Update;
 using Solvelia.SSLVPN.EventArguments;
+using Solvelia.SSLVPN.Extensions;
 using Solvelia.SSLVPN.Logging.Loggers;
 using Solvelia.SSLVPN.RegistryProviders;
 using Solvelia.SSLVPN.Worker.Stores;
@@ -13,8 +13,9 @@ namespace Solvelia.SSLVPN.Worker.Handler;
 
 /// <summary>
 /// Runs the auto-updater (Solvelia.AutoUpdater.AppStart.exe beside the client) silently: "/s" only
-/// checks, "/s /u" also installs. The updater prints its result as JSON, which is kept in the
-/// service store and reported to the client.
+/// checks, "/s /u" also installs (the start's check too, with AutoUpdate on). The updater prints
+/// its result as one JSON line among its host's log lines, which is kept in the service store and
+/// reported to the client.
 /// </summary>
 [SupportedOSPlatform("Windows")]
 internal class UpdateHandler : HandlerBase, IDisposable
@@ -107,7 +108,7 @@ internal class UpdateHandler : HandlerBase, IDisposable
             string output = await process.StandardOutput.ReadToEndAsync();
             await process.WaitForExitAsync();
 
-            return JsonConvert.DeserializeObject<UpdateOutputDTO>(output.Trim());
+            return output.ConvertToUpdateOutputDTO();
         }
         catch (Exception ex)
         {
@@ -122,7 +123,7 @@ internal class UpdateHandler : HandlerBase, IDisposable
 
     private async Task CheckForUpdateAsync()
     {
-        var updateData = await RunUpdaterAsync("/s");
+        var updateData = await RunUpdaterAsync(Settings.AutoUpdate ? "/s /u" : "/s");
         if (updateData is null)
         {
             return;

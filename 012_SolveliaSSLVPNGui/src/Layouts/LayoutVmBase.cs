@@ -7,7 +7,8 @@ namespace Solvelia.SSLVPN.Gui.Layouts;
 
 /// <summary>
 /// Header, left menu, page and update banner shared by the main and the collapsed layout. The
-/// banner is created only while an update is available and the user has not closed it.
+/// banner is created only while an update is available, the user has not closed it and the
+/// system settings' ShowUpdateDialog is on.
 /// </summary>
 internal abstract class LayoutVmBase : VmBase
 {
@@ -37,11 +38,12 @@ internal abstract class LayoutVmBase : VmBase
 
         _applicationStore.UpdaterStatusChanged += SetUpdateAvaliableControl;
         _applicationStore.UpdateCanceled += SetUpdateAvaliableControl;
+        _applicationStore.SystemSettingsChanged += SetUpdateAvaliableControl;
     }
 
     private void SetUpdateAvaliableControl()
     {
-        var isAvaliable = _applicationStore.UpdateStatus?.Status == UpgradeStatus.Avaliable && !_applicationStore.IsUpdateCanceled;
+        var isAvaliable = _applicationStore.UpdateStatus?.Status == UpgradeStatus.Avaliable && !_applicationStore.IsUpdateCanceled && _applicationStore.SystemSettings.ShowUpdateDialog;
 
         if (isAvaliable == IsUpdateAvaliable)
         {
@@ -62,6 +64,7 @@ internal abstract class LayoutVmBase : VmBase
     {
         _applicationStore.UpdaterStatusChanged -= SetUpdateAvaliableControl;
         _applicationStore.UpdateCanceled -= SetUpdateAvaliableControl;
+        _applicationStore.SystemSettingsChanged -= SetUpdateAvaliableControl;
 
         _updateAvaliableControlVm?.Dispose();
         Header.Dispose();

@@ -36,6 +36,7 @@ public class MainWindowVm : BaseMainWindowVm
     protected override void Initialize()
     {
         RegisterBaseEvents();
+        _appFunctionsHandler.UpdateAvailable += OnUpdateAvailable;
         _appFunctionsHandler.CloudStatusChanged += OnCloudStatusChanged;
 
         if (Settings.Migration)
@@ -48,6 +49,11 @@ public class MainWindowVm : BaseMainWindowVm
         }
     }
 
+    private async void OnUpdateAvailable(UpdaterStatusArgs updaterStatusArgs)
+    {
+        await _applicationStore.SetUpdateStatusAsync(updaterStatusArgs);
+    }
+
     private async void OnCloudStatusChanged(CloudConnectionArgs cloudConnectionArgs)
     {
         await _applicationStore.SetCloudStatus(cloudConnectionArgs);
@@ -55,6 +61,7 @@ public class MainWindowVm : BaseMainWindowVm
 
     public override void Dispose()
     {
+        _appFunctionsHandler.UpdateAvailable -= OnUpdateAvailable;
         _appFunctionsHandler.CloudStatusChanged -= OnCloudStatusChanged;
         UnregisterBaseEvents();
         base.Dispose();

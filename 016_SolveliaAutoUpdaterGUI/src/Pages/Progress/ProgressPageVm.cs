@@ -22,9 +22,9 @@ namespace Solvelia.AutoUpdater.GUI.Pages.Progress
       _updateService.UpdateProgressEvent += OnUpdateProgress;
       _updateService.UpdateErrorEvent += OnUpdateStatusChanged;
       _updateService.UpdateSuccessEvent += OnUpdateStatusChanged;
-      // Not awaited: the constructor returns at once and the outcome arrives only through the
-      // events.
-      _updateService.ExecuteUpdateAsync();
+      // Queued on the dispatcher: the install starts after the navigation has set this page, so a
+      // result that comes at once still leaves it. The outcome arrives only through the events.
+      System.Windows.Application.Current.Dispatcher.InvokeAsync(_updateService.ExecuteUpdateAsync);
     }
 
     /// <summary>
