@@ -219,9 +219,9 @@ namespace Solvelia.SSLVPN.EnrollmentBridge.Client
             EnrollmentInformationDialog dialog = _host.Services.GetRequiredService<EnrollmentInformationDialog>();
             EnrollmentInformationDialogViewModel viewModel = _host.Services.GetRequiredService<EnrollmentInformationDialogViewModel>();
 
-            // The dialog is owned by the main window only when the process was not started by the
-            // client; otherwise it is centred on the screen.
-            if (!ArgumentHandler.StartedByClient)
+            // The dialog is owned by the main window only when that window is shown (WPF refuses
+            // an owner never shown); otherwise it is centred on the screen.
+            if (ArgumentHandler.UsesWpf)
             {
                 dialog.Owner = _mainWindow;
             }

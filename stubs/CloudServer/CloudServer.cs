@@ -4,7 +4,8 @@
 // (/ws) takes a client that sends the required headers and a valid access token, and sends it a
 // "notify" when a job is queued; GET /jobs hands out the queued jobs one by one (404 when none is
 // left) and POST /jobs takes a job's result. An enrollment token must carry sp.license_name; a
-// device unenrolled here is refused a refresh with CLIENT_UNENROLLED.
+// device unenrolled here is refused a refresh with CLIENT_UNENROLLED. The tokens issued carry the
+// device id in sub, where the service (008 CloudContext) reads it.
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
@@ -99,8 +100,7 @@ public sealed class CloudServer : IAsyncDisposable
     /// </summary>
     public void Unenroll(string rawToken)
     {
-        new JsonWebToken(rawToken).TryGetPayloadValue("device", out string? device);
-        _devices.TryRemove(device ?? string.Empty, out _);
+        _devices.TryRemove(new JsonWebToken(rawToken).Subject, out _);
     }
 
     private async Task SendFramedAsync(WebSocket socket, SemaphoreSlim sendLock, string message)
@@ -183,20 +183,20 @@ public sealed class CloudServer : IAsyncDisposable
     private static Task ReplyAsync(HttpListenerContext context, HttpStatusCode status, string name, string message) =>
         ReplyAsync(context, status, new JObject { ["name"] = name, ["code"] = ((int)status).ToString(), ["message"] = message });
 
-    private string IssueToken(string subject, string device, string use, TimeSpan lifetime)
+    private string IssueToken(string device, string use, TimeSpan lifetime)
     {
         return _tokenHandler.CreateToken(new SecurityTokenDescriptor
         {
             Claims = new Dictionary<string, object>
             {
-                ["sub"] = subject, ["device"] = device, ["use"] = use, ["jti"] = Guid.NewGuid().ToString()
+                ["sub"] = device, ["use"] = use, ["jti"] = Guid.NewGuid().ToString()
             },
             Expires = DateTime.UtcNow.Add(lifetime),
             SigningCredentials = new SigningCredentials(_signingKey, SecurityAlgorithms.HmacSha256)
         });
     }
 
-    private Task ReplyTokensAsync(HttpListenerContext context, string subject, string device, string name) =>
+    private Task ReplyTokensAsync(HttpListenerContext context, string device, string name) =>
         ReplyAsync(context, HttpStatusCode.OK, new JObject
         {
             ["name"] = name,
@@ -204,8 +204,8 @@ public sealed class CloudServer : IAsyncDisposable
             ["message"] = string.Empty,
             ["data"] = new JObject
             {
-                ["accessToken"] = IssueToken(subject, device, "access", TimeSpan.FromMinutes(15)),
-                ["refreshToken"] = IssueToken(subject, device, "refresh", TimeSpan.FromDays(30))
+                ["accessToken"] = IssueToken(device, "access", TimeSpan.FromMinutes(15)),
+                ["refreshToken"] = IssueToken(device, "refresh", TimeSpan.FromDays(30))
             }
         });
 
@@ -278,7 +278,7 @@ public sealed class CloudServer : IAsyncDisposable
 
         string device = Guid.NewGuid().ToString();
         _devices[device] = DateTime.UtcNow;
-        await ReplyTokensAsync(context, enrollmentToken.Subject, device, "ENROLLED");
+        await ReplyTokensAsync(context, device, "ENROLLED");
     }
 
     private async Task RefreshAsync(HttpListenerContext context)
@@ -292,14 +292,14 @@ public sealed class CloudServer : IAsyncDisposable
             return;
         }
 
-        string device = claims["device"].ToString()!;
+        string device = claims["sub"].ToString()!;
         if (!_devices.ContainsKey(device))
         {
             await ReplyAsync(context, HttpStatusCode.Forbidden, "CLIENT_UNENROLLED", "The device is not enrolled.");
             return;
         }
 
-        await ReplyTokensAsync(context, claims["sub"].ToString()!, device, "REFRESHED");
+        await ReplyTokensAsync(context, device, "REFRESHED");
     }
 
     private async Task AcceptWebSocketAsync(HttpListenerContext context)

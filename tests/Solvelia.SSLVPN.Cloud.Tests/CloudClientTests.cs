@@ -106,7 +106,7 @@ public class CloudClientTests : IAsyncLifetime
         Assert.Equal(TokenStatus.Exists, accessToken.TokenStatus);
         Assert.Equal(_server.RefreshUrl, refreshToken.RefreshUrl);
         Assert.Equal(TokenStatus.Exists, await accessToken.CheckToken());
-        Assert.Equal("tenant-1", accessToken.ConvertToJwtObject()!.Subject);
+        Assert.True(Guid.TryParse(accessToken.ConvertToJwtObject()!.Subject, out _));
     }
 
     [Fact]

@@ -6,10 +6,10 @@ namespace Solvelia.SSLVPN.CustomBootstrapper.Tests;
 
 public class MainWindowVmTests
 {
-    private static (MainWindowVm Vm, CustomBootstrapperApplication Ba, TestEngine Engine) Create(string commandLine, string bundleVersion = "3.0.0.0")
+    private static (MainWindowVm Vm, CustomBootstrapperApplication Ba, TestEngine Engine) Create(string commandLine, string bundleVersion = "3.0.0.0", LaunchAction action = LaunchAction.Install)
     {
         var engine = new TestEngine(bundleVersion);
-        var ba = new CustomBootstrapperApplication(engine, new TestCommand(commandLine));
+        var ba = new CustomBootstrapperApplication(engine, new TestCommand(commandLine, action));
         return (new MainWindowVm(ba), ba, engine);
     }
 
@@ -98,18 +98,33 @@ public class MainWindowVmTests
         Assert.Equal(0, exitCode);
     }
 
-    [Fact]
-    public void AFailedApplyEndsWithItsCodeAndText()
+    [Theory]
+    [InlineData(LaunchAction.Uninstall)]
+    [InlineData(LaunchAction.Repair)]
+    public void ASilentStartFromAppsAndFeaturesPlansItsActionOnTheInstalledClient(LaunchAction action)
+    {
+        var (_, ba, engine) = Create("/s", action: action);
+        ba.OnDetectPackageComplete(new DetectPackageCompleteEventArgs("client", PackageState.Present));
+
+        ba.OnDetectComplete(new DetectCompleteEventArgs(0));
+
+        Assert.Equal([action], engine.Plans);
+    }
+
+    [Theory]
+    [InlineData(0x80070643, "ERROR_INSTALL_FAILURE")]
+    [InlineData(0x80070650, "ERROR_INVALID_FIELD")]
+    public void AFailedApplyEndsWithItsCodeAndText(uint status, string key)
     {
         var (vm, ba, _) = Create("/s /accept-license-agreement=yes");
         int? exitCode = null;
         vm.Finished += code => exitCode = code;
         ba.OnDetectComplete(new DetectCompleteEventArgs(0));
 
-        ba.OnApplyComplete(new ApplyCompleteEventArgs(unchecked((int)0x80070643)));
+        ba.OnApplyComplete(new ApplyCompleteEventArgs(unchecked((int)status)));
 
-        Assert.Equal(unchecked((int)0x80070643), exitCode);
-        Assert.Equal(Utils.LanguageProvider.GetString("ERROR_INSTALL_FAILURE"), vm.StatusText);
+        Assert.Equal(unchecked((int)status), exitCode);
+        Assert.Equal(Utils.LanguageProvider.GetString(key), vm.StatusText);
     }
 
     [Fact]

@@ -1,8 +1,13 @@
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
+using Microsoft.IdentityModel.JsonWebTokens;
+using Solvelia.SSLVPN.Cloud.DTOs.Enrollment;
 using Solvelia.SSLVPN.Cloud.DTOs.Jobs.ApplyConnection;
 using Solvelia.SSLVPN.Cloud.Enumerations;
+using Solvelia.SSLVPN.Cloud.Extensions;
+using Solvelia.SSLVPN.Cloud.Services;
+using Solvelia.SSLVPN.Cloud.ValueObjects;
 using Solvelia.SSLVPN.Commands;
 using Solvelia.SSLVPN.DataTransfere.Communication;
 using Solvelia.SSLVPN.DataTransfere.Communication.Commands;
@@ -15,6 +20,7 @@ using Solvelia.SSLVPN.Logging.Enumerations;
 using Solvelia.SSLVPN.Models;
 using Solvelia.SSLVPN.Models.Responses;
 using Solvelia.SSLVPN.Utilities;
+using Solvelia.SSLVPN.Worker.BackgroundServices;
 using Solvelia.SSLVPN.Worker.CloudCommands;
 using Solvelia.SSLVPN.Worker.CloudCommands.Client;
 using Solvelia.SSLVPN.Worker.CloudCommands.Connections;
@@ -23,6 +29,7 @@ using Solvelia.SSLVPN.Worker.Factories;
 using Solvelia.SSLVPN.Worker.Handler;
 using Solvelia.SSLVPN.Worker.Mappers;
 using Solvelia.SSLVPN.Worker.Stores;
+using Stubs.Cloud;
 using System.IO.Pipes;
 
 namespace Solvelia.SSLVPN.Worker.Tests;
@@ -63,6 +70,8 @@ internal sealed class UnconnectedPipe : IAsyncServerPipe
 
 public class WorkerTests
 {
+    private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(15);
+
     /// <summary>
     /// The service's container as Program builds it, without the Windows service host.
     /// </summary>
@@ -127,6 +136,43 @@ public class WorkerTests
         await asyncPipeHandler.DataReceivedCallback(JsonMessage(CommandTypes.CMD_SET_SYSTEM_SETTINGS, PayloadTypes.SETTINGS_SYSTEM, new SystemSettingsDTO()));
 
         Assert.Contains(logCapture.Messages, message => message.Contains($"Insuffient rights for command: {CommandTypes.CMD_SET_SYSTEM_SETTINGS}"));
+    }
+
+    [Fact]
+    public async Task CloudConnector_ReconnectsWithNewAccessToken_WhenRefreshedRightAfterConnecting()
+    {
+        await using var server = CloudServer.Start();
+        var services = BuildService(new LogCapture());
+        var cloudStore = services.GetRequiredService<CloudStore>();
+        var system = services.GetRequiredService<ServiceStore>().SystemInformation;
+        (system.CurrentVersion, system.Identity.OsArchitecture, system.MachineId) = ("1.2.3", "x64", "machine-1");
+
+        // Enrolled and refreshed as CloudHandler does it, without its registry writes.
+        long exp = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600;
+        var profile = new EnrollmentProfile { EnrollmentUrl = server.EnrollmentUrl, RefreshUrl = server.RefreshUrl, WebsocketServerUrl = server.WebsocketUrl,
+            EnrollmentToken = new JsonWebTokenHandler().CreateToken($$"""{"sub":"tenant-1","sp.license_name":"Business","exp":{{exp}}}""") };
+        using var tokenService = TokenServiceFactory.CreateTokenService();
+        var enrollment = await tokenService.GetTokenDataAsync<EnrollmentDTO, EnrollmentProfile>(profile, p => p.EnrollmentUrl, p => p.GetEnrollmentToken().GetRequiredPostContent());
+        cloudStore.InitializeCloudContext(profile, enrollment.ConvertToRefreshToken(profile.RefreshUrl), enrollment.ConvertToAccessToken());
+        cloudStore.Context.Initialize();
+        Assert.True(Guid.TryParse(cloudStore.Context.USPInformations.DeviceID, out _));
+
+        var connector = services.CreateScope().ServiceProvider.GetRequiredService<CloudConnectorService>();
+        // StartAsync returns only when the connection's read loop ends.
+        _ = connector.StartAsync(CancellationToken.None);
+        Assert.True(SpinWait.SpinUntil(() => connector.WsIsConnected, Timeout));
+
+        // The reconnect was refused at times, so the refresh is repeated right after each connect.
+        for (int connects = 2; connects <= 4; connects++)
+        {
+            var refreshed = await tokenService.GetTokenDataAsync<EnrollmentDTO, RefreshToken>(cloudStore.Context.RefreshToken!, t => t.RefreshUrl, t => t.GetRequiredPostContent());
+            await cloudStore.SetTokens(refreshed.ConvertToRefreshToken(profile.RefreshUrl), refreshed.ConvertToAccessToken());
+
+            Assert.True(SpinWait.SpinUntil(() => server.WsConnects.Count == connects && connector.WsIsConnected, Timeout));
+            Assert.Equal("Bearer " + cloudStore.Context.AccessToken!.RawToken, server.WsConnects.Last()["Authorization"]);
+        }
+
+        await connector.StopAsync(CancellationToken.None);
     }
 
     private static WireGuardDTO WireGuardJob(string name) => new()

@@ -494,6 +494,9 @@ internal class CloudConnectorService : IHostedService
             UnregisterWsEvents();
             await _wsClient.CloseAsync();
             await _wsClient.DisposeAsync();
+            // The old ConnectAsync resets the flag only once its read loop has ended, which may
+            // come after the reconnect that follows this cleanup.
+            WsClientIsConnecting = false;
             await _cloudStore.SetWebSocketState(WebSocketState.None);
         }
         catch (Exception ex)

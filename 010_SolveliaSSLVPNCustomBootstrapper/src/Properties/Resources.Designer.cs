@@ -575,6 +575,18 @@ namespace Solvelia.SSLVPN.CustomBootstrapper.Properties {
             }
         }
 
+        internal static string ERROR_INVALID_FIELD_de_DE {
+            get {
+                return ResourceManager.GetString("ERROR_INVALID_FIELD.de-DE", resourceCulture);
+            }
+        }
+
+        internal static string ERROR_INVALID_FIELD_en_US {
+            get {
+                return ResourceManager.GetString("ERROR_INVALID_FIELD.en-US", resourceCulture);
+            }
+        }
+
         internal static string ERROR_INVALID_HANDLE_STATE_de_DE {
             get {
                 return ResourceManager.GetString("ERROR_INVALID_HANDLE_STATE.de-DE", resourceCulture);

@@ -338,9 +338,9 @@ namespace Solvelia.SSLVPN.CustomBootstrapper.ViewModels {
                 return;
             }
 
-            // Started from "Apps & features" to remove the client.
-            if (_bootstrapper.Command.Action == LaunchAction.Uninstall) {
-                StartAction(SetupState.Uninstallation);
+            // Started from "Apps & features" to remove or repair the client.
+            if (_bootstrapper.Command.Action is LaunchAction.Uninstall or LaunchAction.Repair) {
+                StartAction(_bootstrapper.Command.Action == LaunchAction.Uninstall ? SetupState.Uninstallation : SetupState.Repair);
                 return;
             }
 
