@@ -1,16 +1,13 @@
 using Solvelia.SSLVPN.Commands;
 using Solvelia.SSLVPN.DataTransfere.Communication.Commands;
-using Solvelia.SSLVPN.DataTransfere.Enumerations;
-using Solvelia.SSLVPN.DataTransfere.Utilities;
 using Solvelia.SSLVPN.Profiles;
 using Solvelia.SSLVPN.RegistryProviders;
-using Solvelia.SSLVPN.Utilities;
 using System.Runtime.Versioning;
 
 namespace Solvelia.SSLVPN.Worker.Commands.Loading
 {
     [SupportedOSPlatform("Windows")]
-    internal class LoadProfileCommand : ILoadCommand
+    internal class LoadProfileCommand : LoadCommandBase, ILoadCommand
     {
         private readonly IServiceRegistryProvider _serviceRegistryProvider;
 
@@ -23,23 +20,7 @@ namespace Solvelia.SSLVPN.Worker.Commands.Loading
         {
             Profile profile = _serviceRegistryProvider.ReadProfile();
             var commandProfiles = new PipeCommand(CommandTypes.CMD_LOAD_PROFILE, PayloadTypes.PROFILE, profile);
-
-            var dataTransfere = new DataTranfereCommand()
-            {
-                DataTypes = DataTypes.JsonData
-            };
-
-            byte[]? data = null;
-            try
-            {
-                data = SendHandler.Handle(commandProfiles);
-                dataTransfere.Data = data;
-                protectionServerPipe?.Send(dataTransfere);
-            }
-            finally
-            {
-                DataWiper.ClearNullableByteArray(ref data);
-            }
+            SendAnswer(protectionServerPipe, commandProfiles);
         }
     }
 }

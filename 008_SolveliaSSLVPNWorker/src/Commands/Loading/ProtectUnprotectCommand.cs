@@ -1,9 +1,7 @@
 using Solvelia.SSLVPN.Commands;
 using Solvelia.SSLVPN.DataTransfere.Communication.Commands;
-using Solvelia.SSLVPN.DataTransfere.Enumerations;
 using Solvelia.SSLVPN.DataTransfere.Utilities;
 using Solvelia.SSLVPN.Extensions;
-using Solvelia.SSLVPN.Utilities;
 using System.Runtime.Versioning;
 
 namespace Solvelia.SSLVPN.Worker.Commands.Loading
@@ -15,7 +13,7 @@ namespace Solvelia.SSLVPN.Worker.Commands.Loading
     /// counts as failed.
     /// </summary>
     [SupportedOSPlatform("Windows")]
-    internal class ProtectUnprotectCommand<TDTO> : ILoadCommand
+    internal class ProtectUnprotectCommand<TDTO> : LoadCommandBase, ILoadCommand
     {
         private readonly bool _protect;
         private readonly string[] _ignoreProperties;
@@ -41,22 +39,7 @@ namespace Solvelia.SSLVPN.Worker.Commands.Loading
                 dto = default;
             }
 
-            var dataTransfere = new DataTranfereCommand()
-            {
-                DataTypes = DataTypes.JsonData
-            };
-
-            byte[]? data = null;
-            try
-            {
-                data = SendHandler.Handle(new PipeCommand(pipeCommand.Command, pipeCommand.Payloadtype, dto!));
-                dataTransfere.Data = data;
-                protectionServerPipe?.Send(dataTransfere);
-            }
-            finally
-            {
-                DataWiper.ClearNullableByteArray(ref data);
-            }
+            SendAnswer(protectionServerPipe, new PipeCommand(pipeCommand.Command, pipeCommand.Payloadtype, dto!));
         }
     }
 }
