@@ -12,6 +12,7 @@ namespace Solvelia.SSLVPN.AppStart
     using Solvelia.SSLVPN.Gui.Stores;
     using System;
     using System.Threading;
+    using System.Threading.Tasks;
     using System.Windows;
     using System.Windows.Media;
 
@@ -91,7 +92,7 @@ namespace Solvelia.SSLVPN.AppStart
         /// Initializer first, because it still uses host services; the host is stopped afterwards
         /// and the mutex last.
         /// </summary>
-        protected override async void OnExit(ExitEventArgs e)
+        protected override void OnExit(ExitEventArgs e)
         {
             _initializer?.Dispose();
 
@@ -102,7 +103,7 @@ namespace Solvelia.SSLVPN.AppStart
                 // using on null is allowed.
                 if (_host != null)
                 {
-                    await _host.StopAsync();
+                    Task.Run(() => _host.StopAsync()).GetAwaiter().GetResult();
                 }
             }
 
