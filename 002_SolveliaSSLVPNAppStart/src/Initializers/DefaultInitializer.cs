@@ -305,10 +305,10 @@ namespace Solvelia.SSLVPN.AppStart.Initializers
         }
 
         /// <inheritdoc/>
-        public async void Dispose()
+        public void Dispose()
         {
             // CLOSE DATABASE CONNECTION
-            await _dbDataService.CloseConnectionAsync();
+            Task.Run(() => _dbDataService.CloseConnectionAsync()).GetAwaiter().GetResult();
 
             // DISPOSE QUEUE SERVICE
             _writeQueueService.Dispose();
@@ -320,7 +320,7 @@ namespace Solvelia.SSLVPN.AppStart.Initializers
             if (_connectionHandler != null)
             {
                 // Null when connections were never initialized.
-                await _connectionHandler.DisconnectFromAllAsync();
+                Task.Run(() => _connectionHandler.DisconnectFromAllAsync()).GetAwaiter().GetResult();
             }
 
             // DISPOSE MAINWINDOW MODEL
