@@ -76,9 +76,9 @@ namespace Solvelia.SSLVPN.AppStart.Initializers
             UnregisterEvents();
             _logger?.LogInformation("Disconnected from async pipe");
 
-            // A disconnect before any connect counts as success, because the handlers are still
-            // attached.
-            CloseApplication((int)ExitCodes.Success);
+            // The handlers are only attached before any connect, so the command never ran and the
+            // disconnect counts as failure.
+            CloseApplication((int)ExitCodes.Failed);
         }
         private void OnReconnectFailedEvent(object? sender, EventArgs e)
         {
