@@ -126,11 +126,11 @@ public class DbDataServiceClient: DbDataServiceBase, IDbDataService
         try
         {
             using var context = _clientDbContextFactory.CreateDbContext();
-            // Matches only entries whose Date equals today's midnight exactly and whose Arguments
+            // Matches only entries whose Date falls on today's calendar day and whose Arguments
             // equal connectionId; an entry with a null Arguments would throw and land in the
             // catch.
             return (await context.Logs.ToListAsync())
-                .Where(logDTO => logDTO.Date.Equals(DateTime.Today) && logDTO.Arguments.Equals(connectionId));
+                .Where(logDTO => logDTO.Date.Date.Equals(DateTime.Today) && logDTO.Arguments.Equals(connectionId));
         }
         catch (Exception ex)
         {
