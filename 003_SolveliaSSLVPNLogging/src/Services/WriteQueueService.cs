@@ -29,9 +29,15 @@ public class WriteQueueService : IWriteQueueService, IDisposable
             using var context = _dbContextFactory.CreateDbContext();
             foreach (var writeAction in _writeQueue.GetConsumingEnumerable(_cts.Token))
             {
-                // The returned Task is not awaited, so the next write can start before this one's
-                // save finishes, and its exceptions are not observed.
-                writeAction(context);
+                // The returned Task is awaited, so the next write starts only after this one's
+                // save finishes; a failing write is skipped and later writes still run.
+                try
+                {
+                    writeAction(context).GetAwaiter().GetResult();
+                }
+                catch (Exception)
+                {
+                }
                 _operationCount++;
 
                 // Trial for performance
