@@ -53,6 +53,15 @@ public class ConfigValidationTests
     }
 
     [Fact]
+    public void TwoSpacesBetweenArgumentsCountAsOne()
+    {
+        var result = ConfigValidation.IsValidOVPNConfig(ValidOvpn.Replace("remote vpn.example.test 1194", "remote vpn.example.test  1194"));
+
+        Assert.True(result.Valid);
+        Assert.Equal("1194", Assert.Single(((OVPNConfig)result.Config!).RemoteServers).Port);
+    }
+
+    [Fact]
     public void WrittenConfigValidatesAgain()
     {
         var config = (OVPNConfig)ConfigValidation.IsValidOVPNConfig(ValidOvpn).Config!;

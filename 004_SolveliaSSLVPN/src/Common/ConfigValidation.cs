@@ -320,7 +320,7 @@ namespace Solvelia.SSLVPN.Common
         {
             try
             {
-                var split = line.Trim().Split(" ");
+                var split = line.Trim().Split(" ", StringSplitOptions.RemoveEmptyEntries);
                 if (split.Length <= 1) throw new Exception();
                 nArgs = split.Length - 1;
 
