@@ -51,6 +51,16 @@ public class WireguardConfigValidationTests
     }
 
     [Fact]
+    public void OptionRepeatedInAnotherCaseIsRegroupedOnce()
+    {
+        // The INI reader treats DNS and dns as one key; regrouping must merge them too, or it
+        // parses the same text again without end.
+        var result = WireguardConfigValidation.GetConfigurationByConfigString(ValidWg.Replace("DNS = 10.8.0.1\n", "DNS = 10.8.0.1\ndns = 10.8.0.3\n"), isImport: true);
+
+        Assert.True(result.Valid);
+    }
+
+    [Fact]
     public void WrittenConfigValidatesAgain()
     {
         var config = (WireguardConfig)WireguardConfigValidation.GetConfigurationByConfigString(ValidWg, isImport: true).Config!;

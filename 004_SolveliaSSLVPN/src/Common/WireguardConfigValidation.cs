@@ -117,7 +117,7 @@ namespace Solvelia.SSLVPN.Common
             try
             {
                 using var sr = new StreamReader(path);
-                var result = new Dictionary<string, List<string>>();
+                var result = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
                 string currentLine;
                 while ((currentLine = sr.ReadLine()) != null)
                 {
@@ -140,7 +140,7 @@ namespace Solvelia.SSLVPN.Common
         {
             try
             {
-                var result = new Dictionary<string, List<string>>();
+                var result = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
                 foreach (var line in data.Split('\n'))
                 {
                     GroupOptions(line, result);
