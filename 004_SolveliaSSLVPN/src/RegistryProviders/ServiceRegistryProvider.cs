@@ -91,8 +91,7 @@ public class ServiceRegistryProvider(
     /// <returns>A dictionary where the key is the rules dnsSuffix and the value the NrptRule guids string [we assume the vpn is using]</returns>
     private static Dictionary<string,NrptRule> GetAllPreCreatedNrptRules(RegistryKey nrptBaseKey)
     {
-        // Keyed by DnsSuffix, so two subkeys that produce the same suffix make Add throw and end
-        // the whole read.
+        // Keyed by DnsSuffix; when two subkeys produce the same suffix, the first one read is kept.
         var currentNrptsThatHaveVpn = new Dictionary<string,NrptRule>();
         var allExistingNrptSubKeys = nrptBaseKey.GetSubKeyNames();
         foreach (var guidKey in allExistingNrptSubKeys)
@@ -106,7 +105,7 @@ public class ServiceRegistryProvider(
             var valueNameGenericDnsServers = subKey.GetValue("GenericDNSServers");
             var ValueNameKeyValue = subKey.GetValue("Name");
             var nrptRule = NrptRule.FromRegistryValues(valueNameGenericDnsServers, ValueNameKeyValue, guidKey);
-            currentNrptsThatHaveVpn.Add(nrptRule.DnsSuffix, nrptRule);
+            currentNrptsThatHaveVpn.TryAdd(nrptRule.DnsSuffix, nrptRule);
         }
         return currentNrptsThatHaveVpn;
     }
