@@ -174,11 +174,9 @@ internal class VpnConnector2 : BaseConnector, IConnector
     private void TimeouterCallback(object? state)
     {
         DisposeTimeouter();
-        // Sets Failed directly instead of calling OnStatusChanged, so no VpnDisconnect is issued
-        // on timeout.
-        _unmanagedConfig.FreeAndZeroMemory();
-        Connection.Status = SSLVPN.Enumerations.Connection.ConnectionStatus.Failed;
-        ConnectionFailedEvent?.Invoke(this, Connection);
+        // Sets Failed through OnStatusChanged, which issues VpnDisconnect. Connect then frees the
+        // config and raises the Failed event once the native call returns.
+        OnStatusChanged(SSLVPN.Enumerations.Connection.ConnectionStatus.Failed);
     }
 
     private static void PrepareConnection()
