@@ -169,11 +169,9 @@ internal class VpnConnector3 : BaseConnector, IConnector
     private void TimeouterCallback(object? state)
     {
         DisposeTimeouter();
-        // Sets Failed directly instead of calling OnStatusChanged, so no VpnDisconnect is issued
-        // on timeout.
-        _unmanagedConfig.FreeAndZeroMemory();
-        Connection.Status = SSLVPN.Enumerations.Connection.ConnectionStatus.Failed;
-        ConnectionFailedEvent?.Invoke(this, Connection);
+        // Sets Failed through OnStatusChanged, which issues VpnDisconnect so the running native
+        // call returns. Connect then frees the config and raises the Failed event.
+        OnStatusChanged(SSLVPN.Enumerations.Connection.ConnectionStatus.Failed);
     }
 
     private static void PrepareConnection()
