@@ -155,17 +155,16 @@ internal class VpnConnector4 : BaseConnector, IConnector, IDisposable
     }
 
     /// <summary>
-    /// Runs on a timer thread, so it can run at the same time as Connect. It frees the config and
-    /// reports Failed without calling disconnect.
+    /// Runs on a timer thread, so it can run at the same time as Connect. It tells the native
+    /// library to disconnect and sets Failed; Connect then frees the config and raises the Failed
+    /// event once the native call returns.
     /// </summary>
     private void TimeouterCallback(object? state)
     {
         DisposeTimeouter();
-        _unmanagedConfig.FreeAndZeroMemory();
+        VpnDisconnect();
 
         Connection.Status = SSLVPN.Enumerations.Connection.ConnectionStatus.Failed;
-
-        ConnectionFailedEvent?.Invoke(this, Connection);
     }
 
     private static void PrepareConnection()
