@@ -48,13 +48,13 @@ internal class WireguardVpnConnector : BaseConnector, IConnector, IDisposable
     private UnmanagedConfig _unmanagedConfig = new UnmanagedConfig();
 
     /// <summary>
-    /// Static so the delegates outlive this call. The native wrapper keeps the function pointers
+    /// Held per instance so each connection's delegates outlive this call. The native wrapper keeps the function pointers
     /// and calls them after WireguardConnect returns.
     /// </summary>
-    private static WireguardStatusCallback? delegateWireguardStatus;
-    private static WireguardLogCallback? delegateWireguardLog;
-    private static WireguardInfoCallback? delegateWireguardInfo;
-    private static WireguardCleanupCompleteCallback? delegateWireguardCleanupComplete;
+    private WireguardStatusCallback? delegateWireguardStatus;
+    private WireguardLogCallback? delegateWireguardLog;
+    private WireguardInfoCallback? delegateWireguardInfo;
+    private WireguardCleanupCompleteCallback? delegateWireguardCleanupComplete;
 
     public event Action<IConnector, Connection>? ConnectionConnectedEvent;
     public event Action<IConnector, Connection>? ConnectionConnectingEvent;
