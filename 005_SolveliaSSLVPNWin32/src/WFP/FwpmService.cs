@@ -122,13 +122,14 @@ namespace Solvelia.SSLVPN.Win32.WFP {
         }
 
         private static void PrepareInterfaceConditions(ref FWPM_FILTER_CONDITION0 matchInterfaceConditions, ulong luid) {
-            using IntPtrs intPtrs = new();
+            var luidPtr = Marshal.AllocHGlobal(sizeof(ulong));
+            Marshal.WriteInt64(luidPtr, unchecked((long)luid));
             matchInterfaceConditions.fieldKey = FWPMLayer.FWPM_CONDITION_IP_LOCAL_INTERFACE;
             matchInterfaceConditions.matchType = FWP_MATCH_TYPE.FWP_MATCH_EQUAL;
             matchInterfaceConditions.conditionValue.type = FWP_DATA_TYPE.FWP_UINT64;
             // The LUID identifies the tunnel interface. Only DNS queries leaving through that
             // interface match this condition.
-            matchInterfaceConditions.conditionValue.unionContext.uint64 = intPtrs.StructToPtr(luid);
+            matchInterfaceConditions.conditionValue.unionContext.uint64 = luidPtr;
         }
 
         private static void PrepareLoopbackConditions(ref FWPM_FILTER_CONDITION0 loopbackConditions) {
@@ -513,6 +514,7 @@ namespace Solvelia.SSLVPN.Win32.WFP {
             PrepareFwpmFilter(ref filter, ref conditions);
 
             var filtersIds = PertmiInterfaceFilter(ref filter, ref conditions, interfaceConditions, port53Conditions);
+            Marshal.FreeHGlobal(interfaceConditions.conditionValue.unionContext.uint64);
 
             // Dictionary.Add throws on a LUID that already has an entry, and by then its two
             // filters have already been added to the engine.
