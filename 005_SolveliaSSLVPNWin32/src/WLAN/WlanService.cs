@@ -34,6 +34,7 @@ internal class WlanService : IWlanService
         }
 
         var wlanInterfaceListValue = Marshal.PtrToStructure(interfaceList, typeof(WLAN_INTERFACE_INFO_LIST)) as WLAN_INTERFACE_INFO_LIST?;
+        WLANMethods.WlanFreeMemory(interfaceList);
         if (wlanInterfaceListValue is null)
         {
             return OnError(clientHandle);
