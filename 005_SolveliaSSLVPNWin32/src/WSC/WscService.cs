@@ -89,10 +89,10 @@ public class WscService : IWscService, IDisposable
 
     private void CloseRegistryKey()
     {
-        if (_registryKeyHandle != IntPtr.Zero)
+        IntPtr handle = Interlocked.Exchange(ref _registryKeyHandle, IntPtr.Zero);
+        if (handle != IntPtr.Zero)
         {
-            KernelMethods.RegCloseKey(_registryKeyHandle);
-            _registryKeyHandle = IntPtr.Zero;
+            KernelMethods.RegCloseKey(handle);
         }
     }
 
@@ -103,7 +103,7 @@ public class WscService : IWscService, IDisposable
             throw new InvalidOperationException("Reigstry handle is zero");
         }
 
-        while (!_token.IsCancellationRequested)
+        while (!_token.IsCancellationRequested && Volatile.Read(ref _isRunning))
         {
             // Synchronous wait with subtree watching; it blocks until a value under the key is
             // set, so cancellation is seen only after the next change.
@@ -198,6 +198,8 @@ public class WscService : IWscService, IDisposable
     public void Dispose()
     {
         _monitorThread.Interrupt();
-        _isRunning = false;
+        Volatile.Write(ref _isRunning, false);
+        CloseRegistryKey();
+        UnregisterCallback();
     }
 }
