@@ -39,7 +39,7 @@ internal class RegistryWatcher : IRegistryWatcher
         }
 
         // Each pass blocks until the next value change, so one event fires per notification; a
-        // non-zero result just re-arms the wait.
+        // non-zero result ends the watch.
         while (_isRunning)
         {
             // Synchronous wait (no event handle, asynchronous false) on the key itself only, not
@@ -48,7 +48,7 @@ internal class RegistryWatcher : IRegistryWatcher
 
             if (result != 0)
             {
-                continue;
+                break;
             }
 
             RegistryChanged?.Invoke();
