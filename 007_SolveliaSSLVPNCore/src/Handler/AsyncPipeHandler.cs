@@ -221,6 +221,7 @@ namespace Solvelia.SSLVPN.Core.Handler
                 {
                     pipeCommand = ReceiveHandler.Handle<PipeCommand>(dataTranfereCommand.Data);
                     ProcessPipeCommand(pipeCommand);
+                    pipeCommand = null;
                     return;
                 }
 
@@ -234,8 +235,8 @@ namespace Solvelia.SSLVPN.Core.Handler
             }
             finally
             {
-                // Both objects are disposed on every path, including the early return after
-                // queuing the pipe command.
+                // The transfer object is disposed on every path; a queued pipe command is left
+                // to the queue.
                 dataTranfereCommand?.Dispose();
                 pipeCommand?.Dispose();
             }
