@@ -407,7 +407,7 @@ namespace Solvelia.SSLVPN.Core.Handler
 
                 // The connection of the last startup shall be moved into priority
                 // list and all other connections have a lower priority
-                return _vpnConnections.OrderBy(connection => connection.Id
+                return _vpnConnections.OrderByDescending(connection => connection.Id
                     .Equals(_appSettingsHandler.Settings.LastConnection)).ToList();
             }
             catch (Exception ex)

@@ -122,12 +122,12 @@ internal class PortableConnectionHandler : PortableConnectionHandlerBase, IConne
 
 			var result = new List<Connection>();
 
-			// OrderBy on a bool puts false before true and is stable, so connections are sorted by
-			// name with the last used connection moved to the end. Example: A, B(last), C becomes
-			// A, C, B.
+			// OrderByDescending on a bool puts true before false and is stable, so connections are
+			// sorted by name with the last used connection moved to the front. Example: A, B(last), C
+			// becomes B, A, C.
 			result.AddRange(
 				protectedConnections.OrderBy(connection => connection.Name)
-					.OrderBy(connection => connection.Id.Equals(_appSettingsHandler.Settings.LastConnection))
+					.OrderByDescending(connection => connection.Id.Equals(_appSettingsHandler.Settings.LastConnection))
 			);
 
 			return result;
@@ -158,7 +158,7 @@ internal class PortableConnectionHandler : PortableConnectionHandlerBase, IConne
 			var result = new List<Connection>();
 
 			result.AddRange(connections.OrderBy(connection => connection.Name)
-				.OrderBy(connection => connection.Id.Equals(_appSettingsHandler.Settings.LastConnection)));
+				.OrderByDescending(connection => connection.Id.Equals(_appSettingsHandler.Settings.LastConnection)));
 
 			return result;
 		}
