@@ -94,7 +94,7 @@ namespace Solvelia.SSLVPN.Core.Local
                 // The combined buffer starts empty; ExportTogether receives it by reference
                 // alongside the per-connection buffer.
                 byte[]? allBytes = null;
-                ExportTogether(exportPath, connectionSafeDTOs, isOvpn, ref writingBytes, ref allBytes);
+                ExportTogether(Path.Combine(exportPath, $"{connectionSafeDTOs.First().Name}{(isOvpn ? ".ovpn" : ".conf")}"), connectionSafeDTOs, isOvpn, ref writingBytes, ref allBytes);
             }
 
             return ValueTask.CompletedTask;
