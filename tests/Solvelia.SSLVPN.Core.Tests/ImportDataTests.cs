@@ -91,6 +91,21 @@ public sealed class ImportDataTests : IDisposable
     }
 
     [Fact]
+    public void OvpnWithACaInASubfolderAndATlsAuthDirectionIsImported()
+    {
+        string ca = CertificatePem();
+        string text = File.ReadAllText(WriteOvpnWithSeparateFiles(ca));
+        Directory.CreateDirectory(Path.Combine(_dir, "keys"));
+        Write(Path.Combine("keys", "ca.crt"), ca);
+        string path = Write("office.ovpn", text.Replace("ca ca.crt", "ca keys/ca.crt").Replace("tls-crypt ta.key", "tls-auth ta.key 1"));
+
+        var dto = _importData.FromOvpn(path, "office", false);
+
+        Assert.Equal(ca, dto.RootCa);
+        Assert.StartsWith("-----BEGIN OpenVPN Static key V1-----", dto.TlsAuthKey);
+    }
+
+    [Fact]
     public void OvpnWhoseCaIsNoCertificateIsNotImported()
     {
         string path = WriteOvpnWithSeparateFiles("not a certificate");

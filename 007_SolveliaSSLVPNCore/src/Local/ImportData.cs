@@ -71,15 +71,20 @@ namespace Solvelia.SSLVPN.Core.Local
         }
 
         /// <summary>
-        /// The option name and one space are stripped, so "ca ca.crt" gives "ca.crt". A value with
-        /// no slash or backslash is taken as relative to the config's folder. Any value with a
-        /// separator is returned as written.
+        /// The option name and one space are stripped, so "ca ca.crt" gives "ca.crt". A value that
+        /// is not rooted is taken as relative to the config's folder. A rooted value is returned
+        /// as written.
         /// </summary>
         private static string CheckForPath(string dir, string row, string type)
         {
             string path = row.Replace($"{type} ", string.Empty);
 
-            if (!row.Contains('\\') && !row.Contains('/'))
+            if (type == "tls-auth" && (path.EndsWith(" 0") || path.EndsWith(" 1")))
+            {
+                path = path.Substring(0, path.Length - 2);
+            }
+
+            if (!Path.IsPathRooted(path))
             {
                 return Path.Combine(dir, path);
             }
