@@ -454,8 +454,8 @@ namespace Solvelia.SSLVPN.Core.Portable.Services
 			await RemoveFwpm(connector);
 			CleanConnector(connector);
 
-			// if user doesn't want to auto reconnect we need to invoke at this point the disconnected state
-			if (!connection.AutoReconnect)
+			// if no auto reconnect will be tried we need to invoke at this point the disconnected state
+			if (!connection.AutoReconnect || connection.ContainsExcludedSSID() || IpAdressValidator.ContainsExcludedIP(connection) || FindFreeConnector() == -1)
 			{
 				await InvokeConnectionStatusChanged(connector, connection);
 			}
@@ -504,8 +504,24 @@ namespace Solvelia.SSLVPN.Core.Portable.Services
 			// start never reaches the list or the filters.
 			if (connector.Initialize())
 			{
+				bool duplicate;
+				lock (_lock)
+				{
+					duplicate = _connectorList.Exists(savedConnector => savedConnector.Connection.Id.Equals(connection.Id, StringComparison.Ordinal));
+					if (!duplicate)
+					{
+						_connectorList.Add(connector);
+					}
+				}
+
+				if (duplicate)
+				{
+					connector.Dispose();
+					await InvokeProgressingStatusAsync(connection.Id);
+					return;
+				}
+
 				RegisterConnectorEvents(connector);
-				_connectorList.Add(connector);
 				connector.Connect();
 			}
 			else
