@@ -28,6 +28,11 @@ public class ConnectionStoreTests
 
         await store.RemoveConnectionAsync("c");
         Assert.Equal("d", store.SelectedConnection.Id);
+
+        // A reload orders by name alone, and later additions follow that order.
+        await store.IntializeConnectionsAsync([New("a"), New("b"), New("d")]);
+        await store.AddConnectionAsync(New("c"));
+        Assert.Equal(["a", "b", "c", "d"], Names(store));
     }
 
     [Theory]

@@ -96,8 +96,9 @@ public class ConnectionStore : IConnectionStore, IDisposable
         }
         
         _connections.Clear();
-        // The list is rebuilt purely by name here. The moved-to-top group is not reset, so entries
-        // from an earlier load can still sit in it.
+        _connectAttemtedConnections.Clear();
+        // The list is rebuilt purely by name here. The moved-to-top group is reset along with it,
+        // so no entries from an earlier load remain in it.
         foreach (Connection connection in new List<Connection>(connections).OrderBy(x => x.Name))
         {
             _connections.Add(new ConnectionObject(new NetworkDevice(), connection));
