@@ -144,6 +144,7 @@ namespace Solvelia.SSLVPN.Worker.CloudCommands.Connections
             if (found && connection is not null)
             {
                 await PerformConnectAsync(connection);
+                await UpdateCloudCommandAsync(_jobReceivedDTO!);
             }
             else
             {
@@ -200,6 +201,7 @@ namespace Solvelia.SSLVPN.Worker.CloudCommands.Connections
             if (await LookForStatusAsync(_connectionsId))
             {
                 await ExecuteConnectionGetCommand();
+                await UpdateCloudCommandAsync(_jobReceivedDTO);
             }
             else
             {
