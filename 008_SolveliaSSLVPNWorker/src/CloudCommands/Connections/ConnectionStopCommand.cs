@@ -55,6 +55,7 @@ namespace Solvelia.SSLVPN.Worker.CloudCommands.Connections
             try
             {
                 await _connectionGetCommand.Execute(_notifyDTO, _jobReceivedDTO);
+                await UpdateCloudCommandAsync(_jobReceivedDTO);
             }
             catch (Exception ex)
             {
