@@ -95,6 +95,10 @@ internal class CloudHandler : HandlerBase
         }
 
         var enrollmentInformations = await GetEnrollmentAsync(enrollmentProfile) ?? throw new InvalidOperationException();
+        if (string.Equals(enrollmentInformations.Message, "CLIENT_UNENROLLED"))
+        {
+            throw new InvalidOperationException("Client is UNENROLLED");
+        }
         var refreshToken = enrollmentInformations.ConvertToRefreshToken(enrollmentProfile.RefreshUrl);
         var accessToken = enrollmentInformations.ConvertToAccessToken();
 
@@ -252,9 +256,9 @@ internal class CloudHandler : HandlerBase
             return;
         }
 
-        // Message may be null on a normal refresh reply; here it is dereferenced without a null
-        // check.
-        if (enrollmentInformations.Message.Equals("CLIENT_UNENROLLED"))
+        // Message may be null on a normal refresh reply, so it is compared without being
+        // dereferenced.
+        if (string.Equals(enrollmentInformations.Message, "CLIENT_UNENROLLED"))
         {
             await _logger.LogError("Failed refreshing, reason: 'Client is UNENROLLED!'");
 
