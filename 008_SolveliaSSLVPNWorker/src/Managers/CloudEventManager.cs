@@ -29,6 +29,7 @@ internal class CloudEventManager : ManagerBase
     private readonly AsyncPipeHandler _asyncPipeHandler;
     private readonly SystemInformationProvider _systemInformationProvider;
     private DelayedTimer? _timeoutTimer;
+    private DelayedTimer? _startupTimeoutTimer;
 
     public CloudEventManager(IWsClient wsClient,
                              IServiceLogger serviceLogger,
@@ -139,8 +140,8 @@ internal class CloudEventManager : ManagerBase
     {
         _systemInformationProvider.InformationGathered += OnInformationGathered;
 
-        _timeoutTimer = new DelayedTimer(async () => await OnStartupTimeout());
-        _timeoutTimer.Start(TIMEOUT_IN_SECONDS);
+        _startupTimeoutTimer = new DelayedTimer(async () => await OnStartupTimeout());
+        _startupTimeoutTimer.Start(TIMEOUT_IN_SECONDS);
 
         // Gathering is started after subscribing so the completion event cannot be missed.
         _systemInformationProvider.GatherDynamicInformationTask();
@@ -217,7 +218,7 @@ internal class CloudEventManager : ManagerBase
     {
         _systemInformationProvider.InformationGathered -= OnInformationGathered;
 
-        _timeoutTimer?.Stop();
+        _startupTimeoutTimer?.Stop();
 
         // CheckMachineIdAsync catches its own exceptions, so a failed check never prevents the
         // startup event.
