@@ -158,8 +158,8 @@ internal class ServiceStore
         }
     }
     /// <summary>
-    /// At 1000 entries, everything is moved into the cache and the newest 500 stay live. For
-    /// example, 1000 entries become 500 live, with all 1000 in the cache.
+    /// At 1000 entries, the older entries are moved into the cache and the newest 500 stay live. For
+    /// example, 1000 entries become 500 live, with the older 500 in the cache.
     /// </summary>
     private void CheckLimitDTO()
     {
@@ -172,6 +172,8 @@ internal class ServiceStore
             _logDataDTOList.Clear();
 
             _logDataDTOList.AddRange(_cacheLogDataDTOList.TakeLast(500));
+
+            _cacheLogDataDTOList.RemoveRange(_cacheLogDataDTOList.Count - 500, 500);
         }
 
     }
