@@ -15,7 +15,8 @@ internal class TemporaryStore
     public void InitializeClientLog(List<LogDTO> clientLogs)
     {
         // This clears the previous list, so earlier enumerations of LoadedClientLog become empty.
-        _loadedClientLog.Clear();
+        if (!ReferenceEquals(_loadedClientLog, clientLogs))
+            _loadedClientLog.Clear();
         _loadedClientLog = clientLogs;
         ClientLogLoaded?.Invoke();
     }
