@@ -35,18 +35,20 @@ public class Debouncer
     private void OnDebounceTimerElapsed(object? state)
     {
         Action? actionToExecute = null;
+        Timer? elapsedTimer = null;
         lock (_lockObject)
         {
             // The action is taken and cleared under the lock, so a single pending action runs at
             // most once.
             actionToExecute = _debouncedAction;
             _debouncedAction = null;
+            elapsedTimer = _timer;
+            _timer = null;
         }
 
         actionToExecute?.Invoke();
 
-        _timer?.Dispose();
-        _timer = null;
+        elapsedTimer?.Dispose();
     }
 
     public void Debounce(Action action)
