@@ -111,14 +111,21 @@ internal class Worker : BackgroundService
     }
 
     /// <summary>
-    /// async void: exceptions from logging or closing connections are not observed by any caller.
+    /// async void: exceptions from logging or closing connections are caught here, since no caller observes them.
     /// </summary>
     private async void OnActiveUserChanged(string userName)
     {
-        await _logger.LogInfo($"User changed, current user: '{userName}'");
-        // Every client connection is closed when the active user changes, so no session carries
-        // over from the previous user.
-        await _connectorService.CloseAllClientConnections();
+        try
+        {
+            await _logger.LogInfo($"User changed, current user: '{userName}'");
+            // Every client connection is closed when the active user changes, so no session carries
+            // over from the previous user.
+            await _connectorService.CloseAllClientConnections();
+        }
+        catch (Exception ex)
+        {
+            _eventlogger.LogWarning("Exception occured while handling active user change, exception: '{ex}'", ex.Message);
+        }
     }
 
     private void RegisterStartup()
