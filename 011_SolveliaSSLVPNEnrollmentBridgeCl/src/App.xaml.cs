@@ -167,9 +167,9 @@ namespace Solvelia.SSLVPN.EnrollmentBridge.Client
             if (!ArgumentHandler.EnrollmenForce)
             {
                 ArgumentHandler.HandleDevelopmentTest();
-                // This passes the decoded jwt, which can be null or empty when decoding failed,
-                // not the raw argument.
-                if (await InitializeJwt(jwt))
+                // This passes the stored token: the decoded jwt when decoding succeeded, otherwise
+                // the raw argument.
+                if (await InitializeJwt(ArgumentHandler.AppArgs[1]))
                 {
                     InitializeEnrollment();
                 }
