@@ -25,8 +25,8 @@ public class RelayCommand : ICommand
     }
 
     /// <summary>
-    /// The predicate is assumed non-null; a command built with a null canExecute throws here.
+    /// The predicate may be null; a command built with a null canExecute can always execute.
     /// </summary>
-    public bool CanExecute(object? parameter) => _canExecute!(parameter!);
+    public bool CanExecute(object? parameter) => _canExecute?.Invoke(parameter!) ?? true;
     public void Execute(object? parameter) => _execute(parameter);
 }
