@@ -141,10 +141,10 @@ public class EnrollmentInformationDialogViewModel : INotifyPropertyChanged
             return url;
         }
         
-        var num1 = url.LastIndexOf(':');
+        var num1 = url.IndexOf(':');
         var strLength = url.Length - 1 - (num1 + 2);
         var url1 = url.Substring(num1 + 3, strLength);
-        var num2 = url1.IndexOf('/');
+        var num2 = url1.IndexOfAny(new[] { '/', ':' });
         if (num2 < 0)
         {
             return url1;
