@@ -80,8 +80,8 @@ internal class ModalConnectCommand : BaseCommandAsync
             return base.CanExecute(parameter);
         }
 
-        if (viewModel.UserNameIsVisible && !string.IsNullOrEmpty(viewModel.UserNameInput) &&
-           viewModel.PasswordIsVisible && viewModel.PasswordInput.Length != 0)
+        if ((!viewModel.UserNameIsVisible || !string.IsNullOrEmpty(viewModel.UserNameInput)) &&
+           (!viewModel.PasswordIsVisible || viewModel.PasswordInput.Length != 0))
         {
             return base.CanExecute(parameter);
         }
