@@ -47,6 +47,7 @@ namespace Solvelia.SSLVPN.Gui.Commands.Migration
             // Must run before the loop so ImportSingleFileAsync can build unique names from the
             // stored connections.
             LoadExistingConnections();
+            _migrationFailedConnections.Clear();
 
             foreach (ExistingVpnConnection item in OldConnections)
             {
