@@ -45,6 +45,8 @@ namespace Solvelia.SSLVPN.Gui.Commands.Migration
                 throw new InvalidOperationException("No old connections where found.");
             }
 
+            _migrationFailedConnections.Clear();
+
             // Must run before the loop so names are made unique against the stored connections.
             LoadExistingConnections();
 
