@@ -34,7 +34,7 @@ namespace Solvelia.SSLVPN.Gui.Pages.Cloud.CloudTabs
         private DispatcherTimer? _cloudTimer;
 
         public string ConnectionStatus => GetConnectionStatus();
-        public string ConnectionDuration => _connectionDuration.ToString(@"hh\:mm\:ss"); // Format to display
+        public string ConnectionDuration => $"{(int)_connectionDuration.TotalHours:00}:{_connectionDuration.Minutes:00}:{_connectionDuration.Seconds:00}"; // Format to display
         public string DevicePublicIP => GetDevicePublicIP();
         public string LastCloudCommand => GetLastCloudCommand();
         public string ExecutionTime => GetExecutionTime();
@@ -215,6 +215,7 @@ namespace Solvelia.SSLVPN.Gui.Pages.Cloud.CloudTabs
         public override void Dispose()
         {
             UnregisterEvents();
+            _cloudTimer?.Stop();
             base.Dispose();
         }
     }
