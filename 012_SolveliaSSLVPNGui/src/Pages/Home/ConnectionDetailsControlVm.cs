@@ -227,8 +227,8 @@ internal class ConnectionDetailsControlVm : VmBase
         if (connectionObject.Connection.Status == ConnectionStatus.Connected)
         {
             UpdateProperties();
-            // Each Connected event starts a new reader task. IsReading is a plain bool, so
-            // repeated Connected events can leave several loops adding points at the same time.
+            // Each Connected event starts a new reader task. A newer reader makes any older
+            // loop exit at its next check, so only the latest one keeps adding points.
             _ = Task.Run(async () =>
              {
                  IsReading = true;
@@ -293,9 +293,12 @@ internal class ConnectionDetailsControlVm : VmBase
         return ValueTask.CompletedTask;
     }
 
+    private int _readerGeneration;
+
     private async Task ReadData()
     {
-        while (IsReading)
+        var generation = Interlocked.Increment(ref _readerGeneration);
+        while (IsReading && generation == Volatile.Read(ref _readerGeneration))
         {
             // Samples every 200 ms, so 51 points cover about 10 seconds of history. That matches
             // the oldest separator at -10 s in GetSeparators. The loop only checks IsReading
@@ -303,10 +306,13 @@ internal class ConnectionDetailsControlVm : VmBase
             await Task.Delay(200);
             await UpdateValuesAsync();
         }
-        // Clearing after the loop means a stopped reader also empties the chart. If a new reader
-        // started before the old one ends, the old one can wipe the new reader's first points.
-        _uploadValue.Clear();
-        _downloadValues.Clear();
+        // Clearing after the loop means a stopped reader also empties the chart. A reader that
+        // was replaced by a newer one leaves the data alone.
+        if (generation == Volatile.Read(ref _readerGeneration))
+        {
+            _uploadValue.Clear();
+            _downloadValues.Clear();
+        }
     }
 
     private static double[] GetSeparators()
@@ -334,6 +340,7 @@ internal class ConnectionDetailsControlVm : VmBase
 
     public override void Dispose()
     {
+        IsReading = false;
         UnregisterEvents();
         base.Dispose();
     }
