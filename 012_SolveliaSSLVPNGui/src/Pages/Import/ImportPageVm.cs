@@ -158,7 +158,7 @@ internal class ImportPageVm:VmBaseWithConnections
     /// </summary>
     public bool IsImportEnabled => !string.IsNullOrEmpty(_configurationName) && !string.IsNullOrEmpty(_configurationPath);
 
-    public bool SslVpnIsEnabled => _applicationStore.Restrictions is null || _applicationStore.Restrictions.ConnectionsCreateSSLVPNAllowed;
+    public bool SslVpnIsEnabled => _applicationStore.Restrictions is null || _applicationStore.Restrictions.ConnectionsImportSSLVPNAllowed;
     public bool WgIsEnabled => _applicationStore.Restrictions is null || _applicationStore.Restrictions.ConnectionsImportWireGuardAllowed;
     public bool IsConnetionTypeVisible => IsAdmin && !_applicationStore.IsPortable;
     /// <summary>
