@@ -40,6 +40,8 @@ namespace Solvelia.SSLVPN.Gui.Pages.Migration.Steps
 
         private readonly Func<ExistingVpnConnection, MigrationImportAdminStepControlVm, MigrationImportAdminStepItemControlVm> _createMigrationImportStepItemControlVm;
 
+        private Action<List<string>>? _migratedConnectionsLoadedHandler;
+
         #endregion
 
         #region Public member
@@ -147,7 +149,8 @@ namespace Solvelia.SSLVPN.Gui.Pages.Migration.Steps
 
             // The handler is added before the request is sent so the reply with the migrated paths
             // is not missed.
-            _connectionsStore.MigratedConnectionsLoaded += async paths => await AddExistingConnectionAsync(oldConnections, paths);
+            _migratedConnectionsLoadedHandler = async paths => await AddExistingConnectionAsync(oldConnections, paths);
+            _connectionsStore.MigratedConnectionsLoaded += _migratedConnectionsLoadedHandler;
 
             await _asyncPipeHandler.SendPipeCommand(CommandTypes.CMD_GET_MIGRATED_CONNECTIONS, PayloadTypes.STRING, string.Empty);
         }
@@ -331,6 +334,12 @@ namespace Solvelia.SSLVPN.Gui.Pages.Migration.Steps
 
         public override void Dispose()
         {
+            if (_migratedConnectionsLoadedHandler != null)
+            {
+                _connectionsStore.MigratedConnectionsLoaded -= _migratedConnectionsLoadedHandler;
+                _migratedConnectionsLoadedHandler = null;
+            }
+
             // The shared step state is disposed here together with this step.
             _migrationStepsControlState.Dispose();
 

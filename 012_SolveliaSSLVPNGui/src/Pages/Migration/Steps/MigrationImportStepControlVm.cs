@@ -34,6 +34,7 @@ internal class MigrationImportStepControlVm : VmBaseWithConnections
     private readonly IConnectionStore _connectionsStore;
     private readonly IAsyncPipeHandler _asyncPipeHandler;
     private readonly Func<ExistingVpnConnection, MigrationImportStepItemControlVm> _createMigrationImportStepItemControlVm;
+    private Action<List<string>>? _migratedConnectionsLoadedHandler;
 
     public ObservableCollection<MigrationImportStepItemControlVm> Connections { get; } = new();
 
@@ -90,10 +91,11 @@ internal class MigrationImportStepControlVm : VmBaseWithConnections
 
         // The handler is attached before the pipe command is sent, so a reply that arrives quickly
         // is not missed.
-        _connectionsStore.MigratedConnectionsLoaded += async paths =>
+        _migratedConnectionsLoadedHandler = async paths =>
         {
             await AddExistingConnectionAsync(oldConnections, paths);
         };
+        _connectionsStore.MigratedConnectionsLoaded += _migratedConnectionsLoadedHandler;
         await _asyncPipeHandler.SendPipeCommand(CommandTypes.CMD_GET_MIGRATED_CONNECTIONS, PayloadTypes.STRING, string.Empty);
     }
 
@@ -230,6 +232,12 @@ internal class MigrationImportStepControlVm : VmBaseWithConnections
     /// </summary>
     public override void Dispose()
     {
+        if (_migratedConnectionsLoadedHandler != null)
+        {
+            _connectionsStore.MigratedConnectionsLoaded -= _migratedConnectionsLoadedHandler;
+            _migratedConnectionsLoadedHandler = null;
+        }
+
         _migrationStepsControlState.Dispose();
         Connections.Clear();
         base.Dispose();
