@@ -9,6 +9,8 @@ namespace Solvelia.SSLVPN.Gui.Pages.OTP;
 /// </summary>
 public partial class OTPModalControl : UserControl
 {
+    private bool _eventsRegistered;
+
     #region constructor
 
     /// <summary>
@@ -29,6 +31,7 @@ public partial class OTPModalControl : UserControl
     /// </summary>
     private void RegisterEvents()
     {
+        _eventsRegistered = true;
         Unloaded += OnUnloaded;
 
         RegisterPlainOTPInputEvents();
@@ -36,6 +39,7 @@ public partial class OTPModalControl : UserControl
 
     private void UnregisterEvents()
     {
+        _eventsRegistered = false;
         Unloaded -= OnUnloaded;
 
         UnregisterPlainOTPInputEvents();
@@ -63,6 +67,13 @@ public partial class OTPModalControl : UserControl
 
     private void UnregisterPlainOTPInputEvents()
     {
+        OTP0InputPlain.TextChanged -= OnOTP0InputPlainChanged;
+        OTP1InputPlain.TextChanged -= OnOTP1InputPlainChanged;
+        OTP2InputPlain.TextChanged -= OnOTP2InputPlainChanged;
+        OTP3InputPlain.TextChanged -= OnOTP3InputPlainChanged;
+        OTP4InputPlain.TextChanged -= OnOTP4InputPlainChanged;
+        OTP5InputPlain.TextChanged -= OnOTP5InputPlainChanged;
+
         OTP1InputPlain.PreviewKeyDown -= OnOTP1InputPlainPreviewKeyUp;
         OTP2InputPlain.PreviewKeyDown -= OnOTP2InputPlainPreviewKeyUp;
         OTP3InputPlain.PreviewKeyDown -= OnOTP3InputPlainPreviewKeyUp;
@@ -248,7 +259,12 @@ public partial class OTPModalControl : UserControl
     {
         base.OnRender(drawingContext);
 
-        // Attaches the TextChanged and PreviewKeyDown handlers. OnUnloaded detaches them.
+        // Attaches the TextChanged and PreviewKeyDown handlers once per load. OnUnloaded detaches them.
+        if (_eventsRegistered)
+        {
+            return;
+        }
+
         RegisterEvents();
 
         // Puts the caret after any existing digit in the first box before it takes focus.
