@@ -21,6 +21,14 @@ public partial class PinModalControl : UserControl
         // Both stacks share grid row 0, so only one may be visible at a time. The hidden-digit row
         // is the one shown at start, matching HidePinInput defaulting to true.
         PlainPinStack.Visibility = Visibility.Hidden;
+        Loaded += OnLoaded;
+    }
+
+    private void OnLoaded(object sender, RoutedEventArgs e)
+    {
+        // Subscriptions are made here and removed again in OnUnloaded.
+        RegisterEvents();
+        Pin0Input.Focus();
     }
 
     private void RegisterEvents()
@@ -55,9 +63,11 @@ public partial class PinModalControl : UserControl
     {
         PlainPinStack.Visibility = Visibility.Visible;
         HiddenPinStack.Visibility = Visibility.Hidden;
-        // Each assignment raises TextChanged, so the plain handlers run for all six boxes and
-        // write one-digit values back into the matching PasswordBox.
+        // The plain handlers are detached while copying, so the assignments neither write back
+        // into the PasswordBoxes nor move focus before the focused box is looked up.
+        UnregisterPlainPinInputEvents();
         ExposeInput();
+        RegisterPlainPinInputEvents();
         HandlePinInputPlainFocus();
     }
 
@@ -466,13 +476,5 @@ public partial class PinModalControl : UserControl
         {
             // ignored
         }
-    }
-
-    protected override void OnRender(DrawingContext drawingContext)
-    {
-        base.OnRender(drawingContext);
-        // Subscriptions are made here and removed again in OnUnloaded.
-        RegisterEvents();
-        Pin0Input.Focus();
     }
 }
