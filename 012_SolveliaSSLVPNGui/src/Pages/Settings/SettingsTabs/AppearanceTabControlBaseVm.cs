@@ -171,8 +171,15 @@ internal abstract class AppearanceTabControlBaseVm : VmBaseWithSettings
 	{
 		get
 		{
-			// Returns the enum name, such as "de_DE", not a display name. SetLanguage compares the
-			// incoming value against this string.
+			// Returns the LanguageList display name that maps to the current setting, or the enum
+			// name when none matches. SetLanguage compares the incoming value against this string.
+			foreach (string item in _languageList)
+			{
+				if (GetLanguageCulture(item) == Settings.Language)
+				{
+					return item;
+				}
+			}
 			return Settings.Language.ToString();
 		}
 		set
