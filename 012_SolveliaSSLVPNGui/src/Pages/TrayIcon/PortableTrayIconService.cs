@@ -71,9 +71,10 @@ namespace Solvelia.SSLVPN.Gui.Pages.TrayIcon
 
         private Task OnConnectionsLoaded()
         {
-            // OnConnectionStatusChanged is already attached in RegisterEvents, so once this runs
-            // each status change invokes it again for each time connections have loaded.
-            // UnregisterEvents removes only one of those attachments.
+            // OnConnectionStatusChanged is already attached in RegisterEvents, so it is removed
+            // before being attached again and each status change invokes it only once.
+            // UnregisterEvents then removes that single attachment.
+            _connectionStore.ConnectionChanged -= OnConnectionStatusChanged;
             _connectionStore.ConnectionChanged += OnConnectionStatusChanged;
             return Task.CompletedTask;
         }

@@ -103,8 +103,9 @@ public class TrayIconService
 
     private Task OnConnectionsLoaded()
     {
-        // The connection-change handler is attached only once connections are loaded. A second
-        // load event would attach it again and show each notice twice.
+        // The connection-change handler is attached only once connections are loaded. It is
+        // removed first, so a second load event does not attach it again and show each notice twice.
+        _connectionStore.ConnectionChanged -= OnConnectionStatusChanged;
         _connectionStore.ConnectionChanged += OnConnectionStatusChanged;
         return Task.CompletedTask;
     }
