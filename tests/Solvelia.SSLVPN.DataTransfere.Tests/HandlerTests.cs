@@ -28,6 +28,16 @@ public class HandlerTests
     }
 
     [Fact]
+    public void APayloadWithoutItsSecureStringRoundTrips()
+    {
+        var received = ReceiveHandler.Handle<Credentials>(SendHandler.Handle(new Credentials { User = "alice" }));
+
+        Assert.NotNull(received);
+        Assert.Equal("alice", received.User);
+        Assert.Null(received.Password);
+    }
+
+    [Fact]
     public void NullIsSentAsNoBytes()
     {
         Assert.Empty(SendHandler.Handle(null!));

@@ -53,6 +53,9 @@ namespace Solvelia.SSLVPN.DataTransfere.Converters
 
         public override object ReadJson(JsonReader reader, Type objectType, object? existingValue, JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null)
+                return null!;
+
             byte[]? byteArray = null;
             List<byte> byteList = new List<byte>();
             try
