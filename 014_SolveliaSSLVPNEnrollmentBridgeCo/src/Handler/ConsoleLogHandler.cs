@@ -112,7 +112,8 @@ namespace Solvelia.SSLVPN.EnrollmentBridge.Core.Handler
             {
                 _handleTimer?.Dispose();
                 _handleTimer = null;
-                GotHandleEvent?.Invoke();
+                if (!_disposed)
+                    GotHandleEvent?.Invoke();
             }
         }
 
