@@ -229,11 +229,12 @@ public class PipeHandler
             return;
         }
 
-        // LogErrorAndCloseApplication is expected to end the app; execution still continues to the
-        // send below.
+        // LogErrorAndCloseApplication is expected to end the app; execution returns without
+        // sending again.
         if (_sendCommandsAlready)
         {
             ConsoleLogger.LogErrorAndCloseApplication("Stopping application, commands were already send. Check enrollment status in client or cloud.", 1);
+            return;
         }
 
 
