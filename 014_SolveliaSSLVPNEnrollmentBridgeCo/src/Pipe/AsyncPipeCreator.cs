@@ -31,6 +31,8 @@ namespace Solvelia.SSLVPN.EnrollmentBridge.Core.Pipe
         /// </summary>
         private static readonly byte[] _buffer = new byte[_bufferSize];
 
+        private MemoryStream? _messageStream;
+
         public NamedPipeClientStream? Pipe
         {
             get { return _pipe; }
@@ -74,8 +76,8 @@ namespace Solvelia.SSLVPN.EnrollmentBridge.Core.Pipe
         }
 
         /// <summary>
-        /// Completion of one async read. Each chunk of up to 2048 bytes is deserialised on its own,
-        /// then wiped.
+        /// Completion of one async read. Chunks of up to 2048 bytes are collected until the message
+        /// is complete, then deserialised and wiped.
         /// </summary>
         private void EndReadResult(IAsyncResult result)
         {
@@ -89,10 +91,32 @@ namespace Solvelia.SSLVPN.EnrollmentBridge.Core.Pipe
                 
                 // We are sure that result.AsyncState is byte[]
                 var asyncMemoryBuffer = (byte[])result.AsyncState;
+                var bytesRead = _pipe?.EndRead(result) ?? 0;
+                if (bytesRead == 0)
+                {
+                    OnError();
+                    return;
+                }
+
+                var messageStream = _messageStream ??= new MemoryStream();
+                messageStream.Write(asyncMemoryBuffer, 0, bytesRead);
+
+                // Message mode: if the message exceeds the buffer, the next chunk is read and
+                // appended before anything is deserialised.
+                if (_pipe != null && !_pipe.IsMessageComplete)
+                {
+                    DataWiper.ClearByteArray(ref asyncMemoryBuffer);
+                    BeginRead();
+                    return;
+                }
+
                 DataTransferCommand? receivedData = null;
                 MemoryStream? arrayReadingStream = null;
+                var messageLength = (int)messageStream.Length;
+                _messageStream = null;
                 try {
-                    arrayReadingStream = new MemoryStream(asyncMemoryBuffer);
+                    arrayReadingStream = messageStream;
+                    arrayReadingStream.Position = 0;
                     using (var binaryReader = new BinaryReader(arrayReadingStream, System.Text.Encoding.UTF8, true))
                     {
                         receivedData = DataTransferCommand.Deserialize(binaryReader);
@@ -103,20 +127,12 @@ namespace Solvelia.SSLVPN.EnrollmentBridge.Core.Pipe
                 {
                     // Wiped even when deserialization throws, so command bytes do not stay in
                     // memory.
-                    DataWiper.ClearMemoryStream(ref arrayReadingStream, asyncMemoryBuffer.Length);
+                    DataWiper.ClearMemoryStream(ref arrayReadingStream, messageLength);
                     DataWiper.ClearByteArray(ref asyncMemoryBuffer);
                 }
                 
-                // Message mode: if the message exceeds the buffer, the next chunk is read instead
-                // of raising data; only the last chunk's result is ever delivered.
-                if (_pipe != null && !_pipe.IsMessageComplete)
-                {
-                    BeginRead();
-                }
-                else
-                {
-                    OnDataReceived(receivedData);
-                }
+                OnDataReceived(receivedData);
+                BeginRead();
             }
             catch (Exception)
             {
@@ -243,6 +259,11 @@ namespace Solvelia.SSLVPN.EnrollmentBridge.Core.Pipe
                 _pipe?.Dispose();
                 _pipe?.Close();
                 _pipe = null;
+                if (_messageStream != null)
+                {
+                    DataWiper.ClearMemoryStream(ref _messageStream, (int)_messageStream.Length);
+                    _messageStream = null;
+                }
             }
             catch (Exception ex)
             {
