@@ -16,6 +16,7 @@ namespace Solvelia.SSLVPN.EnrollmentBridge.Core.Pipe
         private NamedPipeServerStream? _serverPipe;
         private byte[] _ping;
         private Timer? _checkDisconnectTimer;
+        private readonly object _writeLock = new object();
         
         public event Action? ConnectEvent;
         public event Action? DisconnectedEvent;
@@ -104,10 +105,13 @@ namespace Solvelia.SSLVPN.EnrollmentBridge.Core.Pipe
             {
                 try
                 {
-                    _serverPipe.Write(_ping);
-                    // An empty line forces the writer to touch the pipe as well, so a broken
-                    // writer also counts as a disconnect.
-                    _logger?.WriteLine("");
+                    lock (_writeLock)
+                    {
+                        _serverPipe.Write(_ping);
+                        // An empty line forces the writer to touch the pipe as well, so a broken
+                        // writer also counts as a disconnect.
+                        _logger?.WriteLine("");
+                    }
                 }
                 catch (Exception)
                 {
@@ -191,11 +195,14 @@ namespace Solvelia.SSLVPN.EnrollmentBridge.Core.Pipe
                 return false;
             if (_serverPipe != null && _serverPipe.IsConnected)
             {
-                _logger.WriteLine(msg);
-                // Blocks until the console process has read the line, keeping log order across the
-                // two processes.
-                _serverPipe?.WaitForPipeDrain();
-                _logger.Flush();
+                lock (_writeLock)
+                {
+                    _logger.WriteLine(msg);
+                    // Blocks until the console process has read the line, keeping log order across the
+                    // two processes.
+                    _serverPipe?.WaitForPipeDrain();
+                    _logger.Flush();
+                }
             }
             else
             {
@@ -215,7 +222,13 @@ namespace Solvelia.SSLVPN.EnrollmentBridge.Core.Pipe
             processCallback?.Invoke();
 
             RegisterEvents();
-            await WaitForConnection();
+            try
+            {
+                await WaitForConnection();
+            }
+            catch (Exception)
+            {
+            }
         }
 
 
