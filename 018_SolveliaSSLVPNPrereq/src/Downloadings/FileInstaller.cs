@@ -7,8 +7,8 @@ namespace Solvelia.SSLVPN.Prereq.Downloadings
     public class FileInstaller
     {
         /// <summary>
-        /// Runs the downloaded runtime installer silently and waits; only exit code 0 counts as
-        /// success.
+        /// Runs the downloaded runtime installer silently and waits; exit code 0, 1638 (already
+        /// installed) and 3010 (reboot required) count as success.
         /// </summary>
         private static bool InstallFile(string tempPath)
         {
@@ -24,7 +24,7 @@ namespace Solvelia.SSLVPN.Prereq.Downloadings
             using (Process proc = Process.Start(process))
             {
                 proc.WaitForExit();
-                if (proc.ExitCode != 0)
+                if (proc.ExitCode != 0 && proc.ExitCode != 1638 && proc.ExitCode != 3010)
                 {
                     SPLogger.LogError($"Installer exited with code {proc.ExitCode}");
                     return false;
