@@ -141,25 +141,25 @@ public class EnrollmentInformationDialogViewModel : INotifyPropertyChanged
             return url;
         }
         
-        var num1 = url.IndexOf(':');
-        var strLength = url.Length - 1 - (num1 + 2);
-        var url1 = url.Substring(num1 + 3, strLength);
-        var num2 = url1.IndexOfAny(new[] { '/', ':' });
-        if (num2 < 0)
+        var schemeEnd = url.IndexOf(':');
+        var remainderLength = url.Length - 1 - (schemeEnd + 2);
+        var remainder = url.Substring(schemeEnd + 3, remainderLength);
+        var hostEnd = remainder.IndexOfAny(new[] { '/', ':' });
+        if (hostEnd < 0)
         {
-            return url1;
+            return remainder;
         }
-        return url1.Substring(0, num2);
+        return remainder.Substring(0, hostEnd);
     }
 
     private string DomainToCompany(string domain)
     {
         // Returns the label before the last dot: "vpn.acme.com" gives "acme", "acme.com" gives
-        // "acme". A domain with no dot makes num -1 and Substring throws.
-        var num = domain.LastIndexOf('.');
-        var str = domain.Substring(0, num);
-        var num1 = str.LastIndexOf('.');
-        return str.Substring(num1 + 1);
+        // "acme". A domain with no dot makes lastDot -1 and Substring throws.
+        var lastDot = domain.LastIndexOf('.');
+        var withoutTopLevel = domain.Substring(0, lastDot);
+        var previousDot = withoutTopLevel.LastIndexOf('.');
+        return withoutTopLevel.Substring(previousDot + 1);
     }
 
     private string DecodeToCompany(string msg)
