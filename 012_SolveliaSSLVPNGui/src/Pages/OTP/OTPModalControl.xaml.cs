@@ -9,8 +9,6 @@ namespace Solvelia.SSLVPN.Gui.Pages.OTP;
 /// </summary>
 public partial class OTPModalControl : UserControl
 {
-    private bool _eventsRegistered;
-
     #region constructor
 
     /// <summary>
@@ -19,6 +17,7 @@ public partial class OTPModalControl : UserControl
     public OTPModalControl()
     {
         InitializeComponent();
+        Loaded += OnLoaded;
     }
 
     #endregion constructor
@@ -26,12 +25,11 @@ public partial class OTPModalControl : UserControl
     #region methods
 
     /// <summary>
-    /// Called from OnRender rather than the constructor, so the named boxes exist when handlers
-    /// attach. Undone in OnUnloaded.
+    /// Called on Loaded rather than from the constructor, so each load attaches the handlers once.
+    /// Undone in OnUnloaded.
     /// </summary>
     private void RegisterEvents()
     {
-        _eventsRegistered = true;
         Unloaded += OnUnloaded;
 
         RegisterPlainOTPInputEvents();
@@ -39,7 +37,6 @@ public partial class OTPModalControl : UserControl
 
     private void UnregisterEvents()
     {
-        _eventsRegistered = false;
         Unloaded -= OnUnloaded;
 
         UnregisterPlainOTPInputEvents();
@@ -84,6 +81,16 @@ public partial class OTPModalControl : UserControl
     #endregion methods
 
     #region event handler
+
+    private void OnLoaded(object sender, RoutedEventArgs e)
+    {
+        // Attaches the TextChanged and PreviewKeyDown handlers. OnUnloaded detaches them.
+        RegisterEvents();
+
+        // Puts the caret after any existing digit in the first box before it takes focus.
+        OTP0InputPlain.CaretIndex = OTP0InputPlain.Text.Length;
+        OTP0InputPlain.Focus();
+    }
 
     private void OnUnloaded(object sender,
                             RoutedEventArgs e)
@@ -251,26 +258,4 @@ public partial class OTPModalControl : UserControl
     }
 
     #endregion event handler
-
-    #region overrides
-
-    /// <inheritdoc />
-    protected override void OnRender(System.Windows.Media.DrawingContext drawingContext)
-    {
-        base.OnRender(drawingContext);
-
-        // Attaches the TextChanged and PreviewKeyDown handlers once per load. OnUnloaded detaches them.
-        if (_eventsRegistered)
-        {
-            return;
-        }
-
-        RegisterEvents();
-
-        // Puts the caret after any existing digit in the first box before it takes focus.
-        OTP0InputPlain.CaretIndex = OTP0InputPlain.Text.Length;
-        OTP0InputPlain.Focus();
-    }
-
-    #endregion overrides
 }
