@@ -37,6 +37,18 @@ public class HandlerTests
         Assert.Null(received.Password);
     }
 
+    public class Broken
+    {
+        public string User { get; set; } = "alice";
+        public string Password => throw new InvalidOperationException("unreadable");
+    }
+
+    [Fact]
+    public void APayloadThatFailsHalfwayIsSentAsNoBytes()
+    {
+        Assert.Empty(SendHandler.Handle(new Broken()));
+    }
+
     [Fact]
     public void NullIsSentAsNoBytes()
     {

@@ -53,11 +53,11 @@ namespace Solvelia.SSLVPN.DataTransfere.Serializers
 
         public void Dispose()
         {
-            _memoryStream?.Close();
-            _memoryStream?.Dispose();
+            _jsonTextWriter?.Close();
             _streamWriter?.Close();
             _streamWriter?.Dispose();
-            _jsonTextWriter?.Close();
+            _memoryStream?.Close();
+            _memoryStream?.Dispose();
         }
     };
 };
