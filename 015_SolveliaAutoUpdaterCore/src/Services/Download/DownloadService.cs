@@ -86,8 +86,9 @@ namespace Solvelia.AutoUpdater.Core.Services.Download
 
             await using var contentStream = await response.Content.ReadAsStreamAsync(downloadData.CtsToken);
             int bytesReadThisRound;
-            // The loop ends at end of stream or once the token is cancelled. ReadAsync and
-            // WriteAsync can also throw on cancel.
+            // The loop ends at end of stream or once the token is cancelled; a cancel then throws
+            // below, so a cut-off file is not taken as downloaded. ReadAsync and WriteAsync can
+            // also throw on cancel.
             while ((bytesReadThisRound = await contentStream.ReadAsync(buffer, downloadData.CtsToken)) > 0 &&
                    !downloadData.CtsToken.IsCancellationRequested)
             {
@@ -96,6 +97,8 @@ namespace Solvelia.AutoUpdater.Core.Services.Download
                 bytesRead += bytesReadThisRound;
                 downloadData.Progress?.Report((double)bytesRead / totalBytes.GetValueOrDefault() * 100);
             }
+
+            downloadData.CtsToken.ThrowIfCancellationRequested();
         }
 
         /// <summary>
