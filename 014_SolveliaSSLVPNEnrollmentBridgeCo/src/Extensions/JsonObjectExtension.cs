@@ -49,8 +49,8 @@ public static class JsonObjectExtension
     }
 
     /// <summary>
-    /// Returns ENROLLMENT_SUCCESS whenever the outer JSON parses, even if reading the inner bytes
-    /// failed; errors from the outer parse go to the callback and give null.
+    /// Returns ENROLLMENT_SUCCESS once the outer JSON and the inner bytes both read; an error in
+    /// either goes to the callback and gives null.
     /// </summary>
     public static EnrollmentArgs? TryDeserializeCommand(this string data, Action<Exception>? exceptionCallback = null)
     {
@@ -80,6 +80,7 @@ public static class JsonObjectExtension
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
+                throw;
             }
             finally
             {
