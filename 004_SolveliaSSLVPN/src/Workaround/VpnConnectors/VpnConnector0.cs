@@ -166,9 +166,8 @@ internal class VpnConnector0 : BaseConnector, IConnector
 
     private void TimeouterCallback(object? state)
     {
-        // Runs on a timer thread and may free the config while VpnConnect still uses it.
-        _unmanagedConfig.FreeAndZeroMemory();
-
+        // Runs on a timer thread while VpnConnect may still use the config, so Connect frees it
+        // once the native call returns.
         OnStatusChanged(Enumerations.Connection.ConnectionStatus.Failed);
 
         VpnDisconnect();
