@@ -9,6 +9,7 @@ namespace Solvelia.SSLVPN.Win32.NativeMethods;
 internal class IntPtrs : IDisposable
 {
     private readonly List<IntPtr> _ptrList = [];
+    private readonly List<IntPtr> _handleList = [];
 
     public IntPtr AllocHGlobal(int size)
     {
@@ -40,6 +41,14 @@ internal class IntPtrs : IDisposable
         _ptrList.Add(intPtr);
     }
 
+    /// <summary>
+    /// For kernel handles such as tokens, processes and threads, which are closed, not freed.
+    /// </summary>
+    public void AddHandleToList(ref IntPtr handle)
+    {
+        _handleList.Add(handle);
+    }
+
     /// <inheritdoc />
     public void Dispose()
     {
@@ -49,5 +58,12 @@ internal class IntPtrs : IDisposable
         }
 
         _ptrList.Clear();
+
+        foreach (var handle in _handleList)
+        {
+            KernelMethods.CloseHandle(handle);
+        }
+
+        _handleList.Clear();
     }
 }

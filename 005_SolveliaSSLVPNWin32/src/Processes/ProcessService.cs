@@ -56,7 +56,7 @@ internal class ProcessService : IProcessService
             throw new Win32Exception(Marshal.GetLastWin32Error());
         }
 
-        _intPtrs.AddToList(ref processToken);
+        _intPtrs.AddHandleToList(ref processToken);
         return processToken;
     }
 
@@ -74,7 +74,7 @@ internal class ProcessService : IProcessService
             throw new Win32Exception(Marshal.GetLastWin32Error());
         }
 
-        _intPtrs.AddToList(ref processToken);
+        _intPtrs.AddHandleToList(ref processToken);
 
         if (!KernelMethods.DuplicateTokenEx(processToken, MAXIMUM_ALLOWED, ref sa,
             (int) SECURITY_IMPERSONATION_LEVEL.SecurityImpersonation, (int) TOKEN_TYPE.TokenPrimary, ref tokenHandle))
@@ -83,7 +83,7 @@ internal class ProcessService : IProcessService
             throw new Win32Exception(Marshal.GetLastWin32Error());
         }
 
-        _intPtrs.AddToList(ref tokenHandle);
+        _intPtrs.AddHandleToList(ref tokenHandle);
 
         // A WindowsIdentity needs a token with more access than TOKEN_DUPLICATE, so the duplicated
         // MAXIMUM_ALLOWED token is used.
@@ -110,7 +110,7 @@ internal class ProcessService : IProcessService
             throw new Win32Exception(Marshal.GetLastWin32Error());
         }
 
-        _intPtrs.AddToList(ref duplicatedToken);
+        _intPtrs.AddHandleToList(ref duplicatedToken);
 
         var startupInfo = new STARTUPINFO
         {
@@ -158,8 +158,8 @@ internal class ProcessService : IProcessService
 
         // The caller gets the raw handles, but they stay registered and are released when this
         // service is disposed.
-        _intPtrs.AddToList(ref processInformation.hProcess);
-        _intPtrs.AddToList(ref processInformation.hThread);
+        _intPtrs.AddHandleToList(ref processInformation.hProcess);
+        _intPtrs.AddHandleToList(ref processInformation.hThread);
         return processInformation;
     }
 
@@ -187,7 +187,7 @@ internal class ProcessService : IProcessService
             throw new Win32Exception(Marshal.GetLastWin32Error());
         }
 
-        _intPtrs.AddToList(ref token);
+        _intPtrs.AddHandleToList(ref token);
 
         var si = new STARTUPINFO();
         si.cb = Marshal.SizeOf(si);
@@ -207,8 +207,8 @@ internal class ProcessService : IProcessService
             throw new Win32Exception(Marshal.GetLastWin32Error());
         }
 
-        _intPtrs.AddToList(ref processInformation.hProcess);
-        _intPtrs.AddToList(ref processInformation.hThread);
+        _intPtrs.AddHandleToList(ref processInformation.hProcess);
+        _intPtrs.AddHandleToList(ref processInformation.hThread);
 
         return processInformation;
     }
@@ -236,7 +236,7 @@ internal class ProcessService : IProcessService
             cb = Marshal.SizeOf<STARTUPINFO>(), lpDesktop = DEFAULT_DESKTOP
         };
 
-        _intPtrs.AddToList(ref duplicateToken);
+        _intPtrs.AddHandleToList(ref duplicateToken);
 
         var flags = NORMAL_PRIORITY_CLASS | CREATE_NEW_CONSOLE;
         // Joined with a single space into one command line; a path with spaces is not quoted here.
@@ -260,8 +260,8 @@ internal class ProcessService : IProcessService
             throw new Win32Exception(Marshal.GetLastWin32Error());
         }
 
-        _intPtrs.AddToList(ref processInformation.hProcess);
-        _intPtrs.AddToList(ref processInformation.hThread);
+        _intPtrs.AddHandleToList(ref processInformation.hProcess);
+        _intPtrs.AddHandleToList(ref processInformation.hThread);
 
         return processInformation;
     }

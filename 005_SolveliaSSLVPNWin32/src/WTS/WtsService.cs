@@ -96,7 +96,7 @@ internal class WtsService : IWtsService, IDisposable
             throw new Win32Exception(Marshal.GetLastWin32Error());
         }
 
-        _intPtrs.AddToList(ref token);
+        _intPtrs.AddHandleToList(ref token);
 
         return token;
     }
