@@ -175,9 +175,8 @@ namespace Solvelia.SSLVPN.Core.Portable.Handler
             if (!_exportIsLoading)
             {
                 _exportIsLoading = true;
+                await InternalHandleExportAsync(path);
             }
-
-            await InternalHandleExportAsync(path);
         }
 
         /// <summary>
@@ -197,9 +196,8 @@ namespace Solvelia.SSLVPN.Core.Portable.Handler
             if (!_copyIsLoading)
             {
                 _copyIsLoading = true;
+                await InternalHandleCopyAsync();
             }
-
-            await InternalHandleCopyAsync();
         }
 
         /// <summary>
