@@ -33,6 +33,8 @@ using Solvelia.SSLVPN.Worker.Mappers;
 using Solvelia.SSLVPN.Worker.Stores;
 using Stubs.Cloud;
 using System.IO.Pipes;
+using System.Net;
+using System.Net.Sockets;
 
 namespace Solvelia.SSLVPN.Worker.Tests;
 
@@ -221,6 +223,31 @@ public class WorkerTests
         }
 
         await connector.StopAsync(CancellationToken.None);
+    }
+
+    [Fact]
+    public async Task CloudConnector_ReplacesAClientThatIsStillConnecting_WhenTokensAreApplied()
+    {
+        // Reads the upgrade request and never answers, so the websocket handshake stays pending.
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var services = BuildService(new LogCapture());
+        var cloudStore = services.GetRequiredService<CloudStore>();
+        var system = services.GetRequiredService<ServiceStore>().SystemInformation;
+        (system.CurrentVersion, system.Identity.OsArchitecture, system.MachineId) = ("1.2.3", "x64", "machine-1");
+        cloudStore.InitializeCloudContext(new EnrollmentProfile { WebsocketServerUrl = $"ws://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}/ws" }, null, null);
+        var connector = services.CreateScope().ServiceProvider.GetRequiredService<CloudConnectorService>();
+        _ = connector.StartAsync(CancellationToken.None);
+        using var first = await listener.AcceptTcpClientAsync().WaitAsync(Timeout);
+        Assert.True(await first.GetStream().ReadAsync(new byte[1]).AsTask().WaitAsync(Timeout) > 0);
+
+        await cloudStore.SetTokens(new RefreshToken(), new AccessToken());
+
+        using var second = await listener.AcceptTcpClientAsync().WaitAsync(Timeout);
+        // The replaced client has closed its socket, so the rest of its request reads to the end.
+        await first.GetStream().CopyToAsync(Stream.Null).WaitAsync(Timeout);
+        await connector.StopAsync(CancellationToken.None);
+        listener.Stop();
     }
 
     private static WireGuardDTO WireGuardJob(string name) => new()

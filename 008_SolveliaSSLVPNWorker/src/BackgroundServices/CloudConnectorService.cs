@@ -115,7 +115,8 @@ internal class CloudConnectorService : IHostedService
 
     private async void OnInternetConnectivityEvent(object? sender, EventArgs e)
     {
-        // Triggers a connect only when connectivity is reported as None and no socket is open.
+        // Triggers a connect only when connectivity is reported as Connected and no socket is
+        // open.
         if (_serviceStore.InternetConnectivity == NetworkConnectivity.Connected && WsIsConnected == false)
         {
             await ConnectToCloudAsync();
@@ -409,6 +410,8 @@ internal class CloudConnectorService : IHostedService
     {
         try
         {
+            // A client still connecting or open is closed and released before it is replaced.
+            await CleanWsClient();
             _wsClient = WsClientFactory.CreateWsClient(endpoint);
             RegisterWsEvents();
         }
@@ -448,7 +451,7 @@ internal class CloudConnectorService : IHostedService
     private async Task ConnectToCloudAsync()
     {
         // Connecting is attempted only when the token check passes; Invalid or Expired marks the
-        // token Rejected and schedules no retry here.
+        // token RenewRequired and schedules no retry here.
         if (await CheckAccessToken(CloudContext.AccessToken!))
         {
             await InitializieWsClient(WsServerUrl);
