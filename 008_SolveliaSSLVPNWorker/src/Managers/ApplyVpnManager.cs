@@ -51,8 +51,8 @@ internal class ApplyVpnManager : ManagerBase
         }
     }
     /// <summary>
-    /// The checksum is saved before the connection is added or updated, so a failure afterwards
-    /// leaves a matching checksum and the same job later is skipped.
+    /// The checksum is saved once the connection is added or updated, so a failure there leaves
+    /// the old checksum and the same job later is applied again.
     /// </summary>
     private void GenerateChecksum(WireGuardDTO wireGuardDTO)
     {
@@ -122,23 +122,23 @@ internal class ApplyVpnManager : ManagerBase
     {
         if (!LookForChecksum(wireGuardDTO.Id))
         {
-            GenerateChecksum(wireGuardDTO);
-
             ConnectionSafeDTO connectionSafeDTO = await ApplyVpnMapper.MapAsync(wireGuardDTO, privateKey);
 
             await _connectionHandler.AddSysConnection(connectionSafeDTO);
+
+            GenerateChecksum(wireGuardDTO);
             return;
         }
 
         if (!CompareChecksumsAsync(wireGuardDTO))
         {
-            GenerateChecksum(wireGuardDTO);
-
             ConnectionSafeDTO connectionSafeDTO = await ApplyVpnMapper.MapAsync(wireGuardDTO, privateKey);
 
             HandlePinForce(wireGuardDTO, connectionSafeDTO);
 
             await _connectionHandler.UpdateSysConnection(connectionSafeDTO);
+
+            GenerateChecksum(wireGuardDTO);
         }
     }
 }
