@@ -7,6 +7,7 @@ using System.Runtime.Versioning;
 using System.Security.Cryptography.X509Certificates;
 using Microsoft.Extensions.Logging;
 using Solvelia.SSLVPN.Verification.IPC;
+using Solvelia.SSLVPN.Win32.WinTrust;
 
 namespace Solvelia.SSLVPN.Verification;
 
@@ -77,56 +78,11 @@ internal class ProcessVerification : IVerification
     [DllImport("kernel32.dll", CharSet = CharSet.Unicode, SetLastError = true)]
     private static extern bool QueryFullProcessImageName(nint process, uint flags, [Out] char[] exeName, ref uint size);
 
-    private static readonly Guid WintrustActionGenericVerifyV2 = new("00AAC56B-CD44-11d0-8CC2-00C04FC295EE");
-
-    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-    private struct WinTrustFileInfo
-    {
-        public uint cbStruct;
-        public string pcwszFilePath;
-        public nint hFile;
-        public nint pgKnownSubject;
-    }
-
-    [StructLayout(LayoutKind.Sequential)]
-    private struct WinTrustData
-    {
-        public uint cbStruct;
-        public nint pPolicyCallbackData;
-        public nint pSIPClientData;
-        public uint dwUIChoice;
-        public uint fdwRevocationChecks;
-        public uint dwUnionChoice;
-        public nint pFile;
-        public uint dwStateAction;
-        public nint hWVTStateData;
-        public nint pwszURLReference;
-        public uint dwProvFlags;
-        public uint dwUIContext;
-        public nint pSignatureSettings;
-    }
-
-    [DllImport("wintrust.dll", CharSet = CharSet.Unicode)]
-    private static extern int WinVerifyTrust(nint hwnd, [MarshalAs(UnmanagedType.LPStruct)] Guid actionId, ref WinTrustData data);
-
     private static void VerifyFileSignature(string fileName)
     {
-        var fileInfo = new WinTrustFileInfo { cbStruct = (uint)Marshal.SizeOf<WinTrustFileInfo>(), pcwszFilePath = fileName };
-        var filePtr = Marshal.AllocHGlobal(Marshal.SizeOf<WinTrustFileInfo>());
-        try
-        {
-            Marshal.StructureToPtr(fileInfo, filePtr, false);
-            // WTD_UI_NONE = 2, WTD_CHOICE_FILE = 1
-            var data = new WinTrustData { cbStruct = (uint)Marshal.SizeOf<WinTrustData>(), dwUIChoice = 2, dwUnionChoice = 1, pFile = filePtr };
-            var result = WinVerifyTrust(0, WintrustActionGenericVerifyV2, ref data);
-            if (result != 0)
-                throw new InvalidOperationException($"Signature of '{fileName}' is not valid (0x{result:X8}).");
-        }
-        finally
-        {
-            Marshal.DestroyStructure<WinTrustFileInfo>(filePtr);
-            Marshal.FreeHGlobal(filePtr);
-        }
+        var result = FileSignature.Verify(fileName);
+        if (result != 0)
+            throw new InvalidOperationException($"Signature of '{fileName}' is not valid (0x{result:X8}).");
     }
 
     private static string GetProcessImagePath(Process process)

@@ -4,10 +4,10 @@ using System.Linq;
 using System.IO.Pipes;
 using System.Security.Cryptography.X509Certificates;
 using Solvelia.SSLVPN.Win32.Kernel;
+using Solvelia.SSLVPN.Win32.WinTrust;
 using Microsoft.Extensions.Logging;
 using System.Runtime.Versioning;
 using System.IO;
-using System.Runtime.InteropServices;
 
 namespace Solvelia.SSLVPN.Extensions
 {
@@ -38,60 +38,15 @@ namespace Solvelia.SSLVPN.Extensions
             }
         }
 
-        [StructLayout(LayoutKind.Sequential)]
-        private struct WinTrustFileInfo
-        {
-            public uint cbStruct;
-            public IntPtr pcwszFilePath;
-            public IntPtr hFile;
-            public IntPtr pgKnownSubject;
-        }
-
-        [StructLayout(LayoutKind.Sequential)]
-        private struct WinTrustData
-        {
-            public uint cbStruct;
-            public IntPtr pPolicyCallbackData;
-            public IntPtr pSIPClientData;
-            public uint dwUIChoice;
-            public uint fdwRevocationChecks;
-            public uint dwUnionChoice;
-            public IntPtr pFile;
-            public uint dwStateAction;
-            public IntPtr hWVTStateData;
-            public IntPtr pwszURLReference;
-            public uint dwProvFlags;
-            public uint dwUIContext;
-            public IntPtr pSignatureSettings;
-        }
-
-        private static readonly Guid WinTrustActionGenericVerifyV2 = new Guid("00AAC56B-CD44-11d0-8CC2-00C04FC295EE");
-
-        [DllImport("wintrust.dll", ExactSpelling = true, CharSet = CharSet.Unicode)]
-        private static extern int WinVerifyTrust(IntPtr hwnd, [MarshalAs(UnmanagedType.LPStruct)] Guid pgActionID, IntPtr pWVTData);
-
         private static bool VerifyFileSignature(string filePath)
         {
-            IntPtr pathPtr = Marshal.StringToHGlobalUni(filePath);
-            IntPtr fileInfoPtr = Marshal.AllocHGlobal(Marshal.SizeOf<WinTrustFileInfo>());
-            IntPtr dataPtr = Marshal.AllocHGlobal(Marshal.SizeOf<WinTrustData>());
             try
             {
-                var fileInfo = new WinTrustFileInfo { cbStruct = (uint)Marshal.SizeOf<WinTrustFileInfo>(), pcwszFilePath = pathPtr };
-                Marshal.StructureToPtr(fileInfo, fileInfoPtr, false);
-                var data = new WinTrustData { cbStruct = (uint)Marshal.SizeOf<WinTrustData>(), dwUIChoice = 2, dwUnionChoice = 1, pFile = fileInfoPtr };
-                Marshal.StructureToPtr(data, dataPtr, false);
-                return WinVerifyTrust(IntPtr.Zero, WinTrustActionGenericVerifyV2, dataPtr) == 0;
+                return FileSignature.Verify(filePath) == 0;
             }
             catch
             {
                 return false;
-            }
-            finally
-            {
-                Marshal.FreeHGlobal(dataPtr);
-                Marshal.FreeHGlobal(fileInfoPtr);
-                Marshal.FreeHGlobal(pathPtr);
             }
         }
 

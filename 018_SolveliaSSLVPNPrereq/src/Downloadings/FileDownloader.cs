@@ -1,12 +1,12 @@
 using System;
 using System.IO;
 using System.Net.Http;
-using System.Runtime.InteropServices;
 using System.Security.Authentication;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Threading.Tasks;
 using Solvelia.SSLVPN.Prereq.Common;
+using Solvelia.SSLVPN.Win32.WinTrust;
 
 namespace Solvelia.SSLVPN.Prereq.Downloadings
 {
@@ -54,60 +54,6 @@ namespace Solvelia.SSLVPN.Prereq.Downloadings
             return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
         }
 
-        private static readonly Guid WintrustActionGenericVerifyV2 = new Guid("00AAC56B-CD44-11d0-8CC2-00C04FC295EE");
-
-        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-        private struct WinTrustFileInfo
-        {
-            public uint cbStruct;
-            public string pcwszFilePath;
-            public IntPtr hFile;
-            public IntPtr pgKnownSubject;
-        }
-
-        [StructLayout(LayoutKind.Sequential)]
-        private struct WinTrustData
-        {
-            public uint cbStruct;
-            public IntPtr pPolicyCallbackData;
-            public IntPtr pSIPClientData;
-            public uint dwUIChoice;
-            public uint fdwRevocationChecks;
-            public uint dwUnionChoice;
-            public IntPtr pFile;
-            public uint dwStateAction;
-            public IntPtr hWVTStateData;
-            public IntPtr pwszURLReference;
-            public uint dwProvFlags;
-            public uint dwUIContext;
-            public IntPtr pSignatureSettings;
-        }
-
-        [DllImport("wintrust.dll", CharSet = CharSet.Unicode)]
-        private static extern int WinVerifyTrust(IntPtr hwnd, [MarshalAs(UnmanagedType.LPStruct)] Guid actionId, ref WinTrustData data);
-
-        /// <summary>
-        /// True when the file's Authenticode signature is intact, i.e. it covers the bytes as they
-        /// were downloaded.
-        /// </summary>
-        private static bool VerifyFileSignature(string path)
-        {
-            var fileInfo = new WinTrustFileInfo { cbStruct = (uint)Marshal.SizeOf<WinTrustFileInfo>(), pcwszFilePath = path };
-            var filePtr = Marshal.AllocHGlobal(Marshal.SizeOf<WinTrustFileInfo>());
-            try
-            {
-                Marshal.StructureToPtr(fileInfo, filePtr, false);
-                // WTD_UI_NONE = 2, WTD_CHOICE_FILE = 1
-                var data = new WinTrustData { cbStruct = (uint)Marshal.SizeOf<WinTrustData>(), dwUIChoice = 2, dwUnionChoice = 1, pFile = filePtr };
-                return WinVerifyTrust(IntPtr.Zero, WintrustActionGenericVerifyV2, ref data) == 0;
-            }
-            finally
-            {
-                Marshal.DestroyStructure<WinTrustFileInfo>(filePtr);
-                Marshal.FreeHGlobal(filePtr);
-            }
-        }
-
         /// <summary>
         /// Returns true only when the file's signature is intact, the Authenticode signer chain
         /// verifies and the issuer names Microsoft Corporation as organisation; any exception
@@ -147,7 +93,7 @@ namespace Solvelia.SSLVPN.Prereq.Downloadings
 
                 // The embedded certificate says nothing of the file's bytes; this checks that the
                 // signature still covers them.
-                if (!VerifyFileSignature(path))
+                if (FileSignature.Verify(path) != 0)
                 {
                     SPLogger.LogError("File signature verification failed");
                     return false;
